@@ -1,0 +1,27 @@
+public class BarreledEffect : StatusEffect
+{
+	/// <summary>
+	/// Returned as the damage modifier, so the target's damage is halved.
+	/// </summary>
+	private static readonly float MULTIPLIER = -0.5f;
+
+	protected override void OnStart()
+	{
+	}
+
+
+	protected override void OnTick()
+	{
+	}
+
+
+	protected override void OnExpire()
+	{
+	}
+
+
+	public override float GetDamageModifier()
+	{
+		return MULTIPLIER;
+	}
+}

@@ -1,0 +1,19 @@
+public class ConfusedEffect : StatusEffect
+{
+	/// <summary>
+	/// Adds no damage or modifiers, and only occupies its turns.
+	/// </summary>
+	protected override void OnStart()
+	{
+	}
+
+
+	protected override void OnTick()
+	{
+	}
+
+
+	protected override void OnExpire()
+	{
+	}
+}

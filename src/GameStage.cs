@@ -1,0 +1,10 @@
+public enum GameStage
+{
+	/// <summary>
+	/// Values run 0 to 3, so later stages compare greater.
+	/// </summary>
+	Easy,
+	Normal,
+	Hard,
+	Expert
+}

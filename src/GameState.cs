@@ -1,0 +1,254 @@
+public class GameState {
+    public CampaignSave.Tier Difficulty;
+    public System.Collections.Generic.List<int> GameVersion;
+    public CampaignSave.eCampaigns Campaign;
+    public System.Collections.Generic.List<DeadHeroData> DeadHeroes;
+    public System.Collections.Generic.List<DungeonRegistry.eDungeons> Dungeons;
+    public System.Collections.Generic.List<NpcRegistry.NpcKind> Npcs;
+    public int Gold;
+    public int Food;
+    public int Wood;
+    public int Stone;
+    public int ProvinceCount;
+    public int ProvinceAverage;
+    public int ProvinceMin;
+    public int ProvinceMax;
+    public int ProvinceMedian;
+    public ItemActiveDatabase.eItemActiveClasses Weapon;
+    public int WeaponLevel;
+    public ItemActiveDatabase.eItemActiveClasses Armor;
+    public int ArmorLevel;
+    public eStatusEffects Status;
+    public int StatusDuration;
+    public eStatusEffects SecondaryStatus;
+    public int SecondaryStatusDuration;
+    public int Morale;
+    public int Fame;
+    public int Kills;
+    public int Escapes;
+    public int Rerolls;
+    public int Trades;
+    public int Upkeep;
+    /// <summary>
+    /// Empty constructor for records that are filled by Load.
+    /// </summary>
+    public GameState() {
+    }
+    /// <summary>
+    /// Snapshots the campaign at the end of a run. Some fields keep names that differ from their
+    /// source: Food holds turns, Wood rounds, Stone steps, Morale ambushes, Fame retreats, Kills
+    /// total tallies, Escapes locked chests, Rerolls unlocked chests, Trades altars and Upkeep
+    /// caches.
+    /// </summary>
+    public GameState(CampaignSave.Tier tier, CampaignSave campaign) {
+        Difficulty = tier;
+        GameVersion = Globals.GetTodayParts();
+        Campaign = campaign.CurrentCampaign;
+        DeadHeroes = new System.Collections.Generic.List<DeadHeroData>();
+        for (int i = 0; i < campaign.Heroes.Count; i++) {
+            Hero hero = campaign.Heroes[i];
+            DeadHeroData data;
+            data = new DeadHeroData();
+            data.HeroClass = hero.HeroClass;
+            data.Level = hero.GetLevel();
+            data.Name = hero.GetName();
+            data.Experience = hero.Experience;
+            data.Health = hero.Health;
+            data.MaxHealth = hero.MaxHealth;
+            data.Dungeon = hero.Dungeon;
+            data.Monster = hero.Monster;
+            data.StatusEffect = hero.StatusEffect;
+            data.Attack = hero.Attack;
+            data.Defense = hero.Defense;
+            data.Speed = hero.Speed;
+            data.Luck = hero.Luck;
+            data.Skill = hero.Skill;
+            DeadHeroes.Add(data);
+        }
+        Dungeons = new System.Collections.Generic.List<DungeonRegistry.eDungeons>();
+        Npcs = new System.Collections.Generic.List<NpcRegistry.NpcKind>();
+        // Dungeons and Npcs get one entry per room, so both lists always have the same length
+        // after this constructor.
+        for (int i = 0; i < campaign.Rooms.Count; i++) {
+            Dungeons.Add(campaign.Rooms[i].Dungeon);
+            Npcs.Add(campaign.Rooms[i].Npc);
+        }
+        Gold = campaign.GetGoldGained();
+        Food = campaign.Turns;
+        Wood = campaign.Rounds;
+        Stone = campaign.Steps;
+        ProvinceCount = campaign.RoundMarkers.Count;
+        // ProvinceAverage takes the Sum of the markers and ProvinceMedian the Average; the field
+        // names do not match the values stored in them.
+        ProvinceAverage = GeneralExtensions.Sum(campaign.RoundMarkers);
+        ProvinceMin = GeneralExtensions.Min(campaign.RoundMarkers);
+        ProvinceMax = GeneralExtensions.Max(campaign.RoundMarkers);
+        ProvinceMedian = GeneralExtensions.Average(campaign.RoundMarkers);
+        // mostCommon is reset before each FindMostCommon so that one lookup cannot leave its value
+        // in the next. The second ref argument receives into the paired level or duration field.
+        int mostCommon = 0;
+        campaign.ItemClassesUsed.FindMostCommon(ref mostCommon, ref WeaponLevel);
+        Weapon = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
+        mostCommon = 0;
+        campaign.ItemClassesEquipped.FindMostCommon(ref mostCommon, ref ArmorLevel);
+        Armor = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
+        mostCommon = 0;
+        campaign.StatusesApplied.FindMostCommon(ref mostCommon, ref StatusDuration);
+        Status = (eStatusEffects)mostCommon;
+        mostCommon = 0;
+        campaign.StatusesResisted.FindMostCommon(ref mostCommon, ref SecondaryStatusDuration);
+        SecondaryStatus = (eStatusEffects)mostCommon;
+        Morale = campaign.Ambushes;
+        Fame = campaign.Retreats;
+        Kills = campaign.GetTotalTallies();
+        Escapes = campaign.ChestsOpenedLocked;
+        Rerolls = campaign.ChestsOpenedUnlocked;
+        Trades = campaign.AltarsUsed;
+        Upkeep = campaign.CachesUsed;
+    }
+    /// <summary>
+    /// Field order here must match Load exactly; the stream carries no field tags. Heroes are
+    /// written with no count in front, and Load always reads exactly three, so a record written
+    /// with any other number of heroes misaligns every later field.
+    /// </summary>
+    public void WriteTo(EncryptedFileWriter writer) {
+        writer.Write((System.Enum)Difficulty);
+        writer.WriteList(GameVersion);
+        writer.Write((System.Enum)Campaign);
+        foreach (DeadHeroData data in DeadHeroes) {
+            writer.Write((System.Enum)data.HeroClass);
+            writer.Write(data.Level);
+            // Names go through Write2, while Load reads them with ReadString; the two must stay a
+            // matching pair.
+            writer.Write2(data.Name);
+            writer.Write(data.Experience);
+            writer.Write(data.Health);
+            writer.Write(data.MaxHealth);
+            writer.Write((System.Enum)data.Dungeon);
+            writer.Write((System.Enum)data.Monster);
+            writer.Write((System.Enum)data.StatusEffect);
+            writer.Write(data.Attack);
+            writer.Write(data.Defense);
+            writer.Write(data.Speed);
+            writer.Write(data.Luck);
+            writer.Write(data.Skill);
+        }
+        // Unlike the heroes, these lists are prefixed with their count, so Load can size them from
+        // the stream.
+        writer.Write(Dungeons.Count);
+        for (int i = 0; i < Dungeons.Count; i++) {
+            writer.Write((System.Enum)Dungeons[i]);
+        }
+        writer.Write(Npcs.Count);
+        for (int i = 0; i < Npcs.Count; i++) {
+            writer.Write((System.Enum)Npcs[i]);
+        }
+        writer.Write(Gold);
+        writer.Write(Food);
+        writer.Write(Wood);
+        writer.Write(Stone);
+        writer.Write(ProvinceCount);
+        writer.Write(ProvinceAverage);
+        writer.Write(ProvinceMin);
+        writer.Write(ProvinceMax);
+        writer.Write(ProvinceMedian);
+        writer.Write((System.Enum)Weapon);
+        writer.Write(WeaponLevel);
+        writer.Write((System.Enum)Armor);
+        writer.Write(ArmorLevel);
+        writer.Write((System.Enum)Status);
+        writer.Write(StatusDuration);
+        writer.Write((System.Enum)SecondaryStatus);
+        writer.Write(SecondaryStatusDuration);
+        writer.Write(Morale);
+        writer.Write(Fame);
+        writer.Write(Kills);
+        writer.Write(Escapes);
+        writer.Write(Rerolls);
+        writer.Write(Trades);
+        writer.Write(Upkeep);
+    }
+    /// <summary>
+    /// Reads a record written by WriteTo in the same field order, branching on reader.formatVersion
+    /// wherever older formats differ.
+    /// </summary>
+    public void Load(EncryptedBinaryReader reader) {
+        Difficulty = reader.ReadEnum<CampaignSave.Tier>();
+        // Format 20 and later store the version as an int list; older saves hold a dotted string
+        // such as "1.4.2", which splits into the parts 1, 4 and 2.
+        if (reader.formatVersion >= 20) {
+            GameVersion = reader.ReadIntList();
+        } else {
+            // The string needs at least three dot-separated integer parts; fewer parts or a
+            // non-numeric part makes int.Parse or the indexing throw.
+            string version = reader.ReadString().Trim();
+            GameVersion = new System.Collections.Generic.List<int>();
+            GameVersion.Add(int.Parse(version.Split(new char[]{'.'})[0]));
+            GameVersion.Add(int.Parse(version.Split(new char[]{'.'})[1]));
+            GameVersion.Add(int.Parse(version.Split(new char[]{'.'})[2]));
+        }
+        Campaign = reader.ReadEnum<CampaignSave.eCampaigns>();
+        DeadHeroes = new System.Collections.Generic.List<DeadHeroData>();
+        // The hero count is fixed at three because the stream has no count for this block; it must
+        // equal the number of heroes WriteTo emitted.
+        for (int i = 0; i < 3; i++) {
+            DeadHeroData data;
+            data = new DeadHeroData();
+            reader.ReadEnum<HeroDatabase.eHeroesClasses>(ref data.HeroClass);
+            reader.ReadInt(ref data.Level);
+            // Names exist only from format 21 on; older records get an empty name so the remaining
+            // hero fields still line up.
+            if (reader.formatVersion >= 21) {
+                data.Name = reader.ReadString();
+            } else {
+                data.Name = string.Empty;
+            }
+            data.Experience = reader.ReadInt();
+            reader.ReadInt(ref data.Health);
+            reader.ReadInt(ref data.MaxHealth);
+            reader.ReadEnum<DungeonRegistry.eDungeons>(ref data.Dungeon);
+            reader.ReadEnum<MonsterDatabase.MonsterId>(ref data.Monster);
+            reader.ReadEnum<eStatusEffects>(ref data.StatusEffect);
+            reader.ReadInt(ref data.Attack);
+            reader.ReadInt(ref data.Defense);
+            reader.ReadInt(ref data.Speed);
+            reader.ReadInt(ref data.Luck);
+            reader.ReadInt(ref data.Skill);
+            DeadHeroes.Add(data);
+        }
+        int dungeonCount = reader.ReadInt();
+        Dungeons = new System.Collections.Generic.List<DungeonRegistry.eDungeons>();
+        for (int i = 0; i < dungeonCount; i++) {
+            Dungeons.Add(reader.ReadEnum<DungeonRegistry.eDungeons>());
+        }
+        int npcCount = reader.ReadInt();
+        Npcs = new System.Collections.Generic.List<NpcRegistry.NpcKind>();
+        for (int i = 0; i < npcCount; i++) {
+            Npcs.Add(reader.ReadEnum<NpcRegistry.NpcKind>());
+        }
+        reader.ReadInt(ref Gold);
+        reader.ReadInt(ref Food);
+        reader.ReadInt(ref Wood);
+        reader.ReadInt(ref Stone);
+        reader.ReadInt(ref ProvinceCount);
+        reader.ReadInt(ref ProvinceAverage);
+        reader.ReadInt(ref ProvinceMin);
+        reader.ReadInt(ref ProvinceMax);
+        reader.ReadInt(ref ProvinceMedian);
+        reader.ReadEnum<ItemActiveDatabase.eItemActiveClasses>(ref Weapon);
+        reader.ReadInt(ref WeaponLevel);
+        reader.ReadEnum<ItemActiveDatabase.eItemActiveClasses>(ref Armor);
+        reader.ReadInt(ref ArmorLevel);
+        reader.ReadEnum<eStatusEffects>(ref Status);
+        reader.ReadInt(ref StatusDuration);
+        reader.ReadEnum<eStatusEffects>(ref SecondaryStatus);
+        reader.ReadInt(ref SecondaryStatusDuration);
+        reader.ReadInt(ref Morale);
+        reader.ReadInt(ref Fame);
+        reader.ReadInt(ref Kills);
+        reader.ReadInt(ref Escapes);
+        reader.ReadInt(ref Rerolls);
+        reader.ReadInt(ref Trades);
+        reader.ReadInt(ref Upkeep);
+    }
+}

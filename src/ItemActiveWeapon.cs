@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ItemActiveWeapon : ItemActive
+{
+    protected List<StatusEffectEntry> requiredItems;
+
+    #region ItemInterface
+	protected override void CreateBehaviour()
+	{
+        // Rebuilt on every CreateBehaviour so effects never pile up between calls.
+        requiredItems = new List<StatusEffectEntry>();
+        // Stackable weapons, or weapons without an effect, report an empty modifier list.
+        if (!IsStackable() && Data.SecondaryDungeon.Effect.HasEffect())
+        {
+            requiredItems.Add(Data.SecondaryDungeon.Effect);
+        }
+		
+		Behaviour = new ItemCombatAction(this);
+	}
+	
+	public override List<StatusEffectEntry> GetModifiers() {
+        return requiredItems;
+	}
+	#endregion
+}
