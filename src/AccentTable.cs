@@ -22,37 +22,37 @@ public static class AccentTable {
 	/// then.
 	/// </summary>
 	public static void InitializeTables() {
-		icons[(int)eElements.FIRE] = FindFontSymbol("00C0");
-		icons[(int)eElements.WATER] = FindFontSymbol("00C1");
-		icons[(int)eElements.ICE] = FindFontSymbol("00C2");
-		icons[(int)eElements.VOLT] = FindFontSymbol("00C3");
-		icons[(int)eElements.AIR] = FindFontSymbol("00C5");
+		icons[(int)eElements.Phoenix] = FindFontSymbol("00C0");
+		icons[(int)eElements.Leviathan] = FindFontSymbol("00C1");
+		icons[(int)eElements.Wyrm] = FindFontSymbol("00C2");
+		icons[(int)eElements.Griffon] = FindFontSymbol("00C3");
+		icons[(int)eElements.Neutral] = FindFontSymbol("00C5");
 
-		values[(int)eHeroValues.AP] = FindFontSymbol("00C6");
-		values[(int)eHeroValues.HP] = FindFontSymbol("00C7");
-		values[(int)eHeroValues.DAMAGE] = FindFontSymbol("00C8");
-		values[(int)eHeroValues.HEAL] = FindFontSymbol("00C9");
-		values[(int)eHeroValues.RANGE] = FindFontSymbol("00CA");
-		values[(int)eHeroValues.AREA] = FindFontSymbol("00CB");
+		values[(int)eHeroValues.PWR] = FindFontSymbol("00C6");
+		values[(int)eHeroValues.ACC] = FindFontSymbol("00C7");
+		values[(int)eHeroValues.MAG] = FindFontSymbol("00C8");
+		values[(int)eHeroValues.SPR] = FindFontSymbol("00C9");
+		values[(int)eHeroValues.DefPhy] = FindFontSymbol("00CA");
+		values[(int)eHeroValues.DefMag] = FindFontSymbol("00CB");
 
 		C6 = FindFontSymbol("00CC");
 
-		statuses[(int)eStatusEffects.CURSE] = FindFontSymbol("00CD");
-		statuses[(int)eStatusEffects.SHOCKED] = FindFontSymbol("00CE");
-		statuses[(int)eStatusEffects.SNARED] = FindFontSymbol("00CF");
-		statuses[(int)eStatusEffects.EXPOSED] = FindFontSymbol("00D0");
-		statuses[(int)eStatusEffects.POISONED] = FindFontSymbol("00D1");
-		statuses[(int)eStatusEffects.ARMORED] = FindFontSymbol("00D2");
-		statuses[(int)eStatusEffects.STUNNED] = FindFontSymbol("00D3");
-		statuses[(int)eStatusEffects.LIFESTEAL] = FindFontSymbol("00D4");
-		statuses[(int)eStatusEffects.REGEN] = FindFontSymbol("00D5");
-		statuses[(int)eStatusEffects.HELD] = FindFontSymbol("00D7");
-		statuses[(int)eStatusEffects.ETERNAL] = FindFontSymbol("00D8");
-		statuses[(int)eStatusEffects.TAUNTED] = FindFontSymbol("00D9");
-		statuses[(int)eStatusEffects.SILENCED] = FindFontSymbol("00DA");
-		statuses[(int)eStatusEffects.RUNED] = FindFontSymbol("00DB");
-		statuses[(int)eStatusEffects.DISCARD] = FindFontSymbol("00DD");
-		statuses[(int)eStatusEffects.EXP] = FindFontSymbol("00DE");
+		statuses[(int)eStatusEffects.Cursed] = FindFontSymbol("00CD");
+		statuses[(int)eStatusEffects.Confused] = FindFontSymbol("00CE");
+		statuses[(int)eStatusEffects.Infested] = FindFontSymbol("00CF");
+		statuses[(int)eStatusEffects.Soft] = FindFontSymbol("00D0");
+		statuses[(int)eStatusEffects.Poisoned] = FindFontSymbol("00D1");
+		statuses[(int)eStatusEffects.Hard] = FindFontSymbol("00D2");
+		statuses[(int)eStatusEffects.Stunned] = FindFontSymbol("00D3");
+		statuses[(int)eStatusEffects.Bleeding] = FindFontSymbol("00D4");
+		statuses[(int)eStatusEffects.Blessed] = FindFontSymbol("00D5");
+		statuses[(int)eStatusEffects.Barreled] = FindFontSymbol("00D7");
+		statuses[(int)eStatusEffects.Sick] = FindFontSymbol("00D8");
+		statuses[(int)eStatusEffects.Frenzied] = FindFontSymbol("00D9");
+		statuses[(int)eStatusEffects.Dull] = FindFontSymbol("00DA");
+		statuses[(int)eStatusEffects.Witty] = FindFontSymbol("00DB");
+		statuses[(int)eStatusEffects.Concealed] = FindFontSymbol("00DD");
+		statuses[(int)eStatusEffects.Burning] = FindFontSymbol("00DE");
 
 		C0 = FindFontSymbol("00E0");
 		C1 = FindFontSymbol("00E1");

@@ -574,7 +574,7 @@ public static class AchievementManager
 		}
 		// Only one popup is shown per call, and it is taken from the front. The rest stay queued
 		// for later calls.
-		ScreenBase.Current.v_Popup_Achievement.Show(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.popupQueue));
+		ScreenBase.Current.v_Popup_Achievement.Open(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.popupQueue));
 		AchievementManager.popupQueue.RemoveAt(0);
 	}
 	public static void EnsurePopupQueue ()

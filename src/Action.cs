@@ -90,7 +90,7 @@ public class Action : MonoBehaviour
     {
         // Commits every queued outcome for the faction to the save; the list is then emptied so
         // nothing is applied twice.
-        GameSession.CurrentSave.ExecuteActions(this._factionOutcomList, pFactionIndex);
+        GameSession.CurrentSave.RecordBattleResults(this._factionOutcomList, pFactionIndex);
         this._factionOutcomList.Clear();
     }
 
@@ -131,11 +131,11 @@ public class Action : MonoBehaviour
         {
             if (pAbility.CanSourceAct() == true)
             {
-                ((CharacterHero)_actorCharacter).v_SpeechBubble.SayOutcomeSpeak(HeroDatabase.eHeroTexts.BattleOffensive, 0f, 0f);
+                ((CharacterHero)_actorCharacter).v_SpeechBubble.TryShowHeroText(HeroDatabase.eHeroTexts.BattleOffensive, 0f, 0f);
             }
             else
             {
-                ((CharacterHero)_actorCharacter).v_SpeechBubble.SayOutcomeSpeak(HeroDatabase.eHeroTexts.BattleDefensive, 0f, 0f);
+                ((CharacterHero)_actorCharacter).v_SpeechBubble.TryShowHeroText(HeroDatabase.eHeroTexts.BattleDefensive, 0f, 0f);
             }
         }
     }
@@ -154,7 +154,7 @@ public class Action : MonoBehaviour
         this._timer.Play(TIMER_NEXT_CHARACTER, 0f);
 
         this._BattleGui.ShowStunnedMessage(pActorCharacter);
-        this._BattleGui.v_LogScreen.ShowButtonNextRound(pActorCharacter);
+        this._BattleGui.v_LogScreen.CharacterStunned(pActorCharacter);
     }
 
     public void UpdateAction()
@@ -197,14 +197,14 @@ public class Action : MonoBehaviour
                 bool lFlashesDone = true;
                 for (int i = 0; i < this._errorList.Count; i++)
                 {
-                    this._errorList[i].DamageFlash.Update();
+                    this._errorList[i].DamageFlash.UpdateAnimation();
                     //Es kann maximal eine Zahleneinblendung sein
-                    if (this._errorList[i].DamageFlash.eShow == true)
+                    if (this._errorList[i].DamageFlash.IsFinished == true)
                     {
                         lEffectIsCurrentlyShowing = true;
-                        this._errorList[i].DamageFlash.eShow = false;
+                        this._errorList[i].DamageFlash.IsFinished = false;
                     }
-                    if (this._errorList[i].DamageFlash.IsRunning() == true)
+                    if (this._errorList[i].DamageFlash.IsAnimating() == true)
                     {
                         lFlashesDone = false;
                     }
@@ -300,7 +300,7 @@ public class Action : MonoBehaviour
                     {
                         lText = HeroDatabase.eHeroTexts.BattleGettingHealed;
                     }
-                    if (((CharacterHero)lResult.Target).v_SpeechBubble.SayOutcomeSpeak(lText, 0f, 0f) == true)
+                    if (((CharacterHero)lResult.Target).v_SpeechBubble.TryShowHeroText(lText, 0f, 0f) == true)
                     {
                         break;
                     }
@@ -318,7 +318,7 @@ public class Action : MonoBehaviour
 
         if (this._myType == TurnSide.Player)
         {
-            this._BattleGui.v_LogScreen.LogOutcome(this._abilityOutcome);
+            this._BattleGui.v_LogScreen.AddAction(this._abilityOutcome);
         }
     }
 
@@ -336,7 +336,7 @@ public class Action : MonoBehaviour
             this._errorList.Add(this._abilityOutcome.Results[i].Target);
             // The flash is bound to the pixel effect of the same index, so result i and effect i
             // must stay paired; six effects means at most six results can be shown.
-            GeneralExtensions.Last(this._errorList).DamageFlash.SetCombatText(this._abilityOutcome.Results[i], this._pixelEffectsList[i]);
+            GeneralExtensions.Last(this._errorList).DamageFlash.ShowDamage(this._abilityOutcome.Results[i], this._pixelEffectsList[i]);
         }
 
         // An outcome with no results skips the flash phase and goes straight to death handling.
@@ -380,7 +380,7 @@ public class Action : MonoBehaviour
 
         // Once the boss is down every remaining minion is forced to zero health and queued to die,
         // even if this turn never hit it.
-        if (this._BattleLogic.IsBossDefeated() == true)
+        if (this._BattleLogic.AllBossesKilled() == true)
         {
             List<CharacterEnemy> lEnemies = this._BattleLogic.GetEnemies();
             for (int i = 0; i < lEnemies.Count; i++)
@@ -402,7 +402,7 @@ public class Action : MonoBehaviour
                 && this._abilityOutcome.Results[i].Target.IsBoss() == true)
             {
                 this._errorList.Add(this._abilityOutcome.Results[i].Target);
-                this._BattleLogic.FinishBattle();
+                this._BattleLogic.ClearAllStatusEffects();
             }
         }
 
@@ -418,9 +418,9 @@ public class Action : MonoBehaviour
 
     private void changeStateToEnd()
     {
-        if (this._BattleLogic.IsBattleOver())
+        if (this._BattleLogic.StopBattle_WithSave())
         {
-            this._BattleLogic.FinishBattle();
+            this._BattleLogic.ClearAllStatusEffects();
         }
         else
         {

@@ -21,13 +21,13 @@ public class ActiveItem : Item2
     public ActiveItem(ItemActiveDatabase.eItemActiveClasses classItemActive, float durability, ItemActive.eItemActiveGraphicalLevels graphicsLevel)
         : base()
     {
-        this._Item_Type = eItemTypes.Active;
-        this._Belongs_To_Actor = this;
-        this._Belongs_To_Recipient = null;
-        this._Item_Root = null;
-        this._Item_Slots = new int[3] { -1, -1, -1 };
-        this._Item_Durability = durability;
-        this._Item_Possession_State = Item.eItemPossessionStates.OwnedByPlayer;
+        this.itemType = eItemTypes.Active;
+        this.activeItem = this;
+        this.passiveItem = null;
+        this.potion = null;
+        this.parameters = new int[3] { -1, -1, -1 };
+        this.value = durability;
+        this.possessionState = Item.eItemPossessionStates.OwnedByPlayer;
 
         this.ActiveClass = classItemActive;
 
@@ -41,18 +41,18 @@ public class ActiveItem : Item2
     public ActiveItem(EncryptedBinaryReader saveData)
         : base()
     {
-        this._Item_Type = eItemTypes.Active;
-        this._Belongs_To_Actor = this;
-        this._Belongs_To_Recipient = null;
-        this._Item_Root = null;
-        this._Item_Durability = saveData.ReadObscuredFloat();
-        this._Item_Possession_State = saveData.ReadEnum<Item.eItemPossessionStates>();
-        this._Item_Slots = new int[3] { -1, -1, -1 };
+        this.itemType = eItemTypes.Active;
+        this.activeItem = this;
+        this.passiveItem = null;
+        this.potion = null;
+        this.value = saveData.ReadObscuredFloat();
+        this.possessionState = saveData.ReadEnum<Item.eItemPossessionStates>();
+        this.parameters = new int[3] { -1, -1, -1 };
 
         // Three slot values are always read, because the slot array is fixed at three entries.
-        for (int i = 0; i < this._Item_Slots.Length; i++)
+        for (int i = 0; i < this.parameters.Length; i++)
         {
-            this._Item_Slots[i] = saveData.ReadInt();
+            this.parameters[i] = saveData.ReadInt();
         }
 
         this.ActiveClass = saveData.ReadEnum<ItemActiveDatabase.eItemActiveClasses>();
@@ -84,13 +84,13 @@ public class ActiveItem : Item2
 
     public override void Serialize(EncryptedFileWriter op)
     {
-        op.Write(this._Item_Type);
-        op.Write(this._Item_Durability);
-        op.Write(this._Item_Possession_State);
+        op.Write(this.itemType);
+        op.Write(this.value);
+        op.Write(this.possessionState);
 
-        for (int i = 0; i < this._Item_Slots.Length; i++)
+        for (int i = 0; i < this.parameters.Length; i++)
         {
-            op.Write(_Item_Slots[i]);
+            op.Write(parameters[i]);
         }
 
         op.Write(this.ActiveClass);
@@ -101,10 +101,10 @@ public class ActiveItem : Item2
         op.Write(this._IsRanged);
         op.Write(this._Element_Type_Weapon);
 
-        // A missing reference is written as ErrorSaveData, so the loader can turn it back into
+        // A missing reference is written as NullValue, so the loader can turn it back into
         // null.
-        op.Write((PrimaryDungeon != null) ? PrimaryDungeon.Id : Item2.ErrorSaveData);
-        op.Write((SecondaryDungeon != null) ? SecondaryDungeon.Id : Item2.ErrorSaveData);
+        op.Write((PrimaryDungeon != null) ? PrimaryDungeon.Id : Item2.NullValue);
+        op.Write((SecondaryDungeon != null) ? SecondaryDungeon.Id : Item2.NullValue);
     }
 
     /// <summary>

@@ -73,7 +73,7 @@ public class AudioControl : MonoBehaviour
 	
 	public void PlayDungeonMusic()
 	{
-		string _Name = "Dungeon_" + GameSession.GetCurrentDungeonInfo().v_Theme.ToString();
+		string _Name = "Dungeon_" + GameSession.GetCurrentDungeonInfo().Dungeon.ToString();
 		if(GameSession.IsAtFinalStage())
 		{
 			_Name +="_Boss";

@@ -81,8 +81,8 @@ public class BattleGUI : MonoBehaviour
     {
         v_ItemSkill = null;
 
-        v_LogScreen.Setup( ( GameSession.GetCurrentDungeonInfo().DungeonId == DungeonRegistry.eDungeons.Overland )
-            || ( GameSession.CurrentSave.DifficultyLevel == Difficulty.Easy ), _StartIntro );
+        v_LogScreen.NewBattle( ( GameSession.GetCurrentDungeonInfo().Dungeon == DungeonRegistry.eDungeons.Overland )
+            || ( GameSession.CurrentSave.CurrentDifficulty == Difficulty.Easy ), _StartIntro );
 
         // init timer
         v_Timer_Intro = new Timer( Timer.eTimerModes.Once, 1.0f, false );
@@ -175,7 +175,7 @@ public class BattleGUI : MonoBehaviour
                 if ( v_ShowBossSpeechBubbleForLevel00 && v_Timer_Intro.GetProgress() > 0.5f )
                 {
                     v_ShowBossSpeechBubbleForLevel00 = false;
-                    v_SpeechBubble_Boss.ShowTexts( GameSession.GetCurrentDungeonInfo().BossTexts );
+                    v_SpeechBubble_Boss.ShowTexts( GameSession.GetCurrentDungeonInfo().ExtraNames );
                 }
 
                 // The battle starts only after the timer has ended and the boss bubble has been
@@ -183,7 +183,7 @@ public class BattleGUI : MonoBehaviour
                 if ( v_Timer_Intro.IsComplete() && !v_SpeechBubble_Boss.IsVisible() && !v_ShowBossSpeechBubbleForLevel00 )
                 {
                     // start battle
-                    v_BattleLogic.StartBattle();
+                    v_BattleLogic.PlayerWait();
                 }
                 break;
 
@@ -207,7 +207,7 @@ public class BattleGUI : MonoBehaviour
                 // short resume duration.
                 if ( v_Timer_Intro.IsComplete() )
                 {
-                    v_BattleLogic.ContinueBattle();
+                    v_BattleLogic.ContinueGenerationCallback();
                 }
                 break;
         }
@@ -313,7 +313,7 @@ public class BattleGUI : MonoBehaviour
 
             v_HeroDisplays[i].ShowHeroWithLabel( _hero, string.Empty );
 
-            _hero.DamageFlash.Bind( _hero );
+            _hero.DamageFlash.Setup( _hero );
 
             // Passive items are hidden during battle. This assumes each hero has three passive
             // slots.
@@ -358,7 +358,7 @@ public class BattleGUI : MonoBehaviour
                 // Status indicators use the same split: 0 to 2 for heroes, 3 to 5 for enemies.
                 vStatusEffectIndicators[3 + i].Bind( _enemy );
 
-                _enemy.DamageFlash.Bind( _enemy );
+                _enemy.DamageFlash.Setup( _enemy );
 
                 // This boss is drawn 10 units below the row and 3 units nearer in z than the other
                 // enemies.
@@ -532,7 +532,7 @@ public class BattleGUI : MonoBehaviour
                 }
             }
 
-            v_BattleLogic.OnEnemiesRepositioned();
+            v_BattleLogic.LagartoWait();
         }
     }
 
@@ -738,7 +738,7 @@ public class BattleGUI : MonoBehaviour
         DamageCategory _Range = v_ItemSkill.GetRange();
 
         // a single remaining boss can be targeted with any enemy range
-        if ( GameSession.IsAtFinalStage() && v_BattleLogic.GetLivingEnemies().Count == 1 )
+        if ( GameSession.IsAtFinalStage() && v_BattleLogic.GetEnemies().Count == 1 )
         {
             if ( _Range == DamageCategory.Front || _Range == DamageCategory.FrontTwo
                 || _Range == DamageCategory.Back || _Range == DamageCategory.FrontHeavy )
@@ -1059,7 +1059,7 @@ public class BattleGUI : MonoBehaviour
     {
         if ( v_MenueMode == BattleState.SelectTarget )
         {
-            v_BattleLogic.TargetHero( v_ItemSource, v_ItemSkill, _HeroNr );
+            v_BattleLogic.PlayerTurn( v_ItemSource, v_ItemSkill, _HeroNr );
         }
     }
 
@@ -1067,7 +1067,7 @@ public class BattleGUI : MonoBehaviour
     {
         if ( v_MenueMode == BattleState.SelectTarget )
         {
-            v_BattleLogic.TargetEnemy( v_ItemSource, v_ItemSkill, _EnemyNr );
+            v_BattleLogic.EnemyTurn( v_ItemSource, v_ItemSkill, _EnemyNr );
         }
     }
 
@@ -1075,7 +1075,7 @@ public class BattleGUI : MonoBehaviour
     {
         if ( v_MenueMode == BattleState.SelectTarget )
         {
-            v_BattleLogic.TargetAllEnemies( v_ItemSource, v_ItemSkill );
+            v_BattleLogic.RequestAttackAll( v_ItemSource, v_ItemSkill );
         }
     }
 
@@ -1199,7 +1199,7 @@ public class BattleGUI : MonoBehaviour
                 // match.
                 if ( _hero.activeItems[j] == v_ItemSkill )
                 {
-                    GameSession.CurrentSave.Heroes[i].activeItems[j] = null;
+                    GameSession.CurrentSave.Heroes[i]._activeItems[j] = null;
                     _hero.activeItems[j] = Item.CreateActive( ItemFactory.CreateUniqueActiveItem( ItemActiveDatabase.eItemActiveClasses.Unique_Fist, GameBalance.SecondaryOutput ) );
                     AttachItemToHandSlot( _hero.activeItems[j], i, j );
                     v_ItemSkill = null;
@@ -1322,8 +1322,8 @@ public class BattleGUI : MonoBehaviour
         // A swap is offered only for an unusable item while selecting. Fists and the break-stunned
         // item cannot be swapped.
         if ( v_ItemSkill != null && ( v_MenueMode == BattleState.SelectHand || v_MenueMode == BattleState.SelectTarget )
-            && false == v_ItemSkill.IsUsable() && v_ItemSkill.GetActiveData().ItemClass != ItemActiveDatabase.eItemActiveClasses.Unique_Fist
-            && v_ItemSkill.GetActiveData().ItemClass != ItemActiveDatabase.eItemActiveClasses.Unique_BreakStunned )
+            && false == v_ItemSkill.IsUsable() && v_ItemSkill.GetActiveData().ActiveClass != ItemActiveDatabase.eItemActiveClasses.Unique_Fist
+            && v_ItemSkill.GetActiveData().ActiveClass != ItemActiveDatabase.eItemActiveClasses.Unique_BreakStunned )
         {
             v_Popup_SwitchFist.Content.GetButton( 1 ).SetText( Extensions.GeneralExtensions.FormatValue( this, TextKey.GUI_GL_B_Cancel ) );
             v_Popup_SwitchFist.Content.GetButton( 2 ).Activate();
@@ -1347,8 +1347,8 @@ public class BattleGUI : MonoBehaviour
         // open.
         if ( v_Popup_SwitchFist.IsVisible() && v_ItemSkill != null && ( v_MenueMode == BattleState.SelectHand || v_MenueMode == BattleState.SelectTarget ) )
         {
-            if ( false == v_ItemSkill.IsUsable() && v_ItemSkill.GetActiveData().ItemClass != ItemActiveDatabase.eItemActiveClasses.Unique_Fist
-                && v_ItemSkill.GetActiveData().ItemClass != ItemActiveDatabase.eItemActiveClasses.Unique_BreakStunned )
+            if ( false == v_ItemSkill.IsUsable() && v_ItemSkill.GetActiveData().ActiveClass != ItemActiveDatabase.eItemActiveClasses.Unique_Fist
+                && v_ItemSkill.GetActiveData().ActiveClass != ItemActiveDatabase.eItemActiveClasses.Unique_BreakStunned )
             {
                 SwitchToFist();
             }

@@ -47,7 +47,7 @@ public class BattleLogic : ScreenBase {
         }
         // All-Same Elements
         v_TargetSelector.SaveTarget(p_SaveController, GetEnemies());
-        v_BattleGUI.v_LogScreen.Save(p_SaveController);
+        v_BattleGUI.v_LogScreen.TurnBeginsSave(p_SaveController);
 
         
         // Real-Time Elements
@@ -91,7 +91,7 @@ public class BattleLogic : ScreenBase {
         } else {
             InitCharacters();
         }
-        ScreenBase.AudioControlInstance.Play();
+        ScreenBase.AudioControlInstance.PlayDungeonMusic();
         if (!lLoadingFromSave) {
             SaveManager.SaveScores();
         }
@@ -172,7 +172,7 @@ public class BattleLogic : ScreenBase {
         v_BattleGUI.BeginBattle(false);
         v_Action.Initialize( this, v_BattleGUI, v_PrefabManager );
         v_BattleGUI.SetState(lSavedState, true);
-        v_BattleGUI.v_LogScreen.Load(p_SaveController);
+        v_BattleGUI.v_LogScreen.TurnBeginsLoad(p_SaveController);
 
         // Real-Time Elements
         v_CharacterLastState = null;
@@ -493,7 +493,7 @@ public class BattleLogic : ScreenBase {
             lRange = lItem.GetRange();
         } else {
             CharacterEnemy lEnemy = (CharacterEnemy) p_Character;
-            AttackInfo lAttack = Extensions.GeneralExtensions.PickRandom<AttackInfo>(lEnemy.GetData().Attacks);
+            AttackInfo lAttack = Extensions.GeneralExtensions.PickRandom<AttackInfo>(lEnemy.GetData().Hits);
             p_Item = lAttack.GetHandler();
             lRange = lAttack.Category;
         }

@@ -216,10 +216,10 @@ public class BehaviorTavernHero : MonoBehaviour {
         m_eState = HeroState.Moving;
         switch (m_FacingStartState) {
         case BehaviorTavernHero.Side.Left:
-          m_Move.StartMoving(k_fRightCrossingX, GetMoveSpeed());
+          m_Move.MoveAtSpeed(k_fRightCrossingX, GetMoveSpeed());
           break;
         case BehaviorTavernHero.Side.Right:
-          m_Move.StartMoving(k_fLeftCrossingX, GetMoveSpeed());
+          m_Move.MoveAtSpeed(k_fLeftCrossingX, GetMoveSpeed());
           break;
         }
       }
@@ -322,10 +322,10 @@ public class BehaviorTavernHero : MonoBehaviour {
         break;
       }
       m_eState = HeroState.WalkBack;
-      m_Move.StartMoving(m_fCrossingX, GetMoveSpeed());
+      m_Move.MoveAtSpeed(m_fCrossingX, GetMoveSpeed());
     } else {
       m_eState = HeroState.WalkToSlot;
-      m_Move.StartMoving(m_fWander, GetMoveSpeed());
+      m_Move.MoveAtSpeed(m_fWander, GetMoveSpeed());
     }
   }
 
@@ -334,19 +334,19 @@ public class BehaviorTavernHero : MonoBehaviour {
   }
 
   public void ShowSpeechBubble() {
-    m_Stats.v_SpeechBubble.Show();
+    m_Stats.v_SpeechBubble.PlayTavernIdle();
   }
 
   public void HideSpeechBubble() {
-    m_Stats.v_SpeechBubble.Hide();
+    m_Stats.v_SpeechBubble.StartHiding();
   }
 
   public void AdvanceSpeechBubble() {
-    m_Stats.v_SpeechBubble.Advance();
+    m_Stats.v_SpeechBubble.PlayTavernRejected();
   }
 
   public void ResetSpeechBubble() {
-    m_Stats.v_SpeechBubble.ResetSpeechBubble();
+    m_Stats.v_SpeechBubble.StartHiding();
   }
 
   public bool IsBubbleVisible() {

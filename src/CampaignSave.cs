@@ -81,7 +81,7 @@ public class CampaignSave
 
         for (int i = 0; i < Heroes.Count; i++)
         {
-            Heroes[i].WriteSummary(writer);
+            Heroes[i].WriteToEndOfYearData(writer);
         }
 
         writer.Write(Events.Count);
@@ -129,7 +129,7 @@ public class CampaignSave
         // heroes, as set by ReadCampaignSummary.
         for (int i = 0; i < Heroes.Count; i++)
         {
-            Heroes[i].WriteState(writer);
+            Heroes[i].WriteToSavedDataPart1(writer);
         }
 
         writer.Write(Items.Count);
@@ -231,7 +231,7 @@ public class CampaignSave
         // hero count from the writer shifts every later field.
         for (int i = 0; i < Heroes.Count; i++)
         {
-            Heroes[i].ReadState(reader);
+            Heroes[i].LoadFromSavedDataPart1(reader);
         }
 
         for (int count = reader.ReadInt(), i = 0; i < count; i++)
@@ -322,7 +322,7 @@ public class CampaignSave
     {
         for (int i = 0; i < Heroes.Count; i++)
         {
-            Heroes[i].WriteLogs(writer);
+            Heroes[i].WriteToSavedDataPart2(writer);
         }
 
         writer.WriteList(RoundMarkers);
@@ -335,7 +335,7 @@ public class CampaignSave
     {
         for (int i = 0; i < Heroes.Count; i++)
         {
-            Heroes[i].ReadLogs(reader);
+            Heroes[i].LoadFromSavedDataPart2(reader);
         }
 
         RoundMarkers = reader.ReadIntList();
@@ -368,9 +368,9 @@ public class CampaignSave
     {
         foreach (Item2 item in Items)
         {
-            if (item.ItemType == eItemTypes.Potion && item.Potion.Size == size)
+            if (item.itemType == eItemTypes.Potion && item.potion.Size == size)
             {
-                return item.Potion.Count;
+                return item.potion.Quantity;
             }
         }
         return 0;
@@ -383,7 +383,7 @@ public class CampaignSave
         int total = 0;
         foreach (Hero hero in Heroes)
         {
-            total += hero.Knockouts;
+            total += hero._alive;
         }
         return total;
     }
@@ -404,9 +404,23 @@ public class CampaignSave
         Globals.ClampNonNegative(ref amount);
         for (int i = 0; i < Heroes.Count; i++)
         {
-            if (Heroes[i].Health > 0)
+            if (Heroes[i].currentHP > 0)
             {
-                Heroes[i].HealingReceived += amount;
+                Heroes[i]._killMarksPerTurn += amount;
+            }
+        }
+    }
+    /// <summary>
+    /// Every hero with Health above 0 gains the experience; negative amounts are clamped to zero.
+    /// </summary>
+    public void GiveExp(int amount)
+    {
+        Globals.ClampNonNegative(ref amount);
+        for (int i = 0; i < Heroes.Count; i++)
+        {
+            if (Heroes[i].currentHP > 0)
+            {
+                Heroes[i].currentExp += amount;
             }
         }
     }
@@ -445,9 +459,9 @@ public class CampaignSave
         }
         foreach (Item2 item in Items)
         {
-            if (item.ItemType == eItemTypes.Potion && item.Potion.Size == size)
+            if (item.itemType == eItemTypes.Potion && item.potion.Size == size)
             {
-                item.Potion.Count += count;
+                item.potion.Quantity += count;
                 return;
             }
         }
@@ -467,22 +481,22 @@ public class CampaignSave
             Character actor = null;
             if (batch.Context != null)
             {
-                actor = batch.Context.GetActor();
+                actor = batch.Context.GetLastTarget();
                 anyAction = true;
             }
             // The item counts as equipped when usable and as used otherwise, and ItemsUsed grows
             // only in the usable case.
             if (actor != null && actor.IsPlayer())
             {
-                actingHero = ((CharacterHero)batch.Context.GetActor()).GetHeroData();
-                if (batch.Context.GetItem().IsUsable())
+                actingHero = ((CharacterHero)batch.Context.GetLastTarget()).GetHeroData();
+                if (batch.Context.GetSourceItem().IsUsable())
                 {
-                    ItemClassesEquipped.Add((int)batch.Context.GetItem().GetItemActiveClass());
-                    actingHero.ItemsUsed++;
+                    ItemClassesEquipped.Add((int)batch.Context.GetSourceItem().GetItemActiveClass());
+                    actingHero._itemsUsed++;
                 }
                 else
                 {
-                    ItemClassesUsed.Add((int)batch.Context.GetItem().GetItemActiveClass());
+                    ItemClassesUsed.Add((int)batch.Context.GetSourceItem().GetItemActiveClass());
                 }
             }
             foreach (EffectResult result in batch.Results)
@@ -505,24 +519,24 @@ public class CampaignSave
                     }
                     if (result.Value > 0)
                     {
-                        targetHero.DamageTaken += result.Value;
+                        targetHero._timeToRescue += result.Value;
                     }
                     // The knockout is counted when the result is resisted or the hero is already
                     // at 0 health. DeathRound is the number of round markers at this moment.
-                    if (result.IsResisted || targetHero.Health <= 0)
+                    if (result.IsResisted || targetHero.currentHP <= 0)
                     {
-                        targetHero.Knockouts++;
-                        targetHero.DeathRound = RoundMarkers.Count;
-                        targetHero.DeathDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
+                        targetHero._alive++;
+                        targetHero._killedThisTurn = RoundMarkers.Count;
+                        targetHero._inDungeonOrHide = GameSession.GetCurrentDungeonInfo().Dungeon;
                         if (actor != null && actor.IsEnemy())
                         {
-                            targetHero.KilledBy = ((CharacterEnemy)actor).Kind;
+                            targetHero._possessionState = ((CharacterEnemy)actor).Kind;
                         }
                         else
                         {
-                            targetHero.KilledBy = MonsterDatabase.MonsterId.None;
+                            targetHero._possessionState = MonsterDatabase.MonsterId.None;
                         }
-                        targetHero.DeathStatus = result.Status;
+                        targetHero._statusEffect = result.Status;
                     }
                     if (result.Outcome == EffectResult.eOutcomeModes.FailByTarget)
                     {
@@ -543,7 +557,7 @@ public class CampaignSave
                         defeatedEnemies.Add((CharacterEnemy)result.Target);
                         if (actingHero != null)
                         {
-                            actingHero.EnemiesDefeated++;
+                            actingHero._killMarksTotal++;
                         }
                     }
                 }
@@ -553,11 +567,11 @@ public class CampaignSave
                 {
                     if (result.Value >= 0)
                     {
-                        actingHero.DamageDealt += result.Value;
+                        actingHero._foulPlaysThisTurn += result.Value;
                     }
                     else
                     {
-                        actingHero.HealingDone += -result.Value;
+                        actingHero._cash += -result.Value;
                     }
                 }
             }
@@ -573,13 +587,13 @@ public class CampaignSave
         // with a knockout count of at least 1 and the death fields filled in.
         foreach (Hero hero in Heroes)
         {
-            if (hero.Health <= 0 && hero.Knockouts <= 0)
+            if (hero.currentHP <= 0 && hero._alive <= 0)
             {
-                hero.Knockouts = 1;
-                hero.DeathRound = RoundMarkers.Count;
-                hero.DeathDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
-                hero.KilledBy = MonsterDatabase.MonsterId.None;
-                hero.DeathStatus = eStatusEffects.None;
+                hero._alive = 1;
+                hero._killedThisTurn = RoundMarkers.Count;
+                hero._inDungeonOrHide = GameSession.GetCurrentDungeonInfo().Dungeon;
+                hero._possessionState = MonsterDatabase.MonsterId.None;
+                hero._statusEffect = eStatusEffects.None;
             }
         }
         // The popup queue is set up before the process calls, and CheckPopups runs last, after
@@ -597,7 +611,7 @@ public class CampaignSave
     {
         switch (outcome)
         {
-            case RoomTreasure.ChestOutcome.Chest:
+            case RoomTreasure.ChestOutcome.SelectHero:
                 if (locked)
                 {
                     ChestsOpenedLocked++;
@@ -607,10 +621,10 @@ public class CampaignSave
                     ChestsOpenedUnlocked++;
                 }
                 break;
-            case RoomTreasure.ChestOutcome.Altar:
+            case RoomTreasure.ChestOutcome.DestroyAll:
                 AltarsUsed++;
                 break;
-            case RoomTreasure.ChestOutcome.Cache:
+            case RoomTreasure.ChestOutcome.LeaveRoom:
                 CachesUsed++;
                 break;
         }
@@ -621,11 +635,11 @@ public class CampaignSave
             if (!character.IsAlive())
             {
                 Hero hero = character.GetHeroData();
-                hero.Knockouts = 1;
-                hero.DeathRound = 0;
-                hero.DeathDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
-                hero.KilledBy = MonsterDatabase.MonsterId.None;
-                hero.DeathStatus = DefaultStatus;
+                hero._alive = 1;
+                hero._killedThisTurn = 0;
+                hero._inDungeonOrHide = GameSession.GetCurrentDungeonInfo().Dungeon;
+                hero._possessionState = MonsterDatabase.MonsterId.None;
+                hero._statusEffect = DefaultStatus;
             }
         }
         // The save happens on every room outcome, including outcomes that match none of the cases

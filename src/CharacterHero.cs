@@ -1,3 +1,4 @@
+using Extensions;
 using UnityEngine;
 
 public class CharacterHero : Character
@@ -61,25 +62,25 @@ public class CharacterHero : Character
 		// numbering in GetItemSlot and GetActiveItemAt depend on these sizes.
 		activeItems = new ItemActive[2];
 		passiveItems = new ItemPassive[3];
-		skills = new ItemActiveSkill[hero.activeClasses.Length];
+		skills = new ItemActiveSkill[hero._skillItems.Length];
 
 		// Runs the base Character setup before skills and items exist, so anything it triggers
 		// must not read skills, activeItems or passiveItems.
 		Initialize(Faction.Player);
 
-		for (int i = 0; i < hero.activeClasses.Length; i++)
+		for (int i = 0; i < hero._skillItems.Length; i++)
 		{
 			// The status of each saved active class is overwritten on every initialization, before
 			// the skill item is built from it.
-			hero.activeClasses[i].l_Status = GameBalance.SecondaryOutput;
-			skills[i] = (ItemActiveSkill)Item.CreateActive(hero.activeClasses[i]);
+			hero._skillItems[i].value = GameBalance.SecondaryOutput;
+			skills[i] = (ItemActiveSkill)Item.CreateActive(hero._skillItems[i]);
 		}
 
 		for (int i = 0; i < 2; i++)
 		{
 			// An empty saved slot gets a fist only when isWithItems is true; otherwise the slot
 			// stays null and every loop over activeItems has to skip nulls.
-			if (hero.equipedActiveItem[i] == null)
+			if (hero._activeItems[i] == null)
 			{
 				if (isWithItems)
 				{
@@ -89,19 +90,19 @@ public class CharacterHero : Character
 			}
 			else
 			{
-				activeItems[i] = Item.CreateActive(hero.equipedActiveItem[i]);
+				activeItems[i] = Item.CreateActive(hero._activeItems[i]);
 			}
 		}
 
 		for (int i = 0; i < 3; i++)
 		{
-			if (hero.equipedPassiveItem[i] == null)
+			if (hero._passiveItems[i] == null)
 			{
 				passiveItems[i] = null;
 			}
 			else
 			{
-				passiveItems[i] = Item.CreatePassive(hero.equipedPassiveItem[i]);
+				passiveItems[i] = Item.CreatePassive(hero._passiveItems[i]);
 			}
 		}
 
@@ -137,7 +138,7 @@ public class CharacterHero : Character
 		p_save.Write(StatusEffects.Count);
 		for (int i = 0; i < StatusEffects.Count; i++)
 		{
-			StatusEffects[i].saveProgress(p_save);
+			StatusEffects[i].Serialize(p_save);
 		}
 	}
 
@@ -172,11 +173,11 @@ public class CharacterHero : Character
 	//----------------------------
 	public void RecalculateStats()
 	{
-		Life = hero.att_Life;
-		Strength = hero.att_Str;
-		Dexterity = hero.att_Dex;
-		Intelligence = hero.att_Int;
-		Faith = hero.att_Fai;
+		Life = hero._LIF;
+		Strength = hero._STR;
+		Dexterity = hero._DEX;
+		Intelligence = hero._INT;
+		Faith = hero._FAI;
 
 		//------------------------
 		for (int i = 0; i < passiveItems.Length; i++)
@@ -346,7 +347,7 @@ public class CharacterHero : Character
 		{
 			// Fills the sprite ids in the order of animFramesNames; index 7 is the portrait that
 			// GetPortraitSpriteId reads.
-			FrameSpriteIds[i] = Sprite.GetSpriteIdByName(GetSpriteName(hero.g_Class, (eAnimationFrames)i));
+			FrameSpriteIds[i] = Sprite.GetSpriteIdByName(GetSpriteName(hero._class, (eAnimationFrames)i));
 		}
 	}
 
@@ -365,19 +366,19 @@ public class CharacterHero : Character
 	//----------------------------
 	public override string GetName()
 	{
-		return hero.getName();
+		return hero.GetNickname();
 	}
 
 	//----------------------------
 	public string GetTitle()
 	{
-		return hero.getTitle();
+		return hero.GetBiography();
 	}
 
 	//----------------------------
 	public string GetSubtitle()
 	{
-		return hero.getSkill();
+		return hero.GetRaceName();
 	}
 
 	//----------------------------
@@ -467,13 +468,13 @@ public class CharacterHero : Character
 	//----------------------------
 	public int GetBaseAttribute(eHeroAttributes chosenAttribute)
 	{
-		return hero.upAttribute(chosenAttribute);
+		return hero.GetAttribute(chosenAttribute);
 	}
 
 	//returns false if can not
 	public bool TryIncreaseAttribute(eHeroAttributes chosenAttributeName)
 	{
-		// Spends one point per call; the amount added comes from hero.upAttribute, so one point
+		// Spends one point per call; the amount added comes from hero.GetAttribute, so one point
 		// may raise the attribute by more than one.
 		if (hero.availableAttributePoints <= 0)
 		{
@@ -485,19 +486,19 @@ public class CharacterHero : Character
 		switch (chosenAttributeName)
 		{
 			case eHeroAttributes.LIF:
-				hero.att_Life += pointsToAdd;
+				hero._LIF += pointsToAdd;
 				break;
 			case eHeroAttributes.FAI:
-				hero.att_Fai += pointsToAdd;
+				hero._FAI += pointsToAdd;
 				break;
 			case eHeroAttributes.DEX:
-				hero.att_Dex += pointsToAdd;
+				hero._DEX += pointsToAdd;
 				break;
 			case eHeroAttributes.STR:
-				hero.att_Str += pointsToAdd;
+				hero._STR += pointsToAdd;
 				break;
 			case eHeroAttributes.INT:
-				hero.att_Int += pointsToAdd;
+				hero._INT += pointsToAdd;
 				break;
 		}
 
@@ -628,9 +629,9 @@ public class CharacterHero : Character
 	{
 		int v_bonus = 0;
 
-		for (int i = 0; i < hero.evolutions.Length; i++)
+		for (int i = 0; i < hero._attributeEntries.Length; i++)
 		{
-			eHeroAttributes att = hero.evolutions[i].att;
+			eHeroAttributes att = hero._attributeEntries[i].Attribute;
 			if (att == p_att)
 			{
 				v_bonus += NounData.FormatVersion;
@@ -643,24 +644,24 @@ public class CharacterHero : Character
 	//----------------------------
 	public void ApplyItemBonuses()
 	{
-		hero.att_Life += GetItemAttributeBonus(eHeroAttributes.LIF);
-		hero.att_Str += GetItemAttributeBonus(eHeroAttributes.STR);
-		hero.att_Dex += GetItemAttributeBonus(eHeroAttributes.DEX);
-		hero.att_Int += GetItemAttributeBonus(eHeroAttributes.INT);
-		hero.att_Fai += GetItemAttributeBonus(eHeroAttributes.FAI);
+		hero._LIF += GetItemAttributeBonus(eHeroAttributes.LIF);
+		hero._STR += GetItemAttributeBonus(eHeroAttributes.STR);
+		hero._DEX += GetItemAttributeBonus(eHeroAttributes.DEX);
+		hero._INT += GetItemAttributeBonus(eHeroAttributes.INT);
+		hero._FAI += GetItemAttributeBonus(eHeroAttributes.FAI);
 		RecalculateStats();
 	}
 
 	//----------------------------
 	public eGender GetGender()
 	{
-		return hero.getCharacterSex().gender;
+		return hero.GetData().Gender;
 	}
 
 	//----------------------------
 	public bool IsReady()
 	{
-		return hero.getIsRanged();
+		return hero.IsShapeshifter();
 	}
 
 	//----------------------------
@@ -794,9 +795,9 @@ public class CharacterHero : Character
 	public WeakActiveItem AssignSkill(ItemActiveSkill p_skill)
 	{
 		int index = -1;
-		for (int i = 0; i < hero.activeClasses.Length; i++)
+		for (int i = 0; i < hero._skillItems.Length; i++)
 		{
-			if (hero.activeClasses[i].ActiveClass == p_skill.GetItemActiveClass())
+			if (hero._skillItems[i].ActiveClass == p_skill.GetItemActiveClass())
 			{
 				index = i;
 				break;
@@ -804,10 +805,10 @@ public class CharacterHero : Character
 		}
 
 		// If no class matches, index stays -1 and this indexing throws.
-		hero.activeClasses[index] = new WeakActiveItem(hero.GetActiveClass(index));
-		hero.activeClasses[index].Charges = p_skill.GetCharges();
+		hero._skillItems[index] = new WeakActiveItem(hero.GetSkillClass(index));
+		hero._skillItems[index].Charges = p_skill.GetCharges();
 
-		return hero.activeClasses[index];
+		return hero._skillItems[index];
 	}
 
 	//----------------------------

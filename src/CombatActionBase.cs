@@ -197,7 +197,7 @@ public abstract class CombatActionBase
 		outcomeTarget.DisplayMode = GetNumberDisplayMode(outcomeTarget);
 		
 		// Failed outcomes never add or remove statuses.
-		if(outcomeTarget.Outcome == EffectResult.eOutcomeModes.Normal)
+		if(outcomeTarget.Outcome == EffectResult.eOutcomeModes.Success)
 		{
 			
 			ApplyStatusEffects(targetCharacter, outcomeTarget, fatigueEffects);
@@ -334,7 +334,7 @@ public abstract class CombatActionBase
 			}
 
 			//Unless the action comes from the fist talisman, enemy targets lose their fresh state.
-			if(GetSourceItem() == null || GetSourceItem().GetData().f7d93cc0ee9974fd1afd3f25e97c626fb.af87f2c8bc93044ff9cbdc000841c4ce6 != ItemActiveDatabase.eItemActiveClasses.Unique_Fist)
+			if(GetSourceItem() == null || GetSourceItem().GetData().activeItem.ActiveClass != ItemActiveDatabase.eItemActiveClasses.Unique_Fist)
 			{
 				if(outcomeData.Target.IsEnemy()) //if it is a monster
 				{

@@ -1,3 +1,4 @@
+using Extensions;
 using UnityEngine;
 
 // This class manages the Credits screen.
@@ -88,7 +89,7 @@ public class Credits : ScreenBase
 			{
 				// Hero i walks to the slot picked by the fresh shuffle. Each uses the same
 				// kHeroDelay, for example hero 0 going from -50 to 50.
-				v_Heroes[i].MoveToPosition(kHeroPositionX[mHeroPositions[i]], kHeroDelay);
+				v_Heroes[i].MoveTo(kHeroPositionX[mHeroPositions[i]], kHeroDelay);
 			}
 		}
 

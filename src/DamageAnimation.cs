@@ -139,7 +139,7 @@ public class DamageAnimation : MonoBehaviour {
 
 		// Only successful, non-negative damage gets the shake first. Heals, failures and other
 		// modes go straight to the label.
-		if (mDamageMessage.DisplayMode == EffectResult.eNumberDisplayModes.Damage && mDamageMessage.Value >= 0 && mDamageMessage.Outcome == EffectResult.eFailed.None) {
+		if (mDamageMessage.DisplayMode == EffectResult.eNumberDisplayModes.Damage && mDamageMessage.Value >= 0 && mDamageMessage.Outcome == EffectResult.eOutcomeModes.Success) {
 			SetAnimationHP_Bar();
 		
 			switch(mTargetCharacter.GetFaction())
@@ -154,13 +154,13 @@ public class DamageAnimation : MonoBehaviour {
 				}
 				break;
 			case Character.Faction.Enemy:
-				ScreenBase.AudioControlInstance.PlaySound(EffectTypes.eEffectSounds.EnemyGetDamage, false);
+				ScreenBase.AudioControlInstance.PlaySoundEffect(EffectTypes.eEffectSounds.EnemyGetDamage, false);
 				break;
 			}
 		}
 		else {
-			if (mDamageMessage.Outcome != EffectResult.eFailed.None) {
-				ScreenBase.AudioControlInstance.PlaySound(EffectTypes.eEffectSounds.Fail, false);
+			if (mDamageMessage.Outcome != EffectResult.eOutcomeModes.Success) {
+				ScreenBase.AudioControlInstance.PlaySoundEffect(EffectTypes.eEffectSounds.Fail, false);
 			}
 			
 			SetAnimationResult();
@@ -197,11 +197,11 @@ public class DamageAnimation : MonoBehaviour {
 		// elemental relation.
 		v_TextDamageInfo.color = v_TextDamageNumber.color;
 
-		if (mDamageMessage.Outcome != EffectResult.eFailed.None) {
+		if (mDamageMessage.Outcome != EffectResult.eOutcomeModes.Success) {
 			v_TextDamageNumber.text = Extensions.GeneralExtensions.FormatValue(this, TextKey.ActionFailed);
 			v_TextDamageNumber.color = ColorRed;
 		}
-		else if (mDamageMessage.DisplayMode != EffectResult.eNumberDisplayModes.None) {
+		else if (mDamageMessage.DisplayMode != EffectResult.eNumberDisplayModes.NoDisplay) {
 			if (mDamageMessage.Relation != eElementRelations.Neutral) {
 				v_TextDamageInfo.text = string.Empty;
 				switch(mDamageMessage.Relation)

@@ -26,9 +26,13 @@ public struct DeadHeroData
 
 	public int Damage;
 
+	public int DamageTaken;
+
 	public int Healing;
 
 	public int Deaths;
+
+	public int SkillsUsed;
 
 	public int Gold;
 

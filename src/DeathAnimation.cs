@@ -178,7 +178,7 @@ public class DeathAnimation : MonoBehaviour
                 m_TimeStep = c_TimeStepForHero;
                 m_SubRoutineBattleUnit = ReaperStage.Waiting;
                 m_HeroCharacter = (m_Character as CharacterHero);
-                (m_Character as CharacterHero).v_SpeechBubble.SpeakText(HeroDatabase.eHeroTexts.BattleDeath, 0f, c_ThirdStepDuration);
+                (m_Character as CharacterHero).v_SpeechBubble.TryShowHeroText(HeroDatabase.eHeroTexts.BattleDeath, 0f, c_ThirdStepDuration);
                 break;
 
             case DeathStage.EnemyDying:

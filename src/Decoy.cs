@@ -139,7 +139,7 @@ public class Decoy : MonoBehaviour {
         // Keeps the target at least 5 above zero however strong the wind against it.
         t_PositionY = Globals.ClampFloat(t_PositionY, 5.0f, 9999f);
 
-        v_BehaviorMove.Init(v_DistanceX, t_PositionY);
+        v_BehaviorMove.MoveTo(v_DistanceX, t_PositionY);
     }
 
     private float v_MovementFactor = 0;

@@ -11,5 +11,12 @@ public enum Difficulty
 	Feet,
 	Ring,
 	Amulet,
-	COUNT
+	COUNT,
+	// The rooms of a dungeon run: the seven layout rooms are 0 to 6 (DungeonLayout.GetRoom uses
+	// the value as an index) and the eighth room, 7, is the boss.
+	Room1 = Empty,
+	First = Empty,
+	Easy = Empty,
+	Room8 = Amulet,
+	Boss = Amulet
 }

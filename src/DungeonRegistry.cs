@@ -1,3 +1,4 @@
+using Extensions;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -22,7 +22,9 @@ public class EncryptedBinaryReader : EncryptedWriterBase, System.IDisposable {
 			// Sized from the encrypted stream length; decrypted output is no longer than that, so
 			// any padding left over stays as zero bytes at the end.
 			byte[] buffer = new byte[stream.Length];
-			cs.Read (buffer, 0, buffer.Length);
+			int total = 0, read;
+			while ((read = cs.Read (buffer, total, buffer.Length - total)) > 0)
+				total += read;
 			// The whole plaintext is held in memory so later reads are not tied to the crypto
 			// stream, which is disposed when this block ends.
 			MemoryStream ms = new MemoryStream(buffer);

@@ -206,9 +206,9 @@ public static class GameSession {
 	}
 
 	public static void FinishDungeon(CampaignSave.Tier a_tier) {
-		AchievementManager.GetCampaign(CurrentSave.CurrentCampaign).RecordResult(a_tier);
+		AchievementManager.GetCampaign(CurrentSave.CurrentCampaign).Increment(a_tier);
 		for (int i = 0; i < CurrentSave.Heroes.Count; ++i) {
-			AchievementManager.GetHeroClass(CurrentSave.Heroes[i].ClassKind).RecordResult(a_tier);
+			AchievementManager.GetHeroClass(CurrentSave.Heroes[i]._class).Increment(a_tier);
 		}
 
 		AchievementManager.ResetCurrentCampaign();
@@ -340,50 +340,50 @@ public static class GameSession {
 		var tHero = new Hero(a_record.ClassKind, a_record.Strength);
 		HeroData tData = tHero.GetData();
 
-		tHero.Attributes = new HeroAttributeEntry[2];
-		tHero.Attributes[0] = NounData.Heroes[a_record.Agility];
-		tHero.Attributes[1] = NounData.Villains[a_record.Intellect];
+		tHero._attributeEntries = new HeroAttributeEntry[2];
+		tHero._attributeEntries[0] = NounData.Heroes[a_record.Agility];
+		tHero._attributeEntries[1] = NounData.Villains[a_record.Intellect];
 
-		tHero.Templates = new string[PHRASE_COUNT];
+		tHero._templates = new string[PHRASE_COUNT];
 		for (var i = 0; i < PHRASE_COUNT; ++i) {
 			PhraseTemplate tTemplate = NounData.Templates[a_record.Skills[i]];
 			// The record's group list is lent to the template while it expands and then stored
 			// back, so the choices made during expansion are kept in the record.
 			tTemplate.indexLog = a_record.SkillGroups[i];
-			tHero.Templates[i] = GermanGrammar.ApplyGenderForms(tTemplate.ExpandTemplate(), tHero.GetData().Gender);
+			tHero._templates[i] = GermanGrammar.ApplyGenderForms(tTemplate.ExpandTemplate(), tHero.GetData().Gender);
 			a_record.SkillGroups[i] = tTemplate.indexLog;
 		}
 
-		tHero.Level = 1;
+		tHero.level = 1;
 		// Health -1 is kept as a sentinel value here rather than a real hit-point amount.
-		tHero.Health = -1;
-		tHero.Experience = 0;
+		tHero.currentHP = -1;
+		tHero.currentExp = 0;
 
 		int tBaseAlias = GameBalance.GetLevelBaseAlias();
 		// Each base stat is the class attribute scaled by the level base value from GameBalance;
 		// for example an attribute of 3 with a base of 10 gives 30.
-		tHero.BaseLife = tHero.GetBaseAttribute(eHeroAttributes.LIF) * tBaseAlias;
-		tHero.BaseStrength = tHero.GetBaseAttribute(eHeroAttributes.STR) * tBaseAlias;
-		tHero.BaseDexterity = tHero.GetBaseAttribute(eHeroAttributes.DEX) * tBaseAlias;
-		tHero.BaseIntelligence = tHero.GetBaseAttribute(eHeroAttributes.INT) * tBaseAlias;
-		tHero.BaseFaith = tHero.GetBaseAttribute(eHeroAttributes.FAI) * tBaseAlias;
+		tHero._LIF = tHero.GetAttribute(eHeroAttributes.LIF) * tBaseAlias;
+		tHero._STR = tHero.GetAttribute(eHeroAttributes.STR) * tBaseAlias;
+		tHero._DEX = tHero.GetAttribute(eHeroAttributes.DEX) * tBaseAlias;
+		tHero._INT = tHero.GetAttribute(eHeroAttributes.INT) * tBaseAlias;
+		tHero._FAI = tHero.GetAttribute(eHeroAttributes.FAI) * tBaseAlias;
 
 		// A slot value of COUNT or higher means the class has no starting item for that slot, so
 		// it stays empty.
 		if (tData.ActiveItem < ItemActiveDatabase.eItemActiveClasses.COUNT) {
-			tHero.activeItems[0] = ItemFactory.CreateStartingActiveItem(tData.ActiveItem);
+			tHero._activeItems[0] = ItemFactory.CreateStartingActiveItem(tData.ActiveItem);
 		}
 		if (tData.SecondActiveItem < ItemActiveDatabase.eItemActiveClasses.COUNT) {
-			tHero.activeItems[1] = ItemFactory.CreateStartingActiveItem(tData.SecondActiveItem);
+			tHero._activeItems[1] = ItemFactory.CreateStartingActiveItem(tData.SecondActiveItem);
 		}
-		if (tData.BodyItem < eItemPassiveClasses.COUNT) {
-			tHero.passiveItems[0] = ItemFactory.CreateStartingPassiveItem(tData.BodyItem);
+		if (tData.BodyItem < ItemPassiveCatalog.eItemPassiveClasses.COUNT) {
+			tHero._passiveItems[0] = ItemFactory.CreateStartingPassiveItem(tData.BodyItem);
 		}
-		if (tData.HeadItem < eItemPassiveClasses.COUNT) {
-			tHero.passiveItems[1] = ItemFactory.CreateStartingPassiveItem(tData.HeadItem);
+		if (tData.HeadItem < ItemPassiveCatalog.eItemPassiveClasses.COUNT) {
+			tHero._passiveItems[1] = ItemFactory.CreateStartingPassiveItem(tData.HeadItem);
 		}
-		if (tData.TrinketItem < eItemPassiveClasses.COUNT) {
-			tHero.passiveItems[2] = ItemFactory.CreateStartingPassiveItem(tData.TrinketItem);
+		if (tData.TrinketItem < ItemPassiveCatalog.eItemPassiveClasses.COUNT) {
+			tHero._passiveItems[2] = ItemFactory.CreateStartingPassiveItem(tData.TrinketItem);
 		}
 
 		return tHero;
@@ -525,7 +525,7 @@ public static class GameSession {
 	public static QuestGiver FindCurrentNpc() {
 		for (int i = 0; i < CurrentSave.Enemies.Count; ++i) {
 			// Returns the first quest giver available in the current campaign, or null if none is.
-			if (CurrentSave.Enemies[i].GetNpcData().IsAvailableIn(CurrentSave.CurrentCampaign)) {
+			if (CurrentSave.Enemies[i].GetNpcData().IsInCampaign(CurrentSave.CurrentCampaign)) {
 				return CurrentSave.Enemies[i];
 			}
 		}
@@ -554,9 +554,9 @@ public static class GameSession {
 		foreach (Hero tHero in CurrentSave.Heroes) {
 			// A hero carrying a bow in both active slots cannot enter; this is checked before
 			// backpack space, so its message takes precedence.
-			if (tHero.activeItems[0] != null && tHero.activeItems[1] != null
-				&& tHero.activeItems[0].ClassKind == ItemActiveDatabase.eItemActiveClasses.Weapon_Bow
-				&& tHero.activeItems[1].ClassKind == ItemActiveDatabase.eItemActiveClasses.Weapon_Bow) {
+			if (tHero._activeItems[0] != null && tHero._activeItems[1] != null
+				&& tHero._activeItems[0].ActiveClass == ItemActiveDatabase.eItemActiveClasses.Weapon_Bow
+				&& tHero._activeItems[1].ActiveClass == ItemActiveDatabase.eItemActiveClasses.Weapon_Bow) {
 				r_message = StringTable.Get(TextKey.Message_EnterImpossible_Bows);
 				return false;
 			}

@@ -6,5 +6,10 @@ public enum GameStage
 	Easy,
 	Normal,
 	Hard,
-	Expert
+	Expert,
+	// The phase of play that GameSession.GetCurrentStage reports.
+	Dungeon,
+	Battle,
+	Encounter,
+	NoProgress
 }

@@ -1,3 +1,4 @@
+using Extensions;
 public class GameState {
     public CampaignSave.Tier Difficulty;
     public System.Collections.Generic.List<int> GameVersion;
@@ -49,20 +50,20 @@ public class GameState {
             Hero hero = campaign.Heroes[i];
             DeadHeroData data;
             data = new DeadHeroData();
-            data.HeroClass = hero.HeroClass;
-            data.Level = hero.GetLevel();
-            data.Name = hero.GetName();
-            data.Experience = hero.Experience;
-            data.Health = hero.Health;
-            data.MaxHealth = hero.MaxHealth;
-            data.Dungeon = hero.Dungeon;
-            data.Monster = hero.Monster;
-            data.StatusEffect = hero.StatusEffect;
-            data.Attack = hero.Attack;
-            data.Defense = hero.Defense;
-            data.Speed = hero.Speed;
-            data.Luck = hero.Luck;
-            data.Skill = hero.Skill;
+            data.Class = hero._class;
+            data.Level = hero.level;
+            data.Name = hero.GetNickname();
+            data.Experience = hero.currentExp;
+            data.Deaths = hero._alive;
+            data.Turns = hero._killedThisTurn;
+            data.Dungeon = hero._inDungeonOrHide;
+            data.Cause = hero._possessionState;
+            data.Status = hero._statusEffect;
+            data.Damage = hero._foulPlaysThisTurn;
+            data.DamageTaken = hero._timeToRescue;
+            data.Healing = hero._cash;
+            data.Kills = hero._killMarksTotal;
+            data.SkillsUsed = hero._itemsUsed;
             DeadHeroes.Add(data);
         }
         Dungeons = new System.Collections.Generic.List<DungeonRegistry.eDungeons>();
@@ -71,7 +72,7 @@ public class GameState {
         // after this constructor.
         for (int i = 0; i < campaign.Rooms.Count; i++) {
             Dungeons.Add(campaign.Rooms[i].Dungeon);
-            Npcs.Add(campaign.Rooms[i].Npc);
+            Npcs.Add(campaign.Rooms[i].NpcType);
         }
         Gold = campaign.GetGoldGained();
         Food = campaign.Turns;
@@ -87,16 +88,16 @@ public class GameState {
         // mostCommon is reset before each FindMostCommon so that one lookup cannot leave its value
         // in the next. The second ref argument receives into the paired level or duration field.
         int mostCommon = 0;
-        campaign.ItemClassesUsed.FindMostCommon(ref mostCommon, ref WeaponLevel);
+        campaign.ItemClassesUsed.FindMostFrequent(ref mostCommon, ref WeaponLevel);
         Weapon = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
         mostCommon = 0;
-        campaign.ItemClassesEquipped.FindMostCommon(ref mostCommon, ref ArmorLevel);
+        campaign.ItemClassesEquipped.FindMostFrequent(ref mostCommon, ref ArmorLevel);
         Armor = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
         mostCommon = 0;
-        campaign.StatusesApplied.FindMostCommon(ref mostCommon, ref StatusDuration);
+        campaign.StatusesApplied.FindMostFrequent(ref mostCommon, ref StatusDuration);
         Status = (eStatusEffects)mostCommon;
         mostCommon = 0;
-        campaign.StatusesResisted.FindMostCommon(ref mostCommon, ref SecondaryStatusDuration);
+        campaign.StatusesResisted.FindMostFrequent(ref mostCommon, ref SecondaryStatusDuration);
         SecondaryStatus = (eStatusEffects)mostCommon;
         Morale = campaign.Ambushes;
         Fame = campaign.Retreats;
@@ -116,22 +117,22 @@ public class GameState {
         writer.WriteList(GameVersion);
         writer.Write((System.Enum)Campaign);
         foreach (DeadHeroData data in DeadHeroes) {
-            writer.Write((System.Enum)data.HeroClass);
+            writer.Write((System.Enum)data.Class);
             writer.Write(data.Level);
             // Names go through Write2, while Load reads them with ReadString; the two must stay a
             // matching pair.
             writer.Write2(data.Name);
             writer.Write(data.Experience);
-            writer.Write(data.Health);
-            writer.Write(data.MaxHealth);
+            writer.Write(data.Deaths);
+            writer.Write(data.Turns);
             writer.Write((System.Enum)data.Dungeon);
-            writer.Write((System.Enum)data.Monster);
-            writer.Write((System.Enum)data.StatusEffect);
-            writer.Write(data.Attack);
-            writer.Write(data.Defense);
-            writer.Write(data.Speed);
-            writer.Write(data.Luck);
-            writer.Write(data.Skill);
+            writer.Write((System.Enum)data.Cause);
+            writer.Write((System.Enum)data.Status);
+            writer.Write(data.Damage);
+            writer.Write(data.DamageTaken);
+            writer.Write(data.Healing);
+            writer.Write(data.Kills);
+            writer.Write(data.SkillsUsed);
         }
         // Unlike the heroes, these lists are prefixed with their count, so Load can size them from
         // the stream.
@@ -194,7 +195,7 @@ public class GameState {
         for (int i = 0; i < 3; i++) {
             DeadHeroData data;
             data = new DeadHeroData();
-            reader.ReadEnum<HeroDatabase.eHeroesClasses>(ref data.HeroClass);
+            reader.ReadEnum<HeroDatabase.eHeroesClasses>(ref data.Class);
             reader.ReadInt(ref data.Level);
             // Names exist only from format 21 on; older records get an empty name so the remaining
             // hero fields still line up.
@@ -204,16 +205,16 @@ public class GameState {
                 data.Name = string.Empty;
             }
             data.Experience = reader.ReadInt();
-            reader.ReadInt(ref data.Health);
-            reader.ReadInt(ref data.MaxHealth);
+            reader.ReadInt(ref data.Deaths);
+            reader.ReadInt(ref data.Turns);
             reader.ReadEnum<DungeonRegistry.eDungeons>(ref data.Dungeon);
-            reader.ReadEnum<MonsterDatabase.MonsterId>(ref data.Monster);
-            reader.ReadEnum<eStatusEffects>(ref data.StatusEffect);
-            reader.ReadInt(ref data.Attack);
-            reader.ReadInt(ref data.Defense);
-            reader.ReadInt(ref data.Speed);
-            reader.ReadInt(ref data.Luck);
-            reader.ReadInt(ref data.Skill);
+            reader.ReadEnum<MonsterDatabase.MonsterId>(ref data.Cause);
+            reader.ReadEnum<eStatusEffects>(ref data.Status);
+            reader.ReadInt(ref data.Damage);
+            reader.ReadInt(ref data.DamageTaken);
+            reader.ReadInt(ref data.Healing);
+            reader.ReadInt(ref data.Kills);
+            reader.ReadInt(ref data.SkillsUsed);
             DeadHeroes.Add(data);
         }
         int dungeonCount = reader.ReadInt();

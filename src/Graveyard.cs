@@ -1,3 +1,4 @@
+using Extensions;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -200,7 +201,7 @@ public class Graveyard : ScreenBase
 		// to look up the campaign NPC.
 		v_TextCampaign.SetText((1 + (int)pEntry.Campaign).ToString() + " (" + GetLocalizedText(TextKey.Graveyard_Quest0 + (int)pEntry.Campaign, true) + ")  " +
 								Globals.Quote +
-							   NpcRegistry.FindProfileByPlace(NpcRegistry.CampaignPlace + (1 + (int)pEntry.Campaign).ToString()).GetDialogue(1).Text +
+							   NpcRegistry.FindProfileByPlace(NpcRegistry.CampaignPlace + (1 + (int)pEntry.Campaign).ToString()).GetQuest(1).Name +
 			                   Globals.Quote);
 		
 		// Columns 2 and 4 are cleared before the appends below, so a previous selection does not
@@ -298,7 +299,7 @@ public class Graveyard : ScreenBase
 	
 	public static string GetLocalizedText(TextKey pKey, int pValue)
 	{
-		return GetLocalizedText(pKey, true) + Globals.GetBreakLineString(pValue);
+		return GetLocalizedText(pKey, true) + Globals.GetLocaleNumber(pValue);
 	}
 
 	#endregion

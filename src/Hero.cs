@@ -29,6 +29,13 @@ public class Hero
     public int _FAI;
 	public int _DEX;
 	public int _STR;
+	public int _INT;
+
+	public int level;
+	public int currentExp;
+	public int currentHP;
+	public int availableAttributePoints;
+	public int _itemsUsed;
 
 	private List<int>[] opponentsFromTexts;
 
@@ -153,7 +160,7 @@ public class Hero
         }
     }
 
-    private eItemActiveClasses GetSkillClass(int skillActiveIndex)
+    public eItemActiveClasses GetSkillClass(int skillActiveIndex)
     {
         if (IsShapeshifter())
         {
@@ -202,7 +209,8 @@ public class Hero
     }
 
 	/// <summary>
-	/// Write order must match LoadFromSavedDataPart1 exactly. _DEX is written in part 2, not here.
+	/// Write order must match LoadFromSavedDataPart1 exactly. _DEX is written in part 2, not here;
+	/// INT, level, experience, health, attribute points and items used come last.
 	/// </summary>
 	public void WriteToSavedDataPart1(
 		EncryptedFileWriter endOfYearData)
@@ -238,6 +246,12 @@ public class Hero
         endOfYearData.Write(_inDungeonOrHide);
         endOfYearData.Write(_possessionState);
         endOfYearData.Write(_statusEffect);
+        endOfYearData.Write(_INT);
+        endOfYearData.Write(level);
+        endOfYearData.Write(currentExp);
+        endOfYearData.Write(currentHP);
+        endOfYearData.Write(availableAttributePoints);
+        endOfYearData.Write(_itemsUsed);
     }
 
     public void WriteToSavedDataPart2(
@@ -298,6 +312,12 @@ public class Hero
         endOfYearData.ReadEnum<eDungeons>(ref _inDungeonOrHide);
         endOfYearData.ReadEnum<MonsterId>(ref _possessionState);
         endOfYearData.ReadEnum<eStatusEffects>(ref _statusEffect);
+        endOfYearData.ReadInt(ref _INT);
+        endOfYearData.ReadInt(ref level);
+        endOfYearData.ReadInt(ref currentExp);
+        endOfYearData.ReadInt(ref currentHP);
+        endOfYearData.ReadInt(ref availableAttributePoints);
+        endOfYearData.ReadInt(ref _itemsUsed);
     }
 
     public void LoadFromSavedDataPart2(
@@ -335,7 +355,7 @@ public class Hero
 
     public static string GetClassAttribute(int classIndex)
 	{
-		string attribute = NounData.NounFormsByGroup[4][classIndex].text;
+		string attribute = NounData.NounFormsByGroup[4][classIndex].Singular;
 
 		if (attribute.Contains(" "))
 		{

@@ -113,20 +113,20 @@ public class HeroDisplay : MonoBehaviour
 			// Battle view truncates the name to 47 so it fits the smaller box.
 			if(ScreenBase.CurrentScene == eScenes.eSceneBattle)
 			{
-				Globals.SetTruncatedText(v_Name, heroData.GetName(), 47);
+				Globals.SetTruncatedText(v_Name, heroData.GetNickname(), 47);
 			}
 			else
 			{
-				v_Name.SetText(heroData.GetName());
+				v_Name.SetText(heroData.GetNickname());
 			}
 		}
 		if(v_Class)
 		{
-			v_Class.SetText(heroData.GetTitle());
+			v_Class.SetText(heroData.GetBiography());
 		}
 		if(v_Level)
 		{
-			v_Level.SetText("LVL: " + heroData.Level.ToString());
+			v_Level.SetText("LVL: " + heroData.level.ToString());
 		}
 		if(v_HP_Text)
 		{

@@ -20,23 +20,23 @@ public class HeroStatisticsDisplay : MonoBehaviour
 
     public void ShowHeroStatistics(DeadHeroData pDeadHeroData)
     {
-        HeroData lHeroData = HeroDatabase.GetHero(pDeadHeroData.pCharacterHeroClass);
+        HeroData lHeroData = HeroDatabase.GetHero(pDeadHeroData.Class);
         
         v_Sprite.SetSprite(CharacterHero.GetSpriteName(lHeroData.HeroClass, Character.eAnimationFrames.Portrait));
 
         // A player-chosen name wins; otherwise Shapeshifters get a generated name and other
         // classes take the entry of Notes indexed by the hero type id.
-        if (pDeadHeroData.pChosenCharacterHeroTypeName != string.Empty)
+        if (pDeadHeroData.Name != string.Empty)
         {
-            v_TextMesh_Name.SetText(pDeadHeroData.pChosenCharacterHeroTypeName);
+            v_TextMesh_Name.SetText(pDeadHeroData.Name);
         }
         else if (lHeroData.HeroClass == HeroDatabase.eHeroesClasses.Shapeshifter)
         {
-            v_TextMesh_Name.SetText(Hero.GetShapeshifterName(pDeadHeroData.pCharacterHeroTypeId));
+            v_TextMesh_Name.SetText(Hero.GetClassAttribute(pDeadHeroData.HeroId));
         }
         else
         {
-            v_TextMesh_Name.SetText(lHeroData.Notes[pDeadHeroData.pCharacterHeroTypeId]);
+            v_TextMesh_Name.SetText(lHeroData.Notes[pDeadHeroData.HeroId]);
         }
         
         v_TextMesh_Race.SetText(StringTable.RaceName(lHeroData.Race));
@@ -45,20 +45,20 @@ public class HeroStatisticsDisplay : MonoBehaviour
         // Cleared first because the lines below append with +=; without it a second call would
         // stack a second record under the first.
         v_TextMesh_Statistics.text = string.Empty;
-        v_TextMesh_Statistics.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_Level, pDeadHeroData.pHeroHighestLevel);
-        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_DamageReceived, pDeadHeroData.pDamageReceived);
-        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_DamageDealt, pDeadHeroData.pDamageDealt);
-        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_HealDealt, pDeadHeroData.pHealDealt);
-        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_Kills, pDeadHeroData.pKills);
-        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_SkillsUsed, pDeadHeroData.pSkillsUsed);
-        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_DeathCount, pDeadHeroData.pDeathCount);
+        v_TextMesh_Statistics.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_Level, pDeadHeroData.Level);
+        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_DamageReceived, pDeadHeroData.DamageTaken);
+        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_DamageDealt, pDeadHeroData.Damage);
+        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_HealDealt, pDeadHeroData.Healing);
+        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_Kills, pDeadHeroData.Kills);
+        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_SkillsUsed, pDeadHeroData.SkillsUsed);
+        v_TextMesh_Statistics.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_DeathCount, pDeadHeroData.Deaths);
         // Each "<" starts a line and the killed-in-battle count follows it directly, so a zero
         // count still leaves a line that reads " -".
         v_TextMesh_Statistics.text += "\n<";
 
-        if (pDeadHeroData.pKilledInBattleCount > 0)
+        if (pDeadHeroData.Turns > 0)
         {
-            v_TextMesh_Statistics.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_KilledInBattle, false) + " " + pDeadHeroData.pKilledInBattleCount;
+            v_TextMesh_Statistics.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_KilledInBattle, false) + " " + pDeadHeroData.Turns;
         }
         else
         {
@@ -69,9 +69,9 @@ public class HeroStatisticsDisplay : MonoBehaviour
         
         // Only dungeon values below 14 are looked up by name; anything else shows " -" instead of
         // a name.
-        if ((int)pDeadHeroData.pKilledInDungeon < 14)
+        if ((int)pDeadHeroData.Dungeon < 14)
         {
-            lDungeonString += DungeonRegistry.GetDungeonName(pDeadHeroData.pKilledInDungeon);
+            lDungeonString += DungeonRegistry.GetDungeonName(pDeadHeroData.Dungeon);
         }
         else
         {
@@ -86,21 +86,21 @@ public class HeroStatisticsDisplay : MonoBehaviour
         
         // A creature killer takes priority over a status effect; creature ids must fall in 1..136
         // and status ids in 1..16, and zero in both shows " -".
-        if ((int)pDeadHeroData.pKilledByCreature > 0 && (int)pDeadHeroData.pKilledByCreature < 137)
+        if ((int)pDeadHeroData.Cause > 0 && (int)pDeadHeroData.Cause < 137)
         {
-            lCreatureString += MonsterDatabase.GetMonster(pDeadHeroData.pKilledByCreature).GetName();
+            lCreatureString += MonsterDatabase.GetMonster(pDeadHeroData.Cause).GetName();
         }
-        else if ((int)pDeadHeroData.pKilledByStatusEffect > 0 && (int)pDeadHeroData.pKilledByStatusEffect < 17)
+        else if ((int)pDeadHeroData.Status > 0 && (int)pDeadHeroData.Status < 17)
         {
             // A status equal to CampaignSave.DefaultStatus is shown with the killed-by-treasure
             // text rather than a status effect name.
-            if (pDeadHeroData.pKilledByStatusEffect == CampaignSave.DefaultStatus)
+            if (pDeadHeroData.Status == CampaignSave.DefaultStatus)
             {
                 lCreatureString += Extensions.GeneralExtensions.FormatValue(this, TextKey.Graveyard_Hero_KilledByTreasure);
             }
             else
             {
-                lCreatureString += StatusEffectRegistry.GetStatusEffectName(pDeadHeroData.pKilledByStatusEffect);
+                lCreatureString += StatusEffectRegistry.GetStatusEffectName(pDeadHeroData.Status);
             }
         }
         else

@@ -275,7 +275,7 @@ public class Inventory : ScreenBase
 
 		// In town, or after coming from the library, the room overview is hidden. LastLoadedScene
 		// equal to COUNT chooses the town button, and any other scene chooses the shop button.
-		if( GameSession.GetCurrentStage() == GameStage.Town ||
+		if( GameSession.GetCurrentStage() == GameStage.NoProgress ||
 		    ScreenBase.LastLoadedScene == eScenes.eSceneLibrary )
 		{
 			v_ButtonRoomOverview.Deactivate();
@@ -300,7 +300,7 @@ public class Inventory : ScreenBase
 
 		v_ButtonTrash.Deactivate();
 
-		v_Textmesh_Gold.SetText( Globals.CurrencyCounterString( GameSession.CurrentSave.GetGold() ) );
+		v_Textmesh_Gold.SetText( Globals.GetLocaleNumber( GameSession.CurrentSave.GetGold() ) );
 
 		ScreenBase.AudioControlInstance.PlayMusic( AudioControl.eMusicTracks.Screen_Inventory );
 
@@ -335,10 +335,10 @@ public class Inventory : ScreenBase
 
 		// The reorder hint is shown in the first room while fewer than 4 heroes are on the roster.
 		// The last two arguments are passed straight through to Say.
-		if( GameSession.CurrentSave.CurrentRoom == Difficulty.First &&
+		if( GameSession.CurrentSave.CurrentDifficulty == Difficulty.First &&
 		    GameSession.CountRosterHeroes() < 4 )
 		{
-			Heroes.Last<CharacterHero>().v_SpeechBubble.Say( 
+			Heroes.Last<CharacterHero>().v_SpeechBubble.ShowText( 
 				ScreenBase.LocalizeKey( 
 					TextKey.Inventory_MessageHeroReorder ),
 				15.0f, 
@@ -353,7 +353,7 @@ public class Inventory : ScreenBase
 		for( int h = 0; h < Heroes.Length; ++h )
 		{
 			if( Heroes[h].IsAlive() 
-			    && GameSession.CurrentSave.Heroes[h].SkillPoints > 0 )
+			    && GameSession.CurrentSave.Heroes[h].availableAttributePoints > 0 )
 				v_LevelUpMarkers[h].Activate();
 			else
 				v_LevelUpMarkers[h].Deactivate();
@@ -881,7 +881,7 @@ public class Inventory : ScreenBase
 						if( v_ItemSelected == v_HeroSelected.activeItems[1] )
 							unequippedActiveSlot = 1;
 						v_HeroSelected.activeItems[unequippedActiveSlot] = null;
-						GameSession.CurrentSave.Heroes[v_HeroSelected.Position].activeItems[unequippedActiveSlot] = null;
+						GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._activeItems[unequippedActiveSlot] = null;
 						break;
 					case eItemTypes.Passive:
 						// This cast relies on the eItemPassiveTypes values matching the
@@ -889,7 +889,7 @@ public class Inventory : ScreenBase
 						// drop cases above.
 						int unequippedPassiveSlot = ( int )v_ItemSelected.passiveItem.GetPassiveType();
 						v_HeroSelected.passiveItems[unequippedPassiveSlot] = null;
-						GameSession.CurrentSave.Heroes[v_HeroSelected.Position].passiveItems[unequippedPassiveSlot] = null;
+						GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._passiveItems[unequippedPassiveSlot] = null;
 						break;
 					}
 				}
@@ -940,17 +940,17 @@ public class Inventory : ScreenBase
 		else if( v_ItemSelected == v_HeroSelected.activeItems[0] )
 		{
 			v_HeroSelected.activeItems[0] = v_HeroSelected.activeItems[1];
-			GameSession.CurrentSave.Heroes[v_HeroSelected.Position].activeItems[0] = GameSession.CurrentSave.Heroes[v_HeroSelected.Position].activeItems[1];
+			GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._activeItems[0] = GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._activeItems[1];
 		}
 		else
 		{
 			v_HeroSelected.activeItems[1] = v_HeroSelected.activeItems[0];
-			GameSession.CurrentSave.Heroes[v_HeroSelected.Position].activeItems[1] = GameSession.CurrentSave.Heroes[v_HeroSelected.Position].activeItems[0];
+			GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._activeItems[1] = GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._activeItems[0];
 		}
 
 		// The runtime hero and the save data are written together so the two stay in step.
 		v_HeroSelected.activeItems[slot] = v_ItemSelected.activeItem;
-		GameSession.CurrentSave.Heroes[v_HeroSelected.Position].activeItems[slot] = v_ItemSelected.activeItem.GetActiveData();
+		GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._activeItems[slot] = v_ItemSelected.activeItem.GetActiveData();
 	}
 
 	/// <summary>
@@ -969,7 +969,7 @@ public class Inventory : ScreenBase
 		}
 
 		v_HeroSelected.passiveItems[slot] = v_ItemSelected.passiveItem;
-		GameSession.CurrentSave.Heroes[v_HeroSelected.Position].passiveItems[slot] = v_ItemSelected.passiveItem.GetPassiveData();
+		GameSession.CurrentSave.Heroes[v_HeroSelected.Position]._passiveItems[slot] = v_ItemSelected.passiveItem.GetPassiveData();
 	}
 
 	private void SetHeroSelected( CharacterHero newHero )
@@ -1017,7 +1017,7 @@ public class Inventory : ScreenBase
 		v_HeroTexts[2].text = v_HeroSelected.GetTitle();
 		v_HeroTexts[3].text = LocalizeKey( TextKey.Inventory_Hero_Level ) + " " + v_HeroSelected.GetLevel().ToString();
 		v_HeroTexts[4].text = v_HeroSelected.GetHealth().ToString() + " / " + v_HeroSelected.MaxHealth.ToString();
-		v_HeroTexts[5].text = Globals.CurrencyCounterString( v_HeroSelected.GetExperience() );
+		v_HeroTexts[5].text = Globals.GetLocaleNumber( v_HeroSelected.GetExperience() );
 
 		if( v_HeroSelected.GetLevel() >= GameBalance.MaxLevel )
 		{
@@ -1029,7 +1029,7 @@ public class Inventory : ScreenBase
 			v_HeroLevelUpEXPLabel.SetText( LocalizeKey( TextKey.Inventory_LevelUp ) + ":" );
 			// This shows the experience needed for the next level, which is why the branch above
 			// stops at MaxLevel.
-			v_HeroTexts[6].text = Globals.CurrencyCounterString( 
+			v_HeroTexts[6].text = Globals.GetLocaleNumber( 
 				GameBalance.ExpTable[v_HeroSelected.GetLevel() + 1] ); // preview next level's cap
 		}
 
@@ -1174,7 +1174,7 @@ public class Inventory : ScreenBase
 	private void RoomOverview()
 	{
 		v_Textmesh_RoomOverviewDungeon.SetText(
-			GameSession.GetCurrentDungeon().GetNpcData().Name
+			GameSession.GetCurrentDungeon().GetDungeonData().Label
 		);
 
 		v_RoomOverviewMarkers.Deactivate();
@@ -1182,13 +1182,13 @@ public class Inventory : ScreenBase
 		{
 			// Every room before the current one is marked cleared. This needs at least CurrentRoom
 			// plus one markers.
-			for( int r = 0; r < ( int )GameSession.CurrentSave.CurrentRoom; ++r )
+			for( int r = 0; r < ( int )GameSession.CurrentSave.CurrentDifficulty; ++r )
 			{
 				v_RoomOverviewMarkers[r].Activate();
 				v_RoomOverviewMarkers[r].spriteId = v_RoomOverviewMarkers[r].GetSpriteIdByName( "Rooms_RoomClear" );
 			}
 
-			tk2dSprite playerSprite = v_RoomOverviewMarkers[( int )GameSession.CurrentSave.CurrentRoom];
+			tk2dSprite playerSprite = v_RoomOverviewMarkers[( int )GameSession.CurrentSave.CurrentDifficulty];
 			
 			playerSprite.SetSprite( "Rooms_RoomPresent_1" );
 			playerSprite.Activate();
@@ -1196,7 +1196,7 @@ public class Inventory : ScreenBase
 			// The animation component is added only once. Later openings reuse it.
 			if( playerSprite.GetComponent<Animation2D>() == null )
 			{
-				v_RoomOverviewMarkers[( int )GameSession.CurrentSave.CurrentRoom].gameObject.AddComponent( "Animation2D" );
+				v_RoomOverviewMarkers[( int )GameSession.CurrentSave.CurrentDifficulty].gameObject.AddComponent( "Animation2D" );
 				Animation2D animationComponent = playerSprite.GetComponent<Animation2D>();
 				animationComponent.v_Frames = string.Empty;
 				animationComponent.v_RunDuringPause = true;
@@ -1204,7 +1204,7 @@ public class Inventory : ScreenBase
 				animationComponent.Play();
 			}
 		}
-		else if( GameSession.CurrentSave.ActiveNpc.GetQuestStatus() == NPC.QuestStatus.InProgress )
+		else if( GameSession.CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.InProgress )
 		{
 			for( int v = 0; v < v_RoomOverviewMarkers.Length; ++v )
 			{
@@ -1392,7 +1392,7 @@ public class Inventory : ScreenBase
 			ScreenBase.AudioControlInstance.PlayMenuSound( AudioControl.eSoundsMenu.Equip );
 			foreach( CharacterHero h in Heroes )
 			{
-				h.v_SpeechBubble.Clear();
+				h.v_SpeechBubble.StartHiding();
 			}
 		}
 
@@ -1523,7 +1523,7 @@ public class Inventory : ScreenBase
 
 		for( int h = 0; h < Heroes.Length; ++h )
 		{
-			Heroes[h].v_SpeechBubble.Clear();
+			Heroes[h].v_SpeechBubble.StartHiding();
 		}
 
 		// Each hero click also starts a possible reorder drag. This runs even when the same hero

@@ -102,8 +102,8 @@ public abstract class Item : MonoBehaviour {
 			if(shadowSprites[i] == null) continue;
 			
 			// Reads activeItem, so a weapon-type item must have activeItem set before this runs.
-			if(GetItemType() == eItemTypes.Weapon && activeItem.IsSpellOrPrayer() && i!=0) continue;
-			if(GetItemType() == eItemTypes.Weapon && activeItem.IsStackable() && i!=2) continue;
+			if(GetItemType() == eItemTypes.Active && activeItem.IsSpellOrPrayer() && i!=0) continue;
+			if(GetItemType() == eItemTypes.Active && activeItem.IsStackable() && i!=2) continue;
 			
 			tk2dSprite spriteShadow = (tk2dSprite)Instantiate (shadowSprites[i], Globals.ZeroVector, shadowSprites[i].transform.rotation);
 			// Each clone takes Shadow.AnimatedShadowName so shadows can be found by name later.

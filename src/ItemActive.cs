@@ -28,7 +28,7 @@ public abstract class ItemActive : Item
 	public override void Initialize(Item2 _itemData)
 	{
 		activeItem = this;
-		Data = _itemData.ActiveData;
+		Data = _itemData.activeItem;
 		Stats = Data.GetData();
 		Behaviour = null;
 
@@ -94,12 +94,12 @@ public abstract class ItemActive : Item
 		// "Sword_1_2_" for level 1, layer 2.
 		if(GetActiveType() != eItemActiveTypes.Unique && GetActiveType() != eItemActiveTypes.Skill)
 		{
-			prefixName += Data.ActiveData.GraphicalLevel.ToString() + "_";
+			prefixName += Data.GraphicalLevel.ToString() + "_";
 		}
 
 		// A negative first frame marks frames not chosen yet; once picked they are stored on the
 		// item data, so the same item keeps its look on every later Initialize.
-		if(Data.currAnimFrames[0] < 0)
+		if(Data.parameters[0] < 0)
 		{
 			for(int j = 0; j < graphicalLevel; j++)
 			{
@@ -108,7 +108,7 @@ public abstract class ItemActive : Item
 				int framesCount = shadowSprites[j].GetFrameCount(animName);
 				// Frame numbers are 1-based and inclusive of the last frame, matching sprite names
 				// like "Sword_1_2_3".
-				Data.currAnimFrames[j] = RandomUtil.RandomIntInclusive(1, framesCount);
+				Data.parameters[j] = RandomUtil.RandomIntInclusive(1, framesCount);
 			}
 		}
 
@@ -127,7 +127,7 @@ public abstract class ItemActive : Item
 			GeneralExtensions.Activate(shadowSprites[i]);
 			string animName = prefixName + (i+1)+"_";
 
-			shadowSprites[i].spriteId = shadowSprites[i].GetSpriteIdByName(animName + Data.currAnimFrames[i]);
+			shadowSprites[i].spriteId = shadowSprites[i].GetSpriteIdByName(animName + Data.parameters[i]);
 		}
 		
 		switch(GetActiveType())
@@ -291,31 +291,31 @@ public abstract class ItemActive : Item
 	/// </summary>
 	public float GetStrengthBonus()
 	{
-		return Stats.AttackBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.statStrengthMod : 0f);
+		return Stats.AttackBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.FireFactor : 0f);
 	}
 	
 	public float GetDexterityBonus()
 	{
-		return Stats.DefenseBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.statAgilityMod : 0f);
+		return Stats.DefenseBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.WaterFactor : 0f);
 	}
 
 	public float GetIntelligenceBonus()
 	{
-		return Stats.SpeedBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.statIntelligenceMod : 0f);
+		return Stats.SpeedBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.EarthFactor : 0f);
 	}
 
 	public float GetFaithBonus()
 	{
-		return Stats.LuckBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.statVitalityMod : 0f);
+		return Stats.LuckBonus + (Data.SecondaryDungeon != null ? Data.SecondaryDungeon.AirFactor : 0f);
 	}
 	
 	/// <summary>
-	/// Example: power 2 with price 10 and powerMod 5 gives 30; a negative result is clamped to 0.
+	/// Example: power 2 with price 10 and rank 5 gives 30; a negative result is clamped to 0.
 	/// </summary>
 	public int GetBaseDamage()
 	{
-		int finalValue = Globals.RoundToInt(Data.itemActivePower
-			                                  * (Data.GetData().Price + (Data.PrimaryDungeon != null ? Data.PrimaryDungeon.powerMod : 0f)));
+		int finalValue = Globals.RoundToInt(Data.value
+			                                  * (Data.GetData().Price + (Data.PrimaryDungeon != null ? Data.PrimaryDungeon.Rank : 0f)));
 		
 		finalValue = Globals.ClampNonNegative(finalValue);
 		
@@ -370,10 +370,10 @@ public abstract class ItemActive : Item
 		{
 			// Spells and prayers are read as both dungeon names then the item text; other items
 			// put the secondary name last. Both need PrimaryDungeon and SecondaryDungeon set.
-			return GermanGrammar.JoinWithGenderEnding(Data.PrimaryDungeon.friendlyName, Data.SecondaryDungeon.friendlyName) + " " + Data.GetText(false);
+			return GermanGrammar.JoinWithGenderEnding(Data.PrimaryDungeon.Label, Data.SecondaryDungeon.Label) + " " + Data.GetText(false);
 		}
 			
-		return GermanGrammar.JoinWithGenderEnding(Data.PrimaryDungeon.friendlyName, Data.GetText(false)) + " " + Data.SecondaryDungeon.friendlyName;
+		return GermanGrammar.JoinWithGenderEnding(Data.PrimaryDungeon.Label, Data.GetText(false)) + " " + Data.SecondaryDungeon.Label;
 	}
 
 	public string GetRangeText()
@@ -475,11 +475,11 @@ public abstract class ItemActive : Item
 	
 	/// <summary>
 	/// Price order matters: shield x5, stat bonuses, range multiplier over both, then flat extras,
-	/// the stackable multiplier, the unused discount, and a clamp to 1..999999.
+	/// the stackable multiplier, the weak-grade discount, and a clamp to 1..999999.
 	/// </summary>
 	public override int GetPrice()
 	{
-		float DifficultyMod_100 = GameBalance.Identity(Data.itemActivePower);
+		float DifficultyMod_100 = GameBalance.Identity(Data.value);
 		
 		int damageMin = Globals.RoundToInt(1.3f * GetBaseDamage());
 		
@@ -561,9 +561,9 @@ public abstract class ItemActive : Item
 			damageMin = Globals.RoundToInt(GameBalance.StunDuration * damageMin);
 		}
 
-		if(Data.timesUsed == 0)
+		if(Data.GraphicalLevel == eItemActiveGraphicalLevels.Weak)
 		{
-			// An item never used sells at 40% of the computed value.
+			// A weak-grade item sells at 40% of the computed value.
 			damageMin = Globals.RoundToInt(0.4f * damageMin);
 		}
 		

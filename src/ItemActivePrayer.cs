@@ -25,6 +25,6 @@ public class ItemActivePrayer : ItemActive
 	/// </summary>
 	public override List<StatusEffectEntry> GetModifiers()
 	{
-		return Data.GetPrayerData().StatusEffects;
+		return Data.GetPrayerData().Effects2;
 	}
 }

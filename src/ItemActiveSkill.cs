@@ -55,12 +55,12 @@ public class ItemActiveSkill : ItemActive
 
     public void ResetState()
     {
-        Data.eItemState = GameBalance.SecondaryOutput;
+        Data.value = GameBalance.SecondaryOutput;
     }
 
     public override List<StatusEffectEntry> GetModifiers()
     {
-        return Data.GetSkillData().modifiers;
+        return Data.GetSkillData().Effects2;
     }
 
     public override string GetDescription(bool specialInfo = false)
@@ -75,7 +75,7 @@ public class ItemActiveSkill : ItemActive
 
 	public int GetMaxCharges()
 	{
-        return Data.GetSkillData().heroCooldown;
+        return Data.GetSkillData().Amount;
 	}
 
 	public bool IsDepleted()

@@ -14,7 +14,7 @@ public class ItemActiveSpell : ItemActive
 
     public override List<StatusEffectEntry> GetModifiers()
     {
-        return Data.GetSpellData().modifiers;
+        return Data.GetSpellData().Effects2;
     }
     #endregion
 }

@@ -13,7 +13,7 @@ public class ItemActiveUnique : ItemActive
 	}
 	
 	public override List<StatusEffectEntry> GetModifiers() {
-        return Data.GetUniqueData().modifiers;
+        return Data.GetUniqueData().Effects2;
 	}
 	#endregion
 }

@@ -11,9 +11,9 @@ public class ItemActiveWeapon : ItemActive
         // Rebuilt on every CreateBehaviour so effects never pile up between calls.
         requiredItems = new List<StatusEffectEntry>();
         // Stackable weapons, or weapons without an effect, report an empty modifier list.
-        if (!IsStackable() && Data.SecondaryDungeon.Effect.HasEffect())
+        if (!IsStackable() && Data.SecondaryDungeon.Status.HasEffect())
         {
-            requiredItems.Add(Data.SecondaryDungeon.Effect);
+            requiredItems.Add(Data.SecondaryDungeon.Status);
         }
 		
 		Behaviour = new ItemCombatAction(this);

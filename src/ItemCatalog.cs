@@ -61,7 +61,7 @@ public class ItemCatalog {
             // Only entries held in Spell1List are graded. Other Monster records always count as
             // available.
             if (Spell1List.Contains(bn))
-                if (bn.Status.Status != eStatusEffects.None)
+                if (bn.Status.Effect != eStatusEffects.None)
                     return true;
                 else
                     return bn.FireFactor + bn.WaterFactor + bn.EarthFactor + bn.AirFactor >= 0f;
@@ -73,14 +73,14 @@ public class ItemCatalog {
             // A weight below 1 rules the record out before element or status are checked.
             if (bn.Weight < 1f)
                 return false;
-            if (bn.Element.Value != eElements.None || bn.StatusEffect.Status != eStatusEffects.None)
+            if (bn.Element.Element != eElements.Neutral || bn.StatusEffect.Effect != eStatusEffects.None)
                 return true;
             return bn.Attack + bn.Defense + bn.Health + bn.Speed + bn.Cost >= 0;
         }
         else if (liem.GetType() == typeof(Enemy))
         {
             Enemy bn = (Enemy)System.Convert.ChangeType(liem, typeof(Enemy));
-            if (bn.Element.Value != eElements.None || bn.StatusEffect.Status != eStatusEffects.None)
+            if (bn.Element.Element != eElements.Neutral || bn.StatusEffect.Effect != eStatusEffects.None)
                 return true;
             return bn.Attack + bn.Defense + bn.Health + bn.Speed + bn.Cost >= 0;
         }
@@ -131,7 +131,7 @@ public class ItemCatalog {
     // Multiple Types:
     public static void AssignActiveItems(ActiveItem A, ItemFactory.ItemTier bias, bool HardBias)
     {
-        switch (ItemActiveDatabase.GetActiveType(A.ActiveTemplate.ActiveClass))
+        switch (ItemActiveDatabase.GetActiveType(A.ActiveClass))
         {
             case eItemActiveTypes.Weapon:
                 // Spell and Prayer actives share Weapon2List for the primary record.
@@ -143,7 +143,7 @@ public class ItemCatalog {
                 break;
         }
         // The second switch repeats the type lookup to pick the secondary record.
-        switch (ItemActiveDatabase.GetActiveType(A.ActiveTemplate.ActiveClass))
+        switch (ItemActiveDatabase.GetActiveType(A.ActiveClass))
         {
             case eItemActiveTypes.Weapon:
                 A.SecondaryDungeon = BiasedPick(Spell1List, bias, HardBias);
@@ -166,7 +166,7 @@ public class ItemCatalog {
         do
         {
             // Head passives draw their primary from the same body list as Body passives.
-            switch (A.PassiveTemplate.GetPassiveType())
+            switch (A.GetPassiveType())
             {
                 case eItemPassiveTypes.Body:
                 case eItemPassiveTypes.Head:
@@ -176,10 +176,10 @@ public class ItemCatalog {
                     A.PrimaryDungeon = BiasedPick(BodyTransitionArmorsList, bias, HardBias);
                     break;
             }
-        } while (!ElementCheck(ElementBias, A.PrimaryDungeon.Element.Value));
+        } while (!ElementCheck(ElementBias, A.PrimaryDungeon.Element.Element));
         do
         {
-            switch (A.PassiveTemplate.GetPassiveType())
+            switch (A.GetPassiveType())
             {
                 case eItemPassiveTypes.Body:
                     A.SecondaryDungeon = BiasedPick(HeadArmorsList, bias, HardBias);
@@ -191,14 +191,14 @@ public class ItemCatalog {
                     A.SecondaryDungeon = BiasedPick(TrinketTransitionArmorsList, bias, HardBias);
                     break;
             }
-        } while (!ElementCheck(ElementBias, A.SecondaryDungeon.Element.Value));
+        } while (!ElementCheck(ElementBias, A.SecondaryDungeon.Element.Element));
     }
     /// <summary>
     /// None on either side matches anything. Otherwise both elements must be equal.
     /// </summary>
     private static bool ElementCheck(eElements AA, eElements BB)
     {
-        return AA == eElements.None || BB == eElements.None || BB == AA;
+        return AA == eElements.Neutral || BB == eElements.Neutral || BB == AA;
     }
     #region ListCreation
 

@@ -34,14 +34,14 @@ public static class ItemFactory
     /// </summary>
     public static void RegisterItem(Item2 i)
     {
-        GameSession.CurrentSave.inventory.Add (i);
+        GameSession.CurrentSave.Items.Add (i);
         if (i.IsUnique ())
         {
-            GameSession.CurrentSave.nof_unique_items++;
+            GameSession.CurrentSave.Steps++;
         }
         else
         {
-            GameSession.CurrentSave.nof_common_items++;
+            GameSession.CurrentSave.Rounds++;
         }
     }
 
@@ -50,15 +50,15 @@ public static class ItemFactory
      * */
     public static void GenerateLoot(ref List<Item> item_list, LootScreen.LootSourceType loot_template, int loot_max_nof_eq_items = 0)
     {
-        // Fills item_list with loot rolled from the current dungeon's drop table. The Weapons
+        // Fills item_list with loot rolled from the current dungeon's drop table. The Fixed
         // template makes 2 passes with no early stop. Other templates make up to 20 passes and
         // stop once item_list holds loot_max_nof_eq_items entries. Items already in item_list
         // count towards that limit. With the default of 0 the limit is met at the first check, so
         // only the first active roll can add an item.
-        DungeonDropTable drop_table = DropTableRegistry.GetDropTable(GameSession.GetCurrentDungeonInfo().dungeon);
+        DungeonDropTable drop_table = DropTableRegistry.GetDropTable(GameSession.GetCurrentDungeonInfo().Dungeon);
 
         int n = 2;
-        if (loot_template != LootScreen.LootSourceType.Weapons)
+        if (loot_template != LootScreen.LootSourceType.Fixed)
             n = 20;
         
         for (int i = 0; i < n; ++i)
@@ -75,21 +75,21 @@ public static class ItemFactory
                 RegisterItem(CreateRandomActiveItem(a_type, ItemTier.Basic, element, is_special_of_element, 1f, null));
                 // Reads back the item RegisterItem just appended, so this line must stay directly
                 // after that call.
-                item_list.Add(Item.CreateActive(GeneralExtensions.Last<Item2>(GameSession.CurrentSave.inventory).active));
+                item_list.Add(Item.CreateActive(GeneralExtensions.Last<Item2>(GameSession.CurrentSave.Items).activeItem));
             }
 
             // The limit is checked after each roll, not once per pass, so one pass can stop
             // between its active and passive item.
-            if (loot_template != LootScreen.LootSourceType.Weapons && item_list.Count >= loot_max_nof_eq_items)
+            if (loot_template != LootScreen.LootSourceType.Fixed && item_list.Count >= loot_max_nof_eq_items)
                 break;
 
             if (drop_table.TryGetPassiveItem(ref p_type, ref element))
             {
                 RegisterItem(CreateRandomPassiveItem(p_type, ItemTier.Basic, element, 1f, null));
-                item_list.Add(Item.CreatePassive(GeneralExtensions.Last<Item2>(GameSession.CurrentSave.inventory).passive));
+                item_list.Add(Item.CreatePassive(GeneralExtensions.Last<Item2>(GameSession.CurrentSave.Items).passiveItem));
             }
 
-            if (loot_template != LootScreen.LootSourceType.Weapons && item_list.Count >= loot_max_nof_eq_items)
+            if (loot_template != LootScreen.LootSourceType.Fixed && item_list.Count >= loot_max_nof_eq_items)
                 break;
         }
     }
@@ -232,7 +232,7 @@ public static class ItemFactory
 
             if (items_bought != null) // avoid repetition
                 foreach (var ii in items_bought)
-                    if (ii.active != null && ii.active.ActiveClass == the_active_class_rnd_pick)
+                    if (ii.activeItem != null && ii.activeItem.ActiveClass == the_active_class_rnd_pick)
                     {
                         is_special_available = false; break; // repetition
                     }
@@ -256,7 +256,7 @@ public static class ItemFactory
         if (res.GetActiveType() == eItemActiveTypes.Weapon)
         {
             // Weapons get a random display name index plus their element and special flag.
-            var i = GeneralExtensions.RandomIndex<string>(res.GetTextData().names);
+            var i = GeneralExtensions.RandomIndex<string>(res.GetTextData().Notes);
 
             res.SetState(i, is_special_of_element, element);
         }
@@ -312,7 +312,7 @@ public static class ItemFactory
             
             if (items_bought != null) // avoid repetition
                 foreach (var ii in items_bought)
-                    if (ii.passive != null && ii.passive.PassiveClass == the_passive_class_rnd_pick)
+                    if (ii.passiveItem != null && ii.passiveItem.PassiveClass == the_passive_class_rnd_pick)
                     {
                         no_repeat = false; break; // repetition
                     }
@@ -356,10 +356,10 @@ public static class ItemFactory
 
         // Magic shop
 
-        GameSession.CurrentSave.magic_shop_items = new List<Item2>();
+        GameSession.CurrentSave.BonusItems = new List<Item2>();
         // The list is passed back into each call as items_bought, so each new prayer or spell
         // differs from those already added.
-        var shops_on_sale = GameSession.CurrentSave.magic_shop_items;
+        var shops_on_sale = GameSession.CurrentSave.BonusItems;
 
         shops_on_sale.Add(CreateRandomActiveItem(eItemActiveTypes.Prayer, ItemFactory.ItemTier.Shop,
             eElements.Neutral, false, party_inventory_multiplier, shops_on_sale));
@@ -382,8 +382,8 @@ public static class ItemFactory
         // Indexed weights summing to 100. Index 0 has a 52 percent chance and each of the others
         // 12 percent. The drawn index is cast to eElements.
         var element_weights = new int[] { 52, 12, 12, 12, 12 };
-        GameSession.CurrentSave.armory_shop_items = new List<Item2>();
-        var armory_on_sale = GameSession.CurrentSave.armory_shop_items;
+        GameSession.CurrentSave.StoredItems = new List<Item2>();
+        var armory_on_sale = GameSession.CurrentSave.StoredItems;
         var weapons_list = ItemActiveDatabase.GetClassesOfType(eItemActiveTypes.Weapon);
 
         foreach (var item in weapons_list)
@@ -430,24 +430,24 @@ public static class ItemFactory
         // Possession states are set after both lists are complete, so items added above are
         // covered too.
         foreach (var item in shops_on_sale) // Attribute correct possession state to all Items of the shops
-            item.possession_state = Item.eItemPossessionStates.OwnedByShop;
+            item.possessionState = Item.eItemPossessionStates.OwnedByShop;
         foreach (var item in armory_on_sale)
-            item.possession_state = Item.eItemPossessionStates.OwnedByShop;
-        foreach (var item in GameSession.CurrentSave.inventory) // Attribute correct possession state to all the party items
-            item.possession_state = Item.eItemPossessionStates.OwnedByPlayer;
+            item.possessionState = Item.eItemPossessionStates.OwnedByShop;
+        foreach (var item in GameSession.CurrentSave.Items) // Attribute correct possession state to all the party items
+            item.possessionState = Item.eItemPossessionStates.OwnedByPlayer;
        
-        foreach (var hero in GameSession.CurrentSave.heroes)
+        foreach (var hero in GameSession.CurrentSave.Heroes)
         {
             // Equipment and backpack slots can be empty, hence the null checks.
-            foreach (var item_ in hero.equipment)
+            foreach (var item_ in hero._activeItems)
             {
                 if (item_ != null)
-                    item_.possession_state = Item.eItemPossessionStates.OwnedByPlayer;
+                    item_.possessionState = Item.eItemPossessionStates.OwnedByPlayer;
             }
-            foreach (var item_ in hero.backpack)
+            foreach (var item_ in hero._passiveItems)
             {
                 if (item_ != null)
-                    item_.possession_state = Item.eItemPossessionStates.OwnedByPlayer;
+                    item_.possessionState = Item.eItemPossessionStates.OwnedByPlayer;
             }
         }
     }

@@ -11,7 +11,7 @@ public class ItemPassive : Item
       // Base fields //
       // ----------- //
       this.passiveItem = this;
-      this.passiveData = data.itemPassive;
+      this.passiveData = data.passiveItem;
 
       string spriteName = "Passive_" + this.passiveData.PassiveClass.ToString();
 
@@ -37,15 +37,15 @@ public class ItemPassive : Item
 
          // Determining a random icon //
          // ------------------------- //
-         if (this.passiveData.spriteVariationIndex[0] < 0)
+         if (this.passiveData.parameters[0] < 0)
          {
             int count = this.shadowSprites[0].GetFrameCount(spriteName);
             // Frames are numbered from 1, so both ends are inclusive; with 3 frames the suffix is
             // 1, 2 or 3, giving "Passive_X_2" for instance.
-            this.passiveData.spriteVariationIndex[0] = RandomUtil.RandomIntInclusive(1, count);
+            this.passiveData.parameters[0] = RandomUtil.RandomIntInclusive(1, count);
          }
 
-         spriteNameNeutral = spriteName + this.passiveData.spriteVariationIndex[0].ToString();
+         spriteNameNeutral = spriteName + this.passiveData.parameters[0].ToString();
       }
 
       // Set the sprite //
@@ -129,7 +129,7 @@ public class ItemPassive : Item
          return this.GetName();
       }
 
-      return GermanGrammar.JoinWithGenderEnding(this.passiveData.PrimaryDungeon.name, this.passiveData.GetText(false)) + " " + this.passiveData.SecondaryDungeon.name; 
+      return GermanGrammar.JoinWithGenderEnding(this.passiveData.PrimaryDungeon.Name, this.passiveData.GetText(false)) + " " + this.passiveData.SecondaryDungeon.Name; 
    }
 
    public override bool IsStackable()
@@ -163,11 +163,11 @@ public class ItemPassive : Item
    {
       // With upgradeFactor 1.5 and inValue 4 a stackable item gives 6; otherwise the primary
       // dungeon value multiplies it further.
-      float value = passiveData.upgradeFactor * inValue;
+      float value = passiveData.value * inValue;
 
       if (!this.IsStackable())
       {
-         value *= this.passiveData.PrimaryDungeon.value;
+         value *= this.passiveData.PrimaryDungeon.Weight;
       }
 
       return Globals.RoundToInt(value);
@@ -187,27 +187,27 @@ public class ItemPassive : Item
          // ------------------- //
          switch (atts)
          {
-            case eHeroAttributes.LIF: { value = this.passiveData.PrimaryDungeon.Life +
-                                                this.passiveData.SecondaryDungeon.Life; } 
+            case eHeroAttributes.LIF: { value = this.passiveData.PrimaryDungeon.Attack +
+                                                this.passiveData.SecondaryDungeon.Attack; } 
                                                 break;
-            case eHeroAttributes.STR: { value = this.passiveData.PrimaryDungeon.Strength +
-                                                this.passiveData.SecondaryDungeon.Strength; } 
+            case eHeroAttributes.STR: { value = this.passiveData.PrimaryDungeon.Defense +
+                                                this.passiveData.SecondaryDungeon.Defense; } 
                                                 break;
-            case eHeroAttributes.DEX: { value = this.passiveData.PrimaryDungeon.Dexterity +
-                                                this.passiveData.SecondaryDungeon.Dexterity; }
+            case eHeroAttributes.DEX: { value = this.passiveData.PrimaryDungeon.Health +
+                                                this.passiveData.SecondaryDungeon.Health; }
                                                 break;
-            case eHeroAttributes.INT: { value = this.passiveData.PrimaryDungeon.Intelligence +
-                                                this.passiveData.SecondaryDungeon.Intelligence; }
+            case eHeroAttributes.INT: { value = this.passiveData.PrimaryDungeon.Speed +
+                                                this.passiveData.SecondaryDungeon.Speed; }
                                                 break;
-            case eHeroAttributes.FAI: { value = this.passiveData.PrimaryDungeon.Faith +
-                                                this.passiveData.SecondaryDungeon.Faith; }
+            case eHeroAttributes.FAI: { value = this.passiveData.PrimaryDungeon.Cost +
+                                                this.passiveData.SecondaryDungeon.Cost; }
                                                 break;
          }
       }
 
       // Every branch is scaled by upgradeFactor and the slot count; an attribute outside the
       // switch stays 0 and adds nothing.
-      return Globals.RoundToInt(this.passiveData.upgradeFactor * (value * Item.SlotCount));
+      return Globals.RoundToInt(this.passiveData.value * (value * Item.SlotCount));
    }
 
    public float GetElementBonus(eElements eElement)
@@ -227,13 +227,13 @@ public class ItemPassive : Item
       {
          // Add base attributes //
          // ------------------- //
-         if (this.passiveData.PrimaryDungeon != null && this.passiveData.PrimaryDungeon.elementResistancePair.element == eElement)
+         if (this.passiveData.PrimaryDungeon != null && this.passiveData.PrimaryDungeon.Element.Element == eElement)
          {
-            value += this.passiveData.PrimaryDungeon.elementResistancePair.resistance;
+            value += this.passiveData.PrimaryDungeon.Element.Strength;
          }
-         if (this.passiveData.SecondaryDungeon != null && this.passiveData.SecondaryDungeon.elementResistancePair.element == eElement)
+         if (this.passiveData.SecondaryDungeon != null && this.passiveData.SecondaryDungeon.Element.Element == eElement)
          {
-            value += this.passiveData.SecondaryDungeon.elementResistancePair.resistance;
+            value += this.passiveData.SecondaryDungeon.Element.Strength;
          }
       }
 
@@ -257,13 +257,13 @@ public class ItemPassive : Item
       {
          // Add base attributes //
          // ------------------- //
-         if (this.passiveData.PrimaryDungeon != null && this.passiveData.PrimaryDungeon.statusEffectResistancePair.statusEffect == eStatus)
+         if (this.passiveData.PrimaryDungeon != null && this.passiveData.PrimaryDungeon.StatusEffect.Effect == eStatus)
          {
-            value += this.passiveData.PrimaryDungeon.statusEffectResistancePair.resistance;
+            value += this.passiveData.PrimaryDungeon.StatusEffect.Seconds;
          }
-         if (this.passiveData.SecondaryDungeon != null && this.passiveData.SecondaryDungeon.statusEffectResistancePair.statusEffect == eStatus)
+         if (this.passiveData.SecondaryDungeon != null && this.passiveData.SecondaryDungeon.StatusEffect.Effect == eStatus)
          {
-            value += this.passiveData.SecondaryDungeon.statusEffectResistancePair.resistance;
+            value += this.passiveData.SecondaryDungeon.StatusEffect.Seconds;
          }
       }
 
@@ -276,7 +276,7 @@ public class ItemPassive : Item
    #region [[ GOLD BASE ]]
    public override int GetPrice()
    {
-      float scalingLevel = GameBalance.Identity(this.passiveData.upgradeFactor);
+      float scalingLevel = GameBalance.Identity(this.passiveData.value);
 
       // Bonuses count 30 gold per point, attributes 35, and each resistance fraction 300 times the
       // scaling level, e.g. 0.25 gives 75 at level 1.
@@ -300,7 +300,7 @@ public class ItemPassive : Item
       {
          gold = Globals.RoundToInt(GameBalance.StunDuration * gold);
       }
-      if (this.passiveData.type == eItemPassiveTypes.None)
+      if (this.passiveData.GetPassiveType() == eItemPassiveTypes.None)
       {
          gold = Globals.RoundToInt(0.4f * gold);
       }

@@ -68,7 +68,7 @@ public class Library : ScreenBase {
 		CreateHeroes();
 
 		// A save with no library stock gets a fresh shop inventory before items are refreshed.
-		if (GameSession.CurrentSave.LibraryItems == null) {
+		if (GameSession.CurrentSave.BonusItems == null) {
 			ItemFactory.InitializeShop();
 		} // if
 
@@ -107,7 +107,7 @@ public class Library : ScreenBase {
 			thisHero.AttachAnimationBehavior();
 			thisHero.AttachMoveBehavior();
 
-			thisHero.moveBehavior.WalkTo(HeroWalkingX + HeroOffsetsX[loopHero], Temple.HeroWalkLimit);
+			thisHero.moveBehavior.MoveAtSpeed(HeroWalkingX + HeroOffsetsX[loopHero], Temple.HeroWalkLimit);
 			thisHero.animationBehavior.PlayAnimation(BehaviorAnimation.eAnimations.LoopWalking, 1, -1.0f);
 			thisHero.animationBehavior.SetFacing(eDirections.Right);
 		} // for
@@ -180,7 +180,7 @@ public class Library : ScreenBase {
 				bool allHeroesAtDestination = true;
 
 				for (int l_HeroIndex = 0; l_HeroIndex < Heroes.Length; l_HeroIndex++) {
-					if (Heroes[l_HeroIndex].moveBehavior.IsWalking()) {
+					if (Heroes[l_HeroIndex].moveBehavior.IsMoving()) {
 						allHeroesAtDestination = false;
 						break;
 					} // if
@@ -201,7 +201,7 @@ public class Library : ScreenBase {
 				bool allHeroesAtDestination = true;
 
 				for (int l_HeroIndex = 0; l_HeroIndex < Heroes.Length; l_HeroIndex++) {
-					if (Heroes[l_HeroIndex].moveBehavior.IsWalking()) {
+					if (Heroes[l_HeroIndex].moveBehavior.IsMoving()) {
 						allHeroesAtDestination = false;
 						break;
 					} // if
@@ -262,7 +262,7 @@ public class Library : ScreenBase {
 			thisHero.animationBehavior.PlayAnimation(BehaviorAnimation.eAnimations.LoopWalking, 1, -1.0f);
 			thisHero.animationBehavior.SetFacing(eDirections.Left);
 
-			thisHero.moveBehavior.WalkTo(HeroRestingX + HeroOffsetsX[heroIndex], Temple.HeroWalkLimit);
+			thisHero.moveBehavior.MoveAtSpeed(HeroRestingX + HeroOffsetsX[heroIndex], Temple.HeroWalkLimit);
 		} // for
 
 		v_State = LibraryState.Leaving;
@@ -359,7 +359,7 @@ public class Library : ScreenBase {
 		} // for
 
 		// The shop edits the save's library item list in place through the ref argument.
-		v_Shop.Open(ref GameSession.CurrentSave.LibraryItems, ScreenBase.LocalizeKey(TextKey.Shop_Library), "NPC_LibraryLibrarian_Idle_1");
+		v_Shop.Open(ref GameSession.CurrentSave.BonusItems, ScreenBase.LocalizeKey(TextKey.Shop_Library), "NPC_LibraryLibrarian_Idle_1");
 
 		Extensions.GeneralExtensions.Deactivate(v_Container_InterfaceDecision);
 

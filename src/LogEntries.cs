@@ -1,3 +1,4 @@
+using Extensions;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -97,9 +98,9 @@ public class ActionLogEntry : LogEntry
 		switch( character )
 		{
 		case Character.Faction.Player:
-			CharacterHero heroChar = ( CharacterHero )_ActionDatablock.Context.GetCharacter();
+			CharacterHero heroChar = ( CharacterHero )_ActionDatablock.Context.GetLastTarget();
 			order = heroChar.Position;
-			ItemActive RawActiveItem = _ActionDatablock.Context.GetActiveItem();
+			ItemActive RawActiveItem = _ActionDatablock.Context.GetSourceItem();
 			// Button index 0 and 1 are the two active items; 2 and 3 are the two skills, so a
 			// skill in slot 1 is stored as 3. GetLines relies on this split at 2.
 			for( int i = 0; i < 2; i++ )
@@ -120,10 +121,10 @@ public class ActionLogEntry : LogEntry
 			}
 			break;
 		case Character.Faction.Enemy:
-			CharacterEnemy enemyChar = ( CharacterEnemy )_ActionDatablock.Context.GetCharacter();
+			CharacterEnemy enemyChar = ( CharacterEnemy )_ActionDatablock.Context.GetLastTarget();
 			order = ( int )enemyChar.Kind;
 			CombatAction datablock = enemyChar.GetData();
-			AttackInfo ActionDB = _ActionDatablock.Context.GetActionDatablock();
+			AttackInfo ActionDB = _ActionDatablock.Context.GetSourceEnemy();
 			// For enemies the index is the position of the used hit in the monster's Hits list;
 			// the last matching entry wins.
 			for( int i = 0; i < datablock.Hits.Count; i++ )
@@ -136,9 +137,9 @@ public class ActionLogEntry : LogEntry
 			break;
 		}
 		
-		RawIsOffensiveAction = _ActionDatablock.Context.IsSourceActionOffensive();
-		RawActionElementType = _ActionDatablock.Context.GetSourceActionElementType();
-		RawActionDamageType = _ActionDatablock.Context.GetSourceActionDamageType();
+		RawIsOffensiveAction = _ActionDatablock.Context.CanSourceAct();
+		RawActionElementType = _ActionDatablock.Context.GetElement();
+		RawActionDamageType = _ActionDatablock.Context.GetDamageType();
 		
 		LogTargetEntryList = new List<CombatantState>();
 		for( int i = 0; i < _ActionDatablock.Results.Count; i++ )
@@ -165,7 +166,7 @@ public class ActionLogEntry : LogEntry
 			if( LogTargetIn.hasOutcome )
 			{
 				LogTargetIn.outcomeMode = ActionTargetIn.Outcome;
-				if( LogTargetIn.outcomeMode == EffectResult.eHitCriticalTypes.Hit )
+				if( LogTargetIn.outcomeMode == EffectResult.eOutcomeModes.Success )
 				{
 					LogTargetIn.outcomeValue = ActionTargetIn.Value;
 					LogTargetIn.elementRelation = ActionTargetIn.Relation;
@@ -299,7 +300,7 @@ public class ActionLogEntry : LogEntry
 			
 			if( LogTargetIn.hasOutcome == true )
 			{
-				if( LogTargetIn.outcomeMode != EffectResult.eHitCriticalTypes.Hit )
+				if( LogTargetIn.outcomeMode != EffectResult.eOutcomeModes.Success )
 				{
 					_OutputString += GeneralExtensions.FormatValue( this, TextKey.ActionFailed ) + " ";
 				}

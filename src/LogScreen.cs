@@ -26,7 +26,7 @@ public class LogScreen : MonoBehaviour {
 			s_Entries = new List<LogEntry>();
 		}
 		if (iAddLine) {
-			s_Entries.Add (new NewBattleLogEntry(GameSession.CurrentSave.currentRoom+1));
+			s_Entries.Add (new NewBattleLogEntry((int)GameSession.CurrentSave.CurrentDifficulty+1));
 		}
 		v_Scrollbar.Initialize();
 		LogTextMesh();
@@ -111,7 +111,7 @@ public class LogScreen : MonoBehaviour {
 			List<string> text = new List<string> ();
 			for (int r=i; r >= 0; r--) {
 				if (s_Entries[r].entryType == eEntryTypes.eEntryNewBattle) {
-					if (GameSession.GetCurrentDungeonInfo().dungeon == DungeonRegistry.eDungeons.Overland) {
+					if (GameSession.GetCurrentDungeonInfo().Dungeon == DungeonRegistry.eDungeons.Overland) {
 						continue;
 					}
 					

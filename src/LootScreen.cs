@@ -191,8 +191,8 @@ public class LootScreen : MonoBehaviour
                 }
                 // The totals count up with the same timer as the hero walk, so both reach their
                 // final values when Reveal completes.
-                v_TextmeshEXP.SetText("+ " + Globals.ConvertNumberForTextmesh(Globals.RoundToInt(Globals.LerpSine(0.0f, m_nExpLooted, m_Timer.GetProgress()))));
-                v_TextmeshGold.SetText("+ " + Globals.ConvertNumberForTextmesh(Globals.RoundToInt(Globals.LerpSine(0.0f, m_nGoldLooted, m_Timer.GetProgress()))));
+                v_TextmeshEXP.SetText("+ " + Globals.GetLocaleNumber(Globals.RoundToInt(Globals.LerpSine(0.0f, m_nExpLooted, m_Timer.GetProgress()))));
+                v_TextmeshGold.SetText("+ " + Globals.GetLocaleNumber(Globals.RoundToInt(Globals.LerpSine(0.0f, m_nGoldLooted, m_Timer.GetProgress()))));
                 if (m_Timer.IsComplete())
                 {
                     m_eAnim = LootPhase.Collect;
@@ -422,10 +422,10 @@ public class LootScreen : MonoBehaviour
         switch (eLoot)
         {
             case LootSourceType.Room:
-                m_nExpLooted = Globals.RoundToInt(RoomTreasure.EXP_BONUS_EXP * m_nExpLooted);
+                m_nExpLooted = Globals.RoundToInt(RoomTreasure.highlightScale * m_nExpLooted);
                 break;
             case LootSourceType.Boss:
-                m_nExpLooted = Globals.RoundToInt(RoomTreasure.COMBAT_BONUS_EXP * m_nExpLooted);
+                m_nExpLooted = Globals.RoundToInt(RoomTreasure.dimAlpha * m_nExpLooted);
                 break;
         }
 
@@ -436,18 +436,18 @@ public class LootScreen : MonoBehaviour
         switch (eLoot)
         {
             case LootSourceType.Fixed:
-                m_nGoldLooted = RandomUtil.VaryInt(50, RoomTreasure.goldPercentage);
+                m_nGoldLooted = RandomUtil.VaryInt(50, RoomTreasure.shakeAmount);
                 break;
             case LootSourceType.Room:
-                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.ShieldLimit, RoomTreasure.goldPercentage);
+                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.ShieldLimit, RoomTreasure.shakeAmount);
                 break;
             case LootSourceType.Boss:
-                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.ComboWindow, RoomTreasure.goldPercentage);
+                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.ComboWindow, RoomTreasure.shakeAmount);
                 break;
         }
         // Every gold roll is then scaled by the same secondary output factor and rounded.
         m_nGoldLooted = Globals.RoundToInt(GameBalance.GetSecondaryOutput() * m_nGoldLooted);
-        GameSession.CurrentSave.GiveGold(m_nGoldLooted, false);
+        GameSession.CurrentSave.AddGold(m_nGoldLooted, false);
 
         m_lItemsToDisplay = new System.Collections.Generic.List<Item>();
         // Drops from group members are only rolled for Fixed loot. Member id 0 is skipped.
@@ -494,7 +494,7 @@ public class LootScreen : MonoBehaviour
             if (arrRandomPotions[p] > 0)
             {
                 m_bHasPotions = true;
-                GameSession.CurrentSave.ModifyPotion((ItemPotion.PotionSize)p, arrRandomPotions[p]);
+                GameSession.CurrentSave.AddPotions((ItemPotion.PotionSize)p, arrRandomPotions[p]);
             }
         }
     }
@@ -510,7 +510,7 @@ public class LootScreen : MonoBehaviour
         GameSession.CurrentSave.GiveExp(m_nExpLooted);
         //Gold looted
         m_nGoldLooted = Globals.RoundToInt(SpecialRaid.MaxAmount * GameBalance.GetSecondaryOutput() * GameBalance.CooldownFrames);
-        GameSession.CurrentSave.GiveGold(m_nGoldLooted, false);
+        GameSession.CurrentSave.AddGold(m_nGoldLooted, false);
 
         m_lItemsToDisplay = new System.Collections.Generic.List<Item>();
         foreach (WeightedItem c in SpecialRaid.Items)

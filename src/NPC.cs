@@ -195,7 +195,7 @@ public class NPC : MonoBehaviour
 
 	private void StateNPCMoving()
 	{
-		m_BehaviorMove.Move(RandomUtil.Range(m_AreaX, m_AreaY), kWalkSpeed);
+		m_BehaviorMove.MoveAtSpeed(RandomUtil.Range(m_AreaX, m_AreaY), kWalkSpeed);
 		m_State = NpcState.Walking;
 		m_TimerInteraction.Play(kWalkingFrameTimer, 0f);
 	}
@@ -224,7 +224,7 @@ public class NPC : MonoBehaviour
 		}
 		else
 		{
-			m_BehaviorMove.Move(iDestinyX, kWalkSpeed);
+			m_BehaviorMove.MoveAtSpeed(iDestinyX, kWalkSpeed);
 		}
 		
 		m_State = NpcState.Walking;
@@ -324,18 +324,18 @@ public class NPC : MonoBehaviour
 			case QuestStatus.Available:
 				// The first-offer speech is used until DialogueSeen is set; after that the ongoing
 				// speech is returned.
-				return DialogueSeen == true ? m_QuestGiver.GetQuestData().pOngoingQuestsSpeech : m_QuestGiver.GetQuestData().pFirstQuestSpeech;
+				return DialogueSeen == true ? m_QuestGiver.GetQuestData().Events : m_QuestGiver.GetQuestData().Encounters;
 			case QuestStatus.TurnIn:
-				return m_QuestGiver.GetQuestData().pCompletedQuestSpeech;
+				return m_QuestGiver.GetQuestData().Hazards;
 			case QuestStatus.InProgress:
-				return m_QuestGiver.GetQuestData().pInProgressQuestSpeech;
+				return m_QuestGiver.GetQuestData().Notes;
 			default:
 				// With no active quest status, an NPC that belongs to the COUNT campaign value
 				// still uses the in-progress speech; others fall back to the quest giver's general
 				// lines.
 				if (m_NPCData.IsInCampaign(CampaignSave.eCampaigns.COUNT) == true)
 				{
-					return m_QuestGiver.GetQuestData().pInProgressQuestSpeech;
+					return m_QuestGiver.GetQuestData().Notes;
 				}
 				
 				return m_QuestGiver.GetDialogueLines();
@@ -349,7 +349,7 @@ public class NPC : MonoBehaviour
 
 	public string GetQuestName()
 	{
-		return m_QuestGiver.GetQuestData().pQuestName;
+		return m_QuestGiver.GetQuestData().Name;
 	}
 
 	public DungeonRegistry.eDungeons GetQuestDungeon()

@@ -76,7 +76,7 @@ public class Overland : ScreenBase
 		HookHeroEvents();
 		n_FloorX = v_ContainerDecoFloor.GetLocalPosition().x;
 
-		if (GameSession.CurrentSave.Boss.GetQuestStatus() == NPC.QuestStatus.TurnIn)
+		if (GameSession.CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.TurnIn)
 		{
 			e_Direction = OverlandDirection.Left;
 		}
@@ -118,7 +118,7 @@ public class Overland : ScreenBase
 			v_ScrollingBackgrounds[i].Pause();
 		}
 
-		v_DestinationTitle.SetText(GameSession.GetCurrentDungeon().GetDungeonData().Title);
+		v_DestinationTitle.SetText(GameSession.GetCurrentDungeon().GetDungeonData().Label);
 		SetupPath();
 
 		if (GameSession.CurrentSave.Events == null)
@@ -207,7 +207,7 @@ public class Overland : ScreenBase
 			bool b_Unique = true;
 			foreach (EventCatalog.eEvents e_Other in v_Picked)
 			{
-				if (EventCatalog.GetEntry(e_Candidate).Category == EventCatalog.GetEntry(e_Other).Category)
+				if (EventCatalog.GetEntry(e_Candidate).Tags.GetFirst() == EventCatalog.GetEntry(e_Other).Tags.GetFirst())
 				{
 					b_Unique = false;
 					break;
@@ -269,12 +269,12 @@ public class Overland : ScreenBase
 
 	private void SetupPath()
 	{
-		v_Path = EventCatalog.GetDungeonPath(GameSession.GetCurrentDungeon().DungeonType);
+		v_Path = EventCatalog.GetDungeonPath(GameSession.GetCurrentDungeon().Dungeon);
 		// Starts at 1 because point 0 is the dungeon position, not a path node. The Space path
 		// hides its first nodes, shown instead by v_ContainerPathSpace.
 		for (int i = 1; i < v_Path.Points.Count; i++)
 		{
-			if (GameSession.GetCurrentDungeon().DungeonType == DungeonRegistry.eDungeons.Space && i < 12)
+			if (GameSession.GetCurrentDungeon().Dungeon == DungeonRegistry.eDungeons.Space && i < 12)
 			{
 				continue;
 			}
@@ -285,7 +285,7 @@ public class Overland : ScreenBase
 		}
 
 		v_MarkerDungeon.SetLocalPosition(v_Path.Points.GetFirst());
-		if (GameSession.GetCurrentDungeon().DungeonType == DungeonRegistry.eDungeons.Space)
+		if (GameSession.GetCurrentDungeon().Dungeon == DungeonRegistry.eDungeons.Space)
 		{
 			v_ContainerPathSpace.Activate();
 			v_MarkerDungeon.Deactivate();
@@ -294,7 +294,7 @@ public class Overland : ScreenBase
 		{
 			v_ContainerPathSpace.Deactivate();
 		}
-		v_MarkerDungeon.SetSprite(t_DungeonSpritePrefix + GameSession.GetCurrentDungeon().DungeonType.ToString());
+		v_MarkerDungeon.SetSprite(t_DungeonSpritePrefix + GameSession.GetCurrentDungeon().Dungeon.ToString());
 
 		// Drops the dungeon point so the list holds only walking nodes. When heading left, it is
 		// reversed so index 0 is always the party's start.
@@ -318,7 +318,7 @@ public class Overland : ScreenBase
 		// is skipped; 14 bounds the dungeon enum.
 		for (DungeonRegistry.eDungeons e_Dungeon = DungeonRegistry.eDungeons.AncientTemple; (int)e_Dungeon < 14; e_Dungeon++)
 		{
-			if (e_Dungeon != GameSession.GetCurrentDungeon().DungeonType && e_Dungeon != DungeonRegistry.eDungeons.Overland)
+			if (e_Dungeon != GameSession.GetCurrentDungeon().Dungeon && e_Dungeon != DungeonRegistry.eDungeons.Overland)
 			{
 				tk2dSprite v_Marker = (Object.Instantiate(v_MarkerDungeon.gameObject) as GameObject).GetComponent<tk2dSprite>();
 				v_Marker.SetParent(v_MarkerDungeon.transform.parent);
@@ -427,7 +427,7 @@ public class Overland : ScreenBase
 		{
 			case OverlandState.Starting:
 				UpdateHeroesMarkerWalking();
-				if (!Heroes.GetFirst().moveBehavior.IsWalking())
+				if (!Heroes.GetFirst().moveBehavior.IsMoving())
 				{
 					l_Walk();
 				}
@@ -467,7 +467,7 @@ public class Overland : ScreenBase
 				break;
 			case OverlandState.Arriving:
 				UpdateHeroesMarkerWalking();
-				if (!Heroes.GetFirst().moveBehavior.IsWalking())
+				if (!Heroes.GetFirst().moveBehavior.IsMoving())
 				{
 					l_LeaveOverland();
 				}
@@ -569,14 +569,14 @@ public class Overland : ScreenBase
 		string t_Reason = string.Empty;
 		if (GameSession.CanEnterWithParty(ref t_Reason))
 		{
-			v_Popup_Inventory.Content.GetText(0).SetText(ScreenBase.LocalizeKey(TextKey.Overland_PopupInventory_Possible));
-			v_Popup_Inventory.Content.GetSlot(1).Activate();
+			v_Popup_Inventory.Content.GetTextMesh(0).SetText(ScreenBase.LocalizeKey(TextKey.Overland_PopupInventory_Possible));
+			v_Popup_Inventory.Content.GetObject(1).Activate();
 			v_Popup_Inventory.SetSlotRaised(2, false);
 		}
 		else
 		{
-			v_Popup_Inventory.Content.GetText(0).SetText(ScreenBase.LocalizeKey(TextKey.Overland_PopupInventory_Impossible));
-			v_Popup_Inventory.Content.GetSlot(1).Deactivate();
+			v_Popup_Inventory.Content.GetTextMesh(0).SetText(ScreenBase.LocalizeKey(TextKey.Overland_PopupInventory_Impossible));
+			v_Popup_Inventory.Content.GetObject(1).Deactivate();
 			v_Popup_Inventory.SetSlotRaised(2, true);
 		}
 		v_Popup_Inventory.Open();

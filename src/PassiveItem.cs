@@ -16,21 +16,21 @@ public class PassiveItem : Item2
     public PassiveItem(ItemPassiveCatalog.eItemPassiveClasses classPassiveItem, float durability)
         : base()
     {
-        this._Item_Type = eItemTypes.Passive;
-        this._Belongs_To_Actor = null;
-        this._Belongs_To_Recipient = this;
-        this._Item_Root = null;
+        this.itemType = eItemTypes.Passive;
+        this.activeItem = null;
+        this.passiveItem = this;
+        this.potion = null;
         this.PassiveClass = classPassiveItem;
         // The catalog data is cached here, so GetData does not look it up on every call.
         this._Class_Passive = ItemPassiveCatalog.GetPassive(PassiveClass);
-        this._Item_Durability = durability;
-        this._Item_Possession_State = Item.eItemPossessionStates.OwnedByPlayer;
+        this.value = durability;
+        this.possessionState = Item.eItemPossessionStates.OwnedByPlayer;
 
         // The random text index is chosen once at creation and saved, so the name stays the same
         // across loads.
         this._Text_Randomized = Extensions.GeneralExtensions.RandomIndex<string>(this.GetData().Texts);
 
-        this._Item_Slots = new int[1]{
+        this.parameters = new int[1]{
             -1
         };
     }
@@ -41,20 +41,20 @@ public class PassiveItem : Item2
     public PassiveItem(EncryptedBinaryReader saveData)
         : base()
     {
-        this._Item_Type = eItemTypes.Passive;
-        this._Belongs_To_Actor = null;
-        this._Belongs_To_Recipient = this;
-        this._Item_Root = null;
+        this.itemType = eItemTypes.Passive;
+        this.activeItem = null;
+        this.passiveItem = this;
+        this.potion = null;
 
-        _Item_Durability = saveData.ReadObscuredFloat();
-        _Item_Possession_State = saveData.ReadEnum<Item.eItemPossessionStates>();
-        this._Item_Slots = new int[1]{
+        value = saveData.ReadObscuredFloat();
+        possessionState = saveData.ReadEnum<Item.eItemPossessionStates>();
+        this.parameters = new int[1]{
             -1
         };
 
-        for (int i = 0; i < this._Item_Slots.Length; i++)
+        for (int i = 0; i < this.parameters.Length; i++)
         {
-            this._Item_Slots[i] = saveData.ReadInt();
+            this.parameters[i] = saveData.ReadInt();
         }
 
         PassiveClass = saveData.ReadEnum<ItemPassiveCatalog.eItemPassiveClasses>();
@@ -81,19 +81,19 @@ public class PassiveItem : Item2
 
     public override void Serialize(EncryptedFileWriter op)
     {
-        op.Write(this._Item_Type);
-        op.Write(this._Item_Durability);
-        op.Write(this._Item_Possession_State);
+        op.Write(this.itemType);
+        op.Write(this.value);
+        op.Write(this.possessionState);
 
-        for (int i = 0; i < this._Item_Slots.Length; i++)
+        for (int i = 0; i < this.parameters.Length; i++)
         {
-            op.Write(_Item_Slots[i]);
+            op.Write(parameters[i]);
         }
 
         op.Write(this.PassiveClass);
         op.Write(this._Text_Randomized);
-        op.Write((PrimaryDungeon != null) ? PrimaryDungeon.Id : Item2.ErrorSaveData);
-        op.Write((SecondaryDungeon != null) ? SecondaryDungeon.Id : Item2.ErrorSaveData);
+        op.Write((PrimaryDungeon != null) ? PrimaryDungeon.Id : Item2.NullValue);
+        op.Write((SecondaryDungeon != null) ? SecondaryDungeon.Id : Item2.NullValue);
     }
 
     public PassiveItemData GetData()

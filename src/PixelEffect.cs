@@ -154,7 +154,7 @@ public class PixelEffect : MonoBehaviour {
             if (p_ShotDelayOverride <= 0f) {
                 p_ShotDelayOverride = p_ShotDelay;
             }
-            v_BehaviorMove.StartMoving(targetX, p_ShotDelayOverride);
+            v_BehaviorMove.MoveTo(targetX, p_ShotDelayOverride);
         }
         else {
             SetState(eEffectStates.Impact, p_Effect, false);
@@ -179,7 +179,7 @@ public class PixelEffect : MonoBehaviour {
             if (p_ShotDelayOverride <= 0f) {
                 p_ShotDelayOverride = p_ShotDelay;
             }
-            v_BehaviorMove.StartMoving(target, p_ShotDelayOverride);
+            v_BehaviorMove.MoveTo(target, p_ShotDelayOverride);
         }
         else {
             SetState(eEffectStates.Impact, p_Effect, false);
@@ -271,7 +271,7 @@ public class PixelEffect : MonoBehaviour {
         }
 
         if (soundName != EffectTypes.eEffectSounds.None) {
-            ScreenBase.AudioControlInstance.PlayOneShot(soundName, false);
+            ScreenBase.AudioControlInstance.PlaySoundEffect(soundName, false);
         }
     }
 

@@ -47,7 +47,7 @@ public class PopupAchievement : Popup
         v_Container_Hero.GetComponentAt<Animation2D>(0).Refresh(true, CharacterHero.GetSpriteName(mClass, Character.eAnimationFrames.Idle1), true);
         v_Container_Hero.GetComponentAt<Animation2D>(0).Play();
         Shadow.GetOrAttach(ScreenBase.Current.v_PrefabManager.v_Prefab_Shadow, v_Container_Hero.GetSprite(0));
-        v_Container_Hero.GetTextMesh(1).SetText(HeroDatabase.GetHero(mClass).Name);
+        v_Container_Hero.GetTextMesh(1).SetText(HeroDatabase.GetHero(mClass).Biography);
         v_Container_Hero.GetTextMesh(2).SetText(StringTable.RaceName(HeroDatabase.GetHero(mClass).Race));
         setup_glitter();
     }

@@ -84,7 +84,7 @@ public class PopupHelp : Popup
                 continue;
             }
 
-            StatusEffectData ss = StatusEffectRegistry.Get(s);
+            StatusEffectData ss = StatusEffectRegistry.GetStatusEffect(s);
             int aTicks = ss.Level;
             // The tick icon and number appear only for effects with a positive Level; the newline
             // is still added so rows stay aligned.

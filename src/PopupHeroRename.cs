@@ -138,7 +138,7 @@ public class PopupHeroRename : Popup
 		if (!CheckNameValid())
 			return;
 		
-		currentHero.GetHeroData().SetName( currentName );
+		currentHero.GetHeroData().SetNickname( currentName );
 			
 		Close(false);
 	}

@@ -52,7 +52,7 @@ public class PopupQuestLog : Popup
 		// Dungeon text keys are assumed consecutive from Dungeon_1 in campaign order; campaign
 		// index 0 is shown as "1".
 		v_Container_QuestLog.GetTextMesh(0).text += Extensions.GeneralExtensions.FormatValue(this, (TextKey)(TextKey.Dungeon_1+(int)GameSession.CurrentSave.CurrentCampaign));
-		v_Container_QuestLog.GetTextMesh(0).text += ")" + "  " + Globals.Quote + GameSession.FindCurrentNpc().GetQuestData().Title + Globals.Quote;
+		v_Container_QuestLog.GetTextMesh(0).text += ")" + "  " + Globals.Quote + GameSession.FindCurrentNpc().GetQuestData().Name + Globals.Quote;
 		v_Container_QuestLog.GetTextMesh(0).Commit();
 		
 		// list
@@ -91,7 +91,7 @@ public class PopupQuestLog : Popup
 				row.GetTextMesh(1).SetText( DungeonRegistry.GetDungeonName( data.Dungeon ) );
 				
 				// Quest titles are truncated to a width of 145 to fit the row.
-				Globals.SetTruncatedText( row.GetTextMesh(2), Globals.Quote + data.GetQuestData().Title + Globals.Quote, 145);
+				Globals.SetTruncatedText( row.GetTextMesh(2), Globals.Quote + data.GetQuestData().Name + Globals.Quote, 145);
 
 				if (GameSession.CurrentSave.Boss != null && i == GameSession.CurrentSave.Rooms.Count - 1)
 					Extensions.GeneralExtensions.SetLocalY( v_MarkerCurrent, Extensions.GeneralExtensions.GetLocalPosition(row).y );

@@ -18,13 +18,13 @@ public class Potion : Item2
     public Potion(ItemPotion.PotionSize size)
         : base()
     {
-        this._Item_Type = eItemTypes.Potion;
-        this._Belongs_To_Actor = null;
-        this._Belongs_To_Recipient = null;
-        this._Item_Root = this;
-        this._Item_Slots = new int[3] { -1, -1, -1 };
-        this._Item_Durability = 1;
-        this._Item_Possession_State = Item.eItemPossessionStates.OwnedByPlayer;
+        this.itemType = eItemTypes.Potion;
+        this.activeItem = null;
+        this.passiveItem = null;
+        this.potion = this;
+        this.parameters = new int[3] { -1, -1, -1 };
+        this.value = 1;
+        this.possessionState = Item.eItemPossessionStates.OwnedByPlayer;
 
         this.Size = size;
         this.Quantity = 0;
@@ -50,7 +50,7 @@ public class Potion : Item2
     /// </summary>
     public override void Serialize(EncryptedFileWriter op)
     {
-        op.Write(this._Item_Type);
+        op.Write(this.itemType);
         op.Write(this.Size);
         op.Write(this.Quantity);
     }

@@ -116,7 +116,7 @@ public class QuestGiver
 
     public int GetStoredNpcLevel()
     {
-        return AchievementManager.FindNpcById(NpcType).GetStoredNpcLevel();
+        return AchievementManager.GetNpcValue(NpcType);
     }
 
     public bool HasNoDialogueText()
@@ -258,7 +258,7 @@ public class QuestGiver
 
         if (IsQuestTextMissing())
         {
-            AchievementManager.FindNpcById(NpcType).AssignQuest();
+            AchievementManager.GetNpcRank(NpcType).Promote();
         }
     }
 

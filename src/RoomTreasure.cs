@@ -143,7 +143,7 @@ public class RoomTreasure : ScreenBase
             v_HeroDisplays[i].ShowHeroWithLabel(hero, string.Empty);
             hero.AttachAnimationBehavior();
             hero.AttachMoveBehavior();
-            hero.DamageFlash.Initialize(hero);
+            hero.DamageFlash.Setup(hero);
         }
 
         // A pending request means this room was saved mid-way. Restoring must run before the type
@@ -209,7 +209,7 @@ public class RoomTreasure : ScreenBase
 
         v_DeathAnimation.InitializeDeath();
         SetupFinish();
-        AudioControlInstance.Reset();
+        AudioControlInstance.PlayDungeonMusic();
 
         UpdateHeroInfo();
         // On restore the state is Idle. It waits one fade before resuming, and the obstacle text
@@ -472,14 +472,14 @@ public class RoomTreasure : ScreenBase
             case RoomState.ApplyingHits:
                 for (int i = 0; i < m_Heroes_AssignedToObstacle.Count; i++)
                 {
-                    m_Heroes_AssignedToObstacle[i].DamageFlash.Tick();
+                    m_Heroes_AssignedToObstacle[i].DamageFlash.UpdateAnimation();
 
                     // The HUD is refreshed only on frames where a flash asks for it, so the shown
                     // HP follows the flash.
-                    if (m_Heroes_AssignedToObstacle[i].DamageFlash.NeedsRefresh)
+                    if (m_Heroes_AssignedToObstacle[i].DamageFlash.IsFinished)
                     {
                         UpdateHeroInfo();
-                        m_Heroes_AssignedToObstacle[i].DamageFlash.NeedsRefresh = false;
+                        m_Heroes_AssignedToObstacle[i].DamageFlash.IsFinished = false;
                     }
                 }
 
@@ -487,7 +487,7 @@ public class RoomTreasure : ScreenBase
                 bool allHeroesDead_Finished = true;
                 for (int i = 0; i < m_Heroes_AssignedToObstacle.Count; i++)
                 {
-                    if (m_Heroes_AssignedToObstacle[i].DamageFlash.IsPlaying())
+                    if (m_Heroes_AssignedToObstacle[i].DamageFlash.IsAnimating())
                     {
                         allHeroesDead_Finished = false;
                         break;
@@ -588,7 +588,7 @@ public class RoomTreasure : ScreenBase
             m_DestroyModeHasHammer = RandomUtil.RollChance(luckChance);
             SaveManager.SaveCollection();
         }
-        GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle).moveBehavior.Walk(m_HERO_Y_POSITIONS[1], m_TIME_HERO_MOVEMENT);
+        GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle).moveBehavior.MoveTo(m_HERO_Y_POSITIONS[1], m_TIME_HERO_MOVEMENT);
         GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle).animationBehavior.PlayAnimation(BehaviorAnimation.eAnimations.LoopWalking, 1, -1f);
         UpdateHeroInfo();
     }
@@ -616,7 +616,7 @@ public class RoomTreasure : ScreenBase
             if (!hero.IsAlive())
                 continue;
             // Each living hero moves to the slot matching its index in Heroes.
-            hero.moveBehavior.Walk(m_HERO_Y_POSITIONS[i], m_TIME_HERO_MOVEMENT);
+            hero.moveBehavior.MoveTo(m_HERO_Y_POSITIONS[i], m_TIME_HERO_MOVEMENT);
             hero.animationBehavior.PlayAnimation(BehaviorAnimation.eAnimations.LoopWalking, 1, -1f);
             m_Heroes_AssignedToObstacle.Add(hero);
         }
@@ -699,7 +699,7 @@ public class RoomTreasure : ScreenBase
         result.DisplayMode = EffectResult.eNumberDisplayModes.Damage;
         result.Value = Globals.RoundToInt(RandomUtil.VaryFloat(m_DAMAGE_IN_PERCENT, m_HP_SPREAD) * GameBalance.SecondaryOutput);
         GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle).TakeDamage(result.Value);
-        GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle).DamageFlash.Show(result, m_PixelEffect);
+        GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle).DamageFlash.ShowDamage(result, m_PixelEffect);
         m_eState = RoomState.ApplyingHits;
         SetHeroMessage(m_TreasureBundle.Description);
     }
@@ -717,7 +717,7 @@ public class RoomTreasure : ScreenBase
             result.DisplayMode = EffectResult.eNumberDisplayModes.Damage;
             result.Value = Globals.RoundToInt(RandomUtil.VaryFloat(m_HEALING_IN_PERCENT, m_HP_SPREAD) * GameBalance.SecondaryOutput);
             m_Heroes_AssignedToObstacle[i].TakeDamage(result.Value);
-            m_Heroes_AssignedToObstacle[i].DamageFlash.Show(result, m_PixelEffect);
+            m_Heroes_AssignedToObstacle[i].DamageFlash.ShowDamage(result, m_PixelEffect);
         }
         m_eState = RoomState.ApplyingHits;
         v_Textmesh_Message.SetText(LocalizeKey(TextKey.TreasureRoom_Destroy_Damage));
@@ -963,7 +963,7 @@ public class RoomTreasure : ScreenBase
             {
                 // Uses Position as an index into v_HeroX, which has the same ordering assumption
                 // as the save.
-                current2.moveBehavior.Walk(v_HeroX[current2.Position], m_TIME_HERO_MOVEMENT);
+                current2.moveBehavior.MoveTo(v_HeroX[current2.Position], m_TIME_HERO_MOVEMENT);
                 current2.animationBehavior.PlayAnimation(BehaviorAnimation.eAnimations.LoopWalking, 1, -1f);
             }
             else

@@ -331,10 +331,10 @@ public abstract class ScreenBase : MonoBehaviour
             }
             if (lShouldBeAdded)
             {
-                switch (GameSession.CurrentSave.Items[i].mType)
+                switch (GameSession.CurrentSave.Items[i].itemType)
                 {
-                    case eItemTypes.Equip:
-                        Items.Add((Item)Item.CreateActive(GameSession.CurrentSave.Items[i].mActiveData));
+                    case eItemTypes.Active:
+                        Items.Add((Item)Item.CreateActive(GameSession.CurrentSave.Items[i].activeItem));
                         Items[Items.Count - 1].GetComponentInChildren<tk2dButton>().ButtonDownEvent += new tk2dButton.ButtonHandlerDelegate(OnItemButtonDown);
                         break;
                     case eItemTypes.Passive:
@@ -404,7 +404,7 @@ public abstract class ScreenBase : MonoBehaviour
                     if (Heroes[i].activeItems[j] == iItem)
                     {
                         Heroes[i].activeItems[j] = null;
-                        GameSession.CurrentSave.Heroes[i].activeItems[j] = null;
+                        GameSession.CurrentSave.Heroes[i]._activeItems[j] = null;
                     }
                 }
                 for (int j = 0; j < Heroes[i].passiveItems.Length; j++)
@@ -412,7 +412,7 @@ public abstract class ScreenBase : MonoBehaviour
                     if (Heroes[i].passiveItems[j] == iItem)
                     {
                         Heroes[i].passiveItems[j] = null;
-                        GameSession.CurrentSave.Heroes[i].passiveItems[j] = null;
+                        GameSession.CurrentSave.Heroes[i]._passiveItems[j] = null;
                     }
                 }
             }

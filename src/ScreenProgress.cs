@@ -71,7 +71,7 @@ public class ScreenProgress : ScreenBase
 			
 			// Campaign profiles are looked up by place name with a 1-based suffix, so index 0 maps
 			// to CampaignPlace + "1".
-			container.GetTextMesh( 0 ).SetText( NpcRegistry.FindProfileByPlace( NpcRegistry.CampaignPlace + (i+1).ToString() ).GetDialogue( 1 ).Text );
+			container.GetTextMesh( 0 ).SetText( NpcRegistry.FindProfileByPlace( NpcRegistry.CampaignPlace + (i+1).ToString() ).GetQuest(1).Name );
 			container.GetTextMesh( 1 ).SetText( stats.GetSecondCount().ToString() );
 			container.GetTextMesh( 2 ).SetText( stats.GetFirstCount().ToString() );
 			container.GetTextMesh( 3 ).SetText( NpcRegistry.FindProfileByPlace( NpcRegistry.CampaignPlace + (i+1).ToString() ).Name );

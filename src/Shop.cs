@@ -86,7 +86,7 @@ public class Shop : MonoBehaviour
 	{
 		l_ScreenBase = ScreenBase.Current;
 		// Keep the current back button so CloseScreen can hand it back when the shop closes.
-		l_ScreenButtonBuySells = l_ScreenBase.InputController.GetBackButton();
+		l_ScreenButtonBuySells = l_ScreenBase.InputController.GetFocusedButton();
 
 		// this screen has no animations. It pops in
 		GeneralExtensions.SetLocalPosition(this, 160f, 120f);
@@ -148,7 +148,7 @@ public class Shop : MonoBehaviour
 		// back to null.
 		pActiveShop = this.transform;
 		ScreenBase.RefreshUiElements();
-		l_ScreenBase.InputController.SetBackButton(v_ButtonClose);
+		l_ScreenBase.InputController.SetFocusedButton(v_ButtonClose);
 	}
 	
 
@@ -183,7 +183,7 @@ public class Shop : MonoBehaviour
 		GeneralExtensions.Deactivate(this);
 
 		pActiveShop = null;
-		l_ScreenBase.InputController.SetBackButton(l_ScreenButtonBuySells);
+		l_ScreenBase.InputController.SetFocusedButton(l_ScreenButtonBuySells);
 	}
 
 	// called from Open
@@ -255,10 +255,10 @@ public class Shop : MonoBehaviour
 	
 		for (int i = 0; i < initialStock.Count; i++) 
 		{
-			switch (initialStock[i].Type)
+			switch (initialStock[i].itemType)
 			{
-			case eItemTypes.Consumable:
-				shopStock.Add(Item.CreateActive(initialStock[i].Ident));
+			case eItemTypes.Active:
+				shopStock.Add(Item.CreateActive(initialStock[i].activeItem));
 				shopStock[i].GetComponentInChildren<tk2dButton>().ButtonDownEvent += ButtonHandlerDelegate;
 
 				GeneralExtensions.SetParent(shopStock[i], v_Container_ShopStock);
@@ -294,7 +294,7 @@ public class Shop : MonoBehaviour
 			}
 		}
 
-		v_Textmesh_GoldCurrent.SetText(Globals.mGetStringFromValue(GameSession.CurrentSave.GetMoney()));
+		v_Textmesh_GoldCurrent.SetText(Globals.GetLocaleNumber(GameSession.CurrentSave.GetGold()));
 		v_ShopStockCount.SetText(GeneralExtensions.FormatValue(this, TextKey.Shop_StockedItems) + ": " + l_ShopStock.Count.ToString());
 
 		v_BackpackCount.text = GeneralExtensions.FormatValue(this, TextKey.Shop_Backpack);
@@ -355,14 +355,14 @@ public class Shop : MonoBehaviour
 		if (l_ActiveItem != null)
 		{
 
-			v_Textmesh_GoldItem.SetText(Globals.mGetStringFromValue(l_ActiveItem.GetPrice()));
+			v_Textmesh_GoldItem.SetText(Globals.GetLocaleNumber(l_ActiveItem.GetPrice()));
 			GeneralExtensions.Activate(v_ButtonBuySell);
 
 			if (IsInShopStock(l_ActiveItem))
 			{
 				// The Buy button is still shown when the item costs too much, but it is disabled
 				// and the price is shown in red.
-				if (GameSession.CurrentSave.GetMoney() >= l_ActiveItem.GetPrice())
+				if (GameSession.CurrentSave.GetGold() >= l_ActiveItem.GetPrice())
 				{
 					GeneralExtensions.SetButtonEnabled(v_ButtonBuySell, true, true);
 					v_Textmesh_GoldItem.SetColor(Color.white);
@@ -418,7 +418,7 @@ public class Shop : MonoBehaviour
 		int price = l_ActiveItem.GetPrice();
 
 		// increase money amount
-		GameSession.CurrentSave.IncreaseMoneyAmount(price, true);
+		GameSession.CurrentSave.AddGold(price, true);
 
 		// add item data to initial stock, so when you reopen the shop this item will be there.
 		l_InitialShopStock.Add(l_ActiveItem.GetData());
@@ -452,13 +452,13 @@ public class Shop : MonoBehaviour
 
 		// Checked again here even though the button is disabled when gold is short, because
 		// BuyItem may be reached through EventButtonBuySell either way.
-		if (GameSession.CurrentSave.GetMoney() < price)
+		if (GameSession.CurrentSave.GetGold() < price)
 		{
 			return;
 		}
 
 
-		GameSession.CurrentSave.DecreaseMoneyAmount(price);
+		GameSession.CurrentSave.SpendGold(price);
 
 		// The item data goes into the save and the item object goes into the backpack list, so the
 		// two stay in step.
@@ -467,10 +467,10 @@ public class Shop : MonoBehaviour
 		l_ScreenBase.Items.Add(l_ActiveItem);
 
 		// count items bought from the shop
-		if (l_ActiveItem.GetData().Possession == Item.eItemPossessionStates.OwnedByShop)
+		if (l_ActiveItem.GetData().possessionState == Item.eItemPossessionStates.OwnedByShop)
 		{
-			GameSession.CurrentSave.TotalItemsBought++;
-			l_ActiveItem.GetData().Possession = Item.eItemPossessionStates.JustBoughtFromShop;
+			GameSession.CurrentSave.Turns++;
+			l_ActiveItem.GetData().possessionState = Item.eItemPossessionStates.JustBoughtFromShop;
 		}
 
 		// Removing the data from the initial stock keeps the item from appearing again the next
@@ -524,7 +524,7 @@ public class Shop : MonoBehaviour
 
 		switch (l_ActiveItem.GetItemType())
 		{
-		case eItemTypes.Consumable:
+		case eItemTypes.Active:
 		case eItemTypes.Potion:
 			v_DisplayItemActive.ShowItem(l_ActiveItem, l_ActiveHero, ItemDisplay.eDisplayModes.eComplete);
 			break;

@@ -149,20 +149,20 @@ public class SpeechBubble : MonoBehaviour
 
     public void PlayTavernIdle()
     {
-        ShowText(v_Hero.GetText(HeroDatabase.eHeroTexts.TavernIdle), DefaultDuration, ZeroDelay);
+        ShowText(v_Hero.GetRandomTextFromArray(HeroDatabase.eHeroTexts.TavernIdle), DefaultDuration, ZeroDelay);
     }
     public void PlayTavernHired()
     {
-        ShowText(v_Hero.GetText(HeroDatabase.eHeroTexts.TavernHired), UnitDuration, ZeroDelay);
+        ShowText(v_Hero.GetRandomTextFromArray(HeroDatabase.eHeroTexts.TavernHired), UnitDuration, ZeroDelay);
     }
     public void PlayTavernRejected()
     {
-        ShowText(v_Hero.GetText(HeroDatabase.eHeroTexts.TavernRejected), UnitDuration, ZeroDelay);
+        ShowText(v_Hero.GetRandomTextFromArray(HeroDatabase.eHeroTexts.TavernRejected), UnitDuration, ZeroDelay);
     }
 
     public void PlayTownIdle()
     {
-        ShowText(v_Hero.GetText(HeroDatabase.eHeroTexts.TownIdle), DefaultDuration, ZeroDelay);
+        ShowText(v_Hero.GetRandomTextFromArray(HeroDatabase.eHeroTexts.TownIdle), DefaultDuration, ZeroDelay);
     }
 
 	public void ShowNpcText(NPC a_NPC, float a_WaitTime = ZeroDelay)
@@ -191,7 +191,7 @@ public class SpeechBubble : MonoBehaviour
                 lCharacter.v_SpeechBubble.StartHiding();
             }
         }
-        ShowText(v_Hero.GetText(a_SpecificText), a_ShowTime, a_WaitTime);
+        ShowText(v_Hero.GetRandomTextFromArray(a_SpecificText), a_ShowTime, a_WaitTime);
         return true;
     }
 

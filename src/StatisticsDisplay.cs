@@ -50,7 +50,7 @@ public class StatisticsDisplay : MonoBehaviour
 				s_Stat += ItemActiveDatabase.GetDisplayName(v_Item);
 			else s_Stat += ItemActiveDatabase.GetActiveName(v_Item);
 
-			s_Stat += " (" + Globals.Format_Number(v_Stats.WeaponLevel) + " " +
+			s_Stat += " (" + Globals.GetLocaleNumber(v_Stats.WeaponLevel) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		}
 		else
@@ -62,7 +62,7 @@ public class StatisticsDisplay : MonoBehaviour
 
 		s_Stat = Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_FavoriteSkill, true);
 		if (v_Stats.ArmorLevel >= 0)
-			s_Stat += ItemActiveDatabase.GetActiveName(v_Stats.Armor) + " (" + Globals.Format_Number(v_Stats.ArmorLevel) + " " +
+			s_Stat += ItemActiveDatabase.GetActiveName(v_Stats.Armor) + " (" + Globals.GetLocaleNumber(v_Stats.ArmorLevel) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		else s_Stat += "-";
 
@@ -74,7 +74,7 @@ public class StatisticsDisplay : MonoBehaviour
 		if (v_Stats.StatusDuration >= 0)
 			s_Stat += AccentTable.GetUpperIToThornAccent(v_Stats.Status) + " " +
 			          StatusEffectRegistry.GetStatusEffectName(v_Stats.Status) + " (" +
-			          Globals.Format_Number(v_Stats.StatusDuration) + " " +
+			          Globals.GetLocaleNumber(v_Stats.StatusDuration) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		else s_Stat += "-";
 
@@ -85,7 +85,7 @@ public class StatisticsDisplay : MonoBehaviour
 		if (v_Stats.SecondaryStatusDuration >= 0)
 			s_Stat += AccentTable.GetUpperIToThornAccent(v_Stats.SecondaryStatus) + " " +
 			          StatusEffectRegistry.GetStatusEffectName(v_Stats.SecondaryStatus) + " (" +
-			          Globals.Format_Number(v_Stats.SecondaryStatusDuration) + " " +
+			          Globals.GetLocaleNumber(v_Stats.SecondaryStatusDuration) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		else s_Stat += "-";
 

@@ -84,7 +84,7 @@ public abstract class StatusEffect
 
 	public virtual void Initialize(Character newTarget, eStatusEffects type, EncryptedBinaryReader reader)
 	{
-		data = StatusEffectRegistry.Get(type);
+		data = StatusEffectRegistry.GetStatusEffect(type);
 		target = newTarget;
 		if (reader == null)
 		{

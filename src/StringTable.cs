@@ -34,11 +34,11 @@ public static class StringTable {
   }
   public static void Load(EncryptedBinaryReader reader) {
     strings = new System.Collections.Generic.List<string>();
-    // Fills exactly 289 slots, so the file must hold 289 strings in TextKey order.
-    for (int i = 0; i < 289; i++) {
+    // Fills one slot per TextKey, so the file must hold that many strings in TextKey order.
+    for (int i = 0; i < (int)TextKey.COUNT; i++) {
       strings.Add(string.Empty);
     }
-    for (int j = 0; j < 289; j++) {
+    for (int j = 0; j < (int)TextKey.COUNT; j++) {
       strings[j] = SaveManager.ReadLocalizedString(reader);
     }
   }

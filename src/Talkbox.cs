@@ -93,7 +93,7 @@ public class Talkbox : MonoBehaviour
     {
         GeneralExtensions.Activate(this);
         GeneralExtensions.Activate(v_Selector);
-        ScreenBase.Current.InputController.AttachScreenSelect(v_Selector);
+        ScreenBase.Current.InputController.SetFocusedButton(v_Selector);
         GeneralExtensions.Deactivate(v_ButtonsOptions);
     }
 
@@ -118,21 +118,21 @@ public class Talkbox : MonoBehaviour
                 // Only Npc and Story fill the line list here.
                 m_ltTalkList = m_npcTalkingNPC.GetDialogueLines();
 
-                int iCurLevel = m_npcTalkingNPC.GetQuestGiver().GetCurLevel();
+                int iCurLevel = m_npcTalkingNPC.GetQuestGiver().GetNpcIndex();
                 // The frame list is the current level, or "current,next" when the NPC was made
                 // happier. For example, level 3 rising to 4 gives "3,4", so the badge shows both
                 // levels.
                 v_NPC_Level_Icon.v_Frames = iCurLevel.ToString();
                 if (NPCMadeHappierTonight())
                 {
-                    int iNextLevel = m_npcTalkingNPC.GetQuestGiver().GetNextLevel();
+                    int iNextLevel = AchievementManager.GetNpcRank(m_npcTalkingNPC.GetQuestGiver().NpcType).GetNextRank();
                     v_NPC_Level_Icon.v_Frames += "," + iNextLevel.ToString();
                 }
                 v_NPC_Level_Icon.Refresh(true, string.Empty, false);
                 v_NPC_Level_Icon.Play();
                 break;
             case SpeakerKind.Story:
-                m_ltTalkList        = m_npcTalkingNPC.GetNpcData().StoryLines;
+                m_ltTalkList        = m_npcTalkingNPC.GetNpcData().Farewells;
                 break;
         }
 
@@ -408,7 +408,7 @@ public class Talkbox : MonoBehaviour
         // one.
         if (m_npcTalkingNPC != null && m_npcTalkingNPC.HasQuestProgress() && m_npcTalkingNPC.GetQuestStatus() == NPC.QuestStatus.InProgress)
         {
-            return m_npcTalkingNPC.GetQuestGiver().GetNextLevel() > m_npcTalkingNPC.GetQuestGiver().GetCurLevel();
+            return AchievementManager.GetNpcRank(m_npcTalkingNPC.GetQuestGiver().NpcType).GetNextRank() > m_npcTalkingNPC.GetQuestGiver().GetNpcIndex();
         }
         return false;
     }

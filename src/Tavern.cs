@@ -222,7 +222,7 @@ public class Tavern : ScreenBase {
             tavernHeroes[i].MoveTo(
                 partyPositionsX[i],
                 BehaviorTavernHero.Side.Left);
-            hero.DamageFlash.Initialize(hero);
+            hero.DamageFlash.Setup(hero);
             hero.SetBreakStunnedItemVisible(false);
             hero.SetPassiveItemsVisible(false);
             hero.AttachAnimationBehavior();
@@ -569,21 +569,20 @@ public class Tavern : ScreenBase {
         v_Popup_Textmeshs[1].text = hero.GetSubtitle();
         v_Popup_Textmeshs[2].text = hero.GetTitle();
         v_Popup_Textmeshs[3].text = string.Empty;
-        // The label is passed through ApplyGenderForms with the hero's gender, then the threshold
-        // is written as, for example, "(5+)".
-        for (int i = 0; i < hero.GetHeroData().traits.Length; i++) {
+        // The label is passed through ApplyGenderForms with the hero's gender, then the attribute
+        // it raises is written as, for example, "(STR+)".
+        for (int i = 0; i < hero.GetHeroData()._attributeEntries.Length; i++) {
             v_Popup_Textmeshs[3].text +=
-                GermanGrammar.ApplyGenderForms(hero.GetHeroData().traits[i].label, hero.GetGender());
+                GermanGrammar.ApplyGenderForms(hero.GetHeroData()._attributeEntries[i].Value, hero.GetGender());
             v_Popup_Textmeshs[3].text +=
                 " (" + hero.GetHeroData()
-                    .traits[i].threshold +
+                    ._attributeEntries[i].Attribute +
                 "+) ";
             v_Popup_Textmeshs[3].text += "\n";
         }
 
-        for (int i = 0; i < hero.GetHeroData().tags.Length; i++) {
-            v_Popup_Textmeshs[3].text += hero.GetHeroData()
-                .tags[i] + " ";
+        for (int i = 0; i < hero.GetHeroData()._templates.Length; i++) {
+            v_Popup_Textmeshs[3].text += hero.GetHeroData()._templates[i] + " ";
         }
 
         for (int i = 0; i < v_Popup_Textmeshs_Attributes.Length; i++) {
@@ -610,7 +609,7 @@ public class Tavern : ScreenBase {
             hero.skills[i].SetParent(v_Popup_HeroInfo);
             hero.skills[i].SetLocalPosition(v_HeroSkillsPopupPositions[i]);
             hero.skills[i].Activate();
-            v_TextmeshHeroSkillNames[i].text = hero.skills[i].GetName(true);
+            v_TextmeshHeroSkillNames[i].text = hero.skills[i].GetName();
             v_TextmeshHeroSkillNames[i].Commit();
         }
 
@@ -647,13 +646,13 @@ public class Tavern : ScreenBase {
             }
 
             if (result == 0) {
-                result = p2.GetHeroData().experience.CompareTo(
-                    p1.GetHeroData().experience);
+                result = p2.GetHeroData().currentExp.CompareTo(
+                    p1.GetHeroData().currentExp);
             }
 
             if (result == 0) {
-                result = p2.GetHeroData().classId.CompareTo(
-                    p1.GetHeroData().classId);
+                result = p2.GetHeroData()._class.CompareTo(
+                    p1.GetHeroData()._class);
             }
 
             return result;
@@ -811,10 +810,10 @@ public class Tavern : ScreenBase {
         v_Button_Help.Activate();
         v_Selector_Band.Activate();
         v_Container_InterfaceHeroSelection.Deactivate();
-        v_Textmesh_Gold.SetText(Globals.FormatNumber(GameSession.CurrentSave.GetGold()));
+        v_Textmesh_Gold.SetText(Globals.GetLocaleNumber(GameSession.CurrentSave.GetGold()));
         v_Textmesh_DrinkCount.SetText(
             LocalizeKey(TextKey.Graveyard_Stat_Drinks) + ":\n" +
-            Globals.FormatNumber(GameSession.CurrentSave.GetTotalTallies()));
+            Globals.GetLocaleNumber(GameSession.CurrentSave.GetTotalTallies()));
         for (int i = 0; i < 4; i++) {
             // Each button label is built from consecutive keys starting at GUI_TV_D_0, followed by
             // the price. Buttons the player cannot afford are red and disabled.

@@ -174,7 +174,7 @@ public class Temple : ScreenBase
 			hero.AttachAnimationBehavior();
 			hero.AttachMoveBehavior();
 
-			hero.moveBehavior.WalkTo
+			hero.moveBehavior.MoveAtSpeed
 			(
 				HeroTargetX + HeroOffsets[a],
 				HeroWalkLimit
@@ -249,7 +249,7 @@ public class Temple : ScreenBase
 				bool arrived = true;
 				for(uint a = 0; a < Heroes.Length; a++)
 				{
-					if(Heroes[a].moveBehavior.IsWalking())
+					if(Heroes[a].moveBehavior.IsMoving())
 					{
 						arrived = false;
 						break;
@@ -269,7 +269,7 @@ public class Temple : ScreenBase
 				bool left = true;
 				for(uint a = 0; a < Heroes.Length; a++)
 				{
-					if(Heroes[a].moveBehavior.IsWalking())
+					if(Heroes[a].moveBehavior.IsMoving())
 					{
 						left = false;
 						break;
@@ -450,7 +450,7 @@ public class Temple : ScreenBase
 				int health = GameBalance.GetScaledSecondary(Heroes[a]);
 				// The revive cost is the hero's scaled secondary value. It turns red and the
 				// button is disabled when gold falls short.
-				v_ReviveCosts[b].SetText(Globals.FormatNumber(health));
+				v_ReviveCosts[b].SetText(Globals.GetLocaleNumber(health));
 				if(GameSession.CurrentSave.GetGold() >= health)
 				{
 					v_ReviveCosts[b].SetColor(Color.white);
@@ -473,7 +473,7 @@ public class Temple : ScreenBase
 
 		v_Textmesh_Gold.SetText
 		(
-			Globals.FormatNumber
+			Globals.GetLocaleNumber
 			(
 				GameSession.CurrentSave.GetGold()
 			)
@@ -491,7 +491,7 @@ public class Temple : ScreenBase
 
 		v_PotionShop_Gold.SetText
 		(
-			Globals.FormatNumber
+			Globals.GetLocaleNumber
 			(
 				GameSession.CurrentSave.GetGold()
 			)
@@ -502,8 +502,8 @@ public class Temple : ScreenBase
 
 		v_PotionShop_NameSmall	.SetText(ScreenBase.LocalizeKey(TextKey.Potion_Name_Small));
 		v_PotionShop_NameBig	.SetText(ScreenBase.LocalizeKey(TextKey.Potion_Name_Big));
-		v_PotionShop_CostSmall	.SetText(Globals.FormatNumber(GameBalance.GetPotionScaled(ItemPotion.PotionSize.Small)));
-		v_PotionShop_CostBig	.SetText(Globals.FormatNumber(GameBalance.GetPotionScaled(ItemPotion.PotionSize.Big)));
+		v_PotionShop_CostSmall	.SetText(Globals.GetLocaleNumber(GameBalance.GetPotionScaled(ItemPotion.PotionSize.Small)));
+		v_PotionShop_CostBig	.SetText(Globals.GetLocaleNumber(GameBalance.GetPotionScaled(ItemPotion.PotionSize.Big)));
 
 		if(GameSession.CurrentSave.GetGold() >= GameBalance.GetPotionScaled(ItemPotion.PotionSize.Small))
 		{
@@ -559,7 +559,7 @@ public class Temple : ScreenBase
 			hero.animationBehavior.SetFacing(eDirections.Left);
 
 			// Walks each hero back to its own start X, reversing the entry walk.
-			hero.moveBehavior.WalkTo
+			hero.moveBehavior.MoveAtSpeed
 			(
 				HeroStartX + HeroOffsets[a],
 				HeroWalkLimit
@@ -688,7 +688,7 @@ public class Temple : ScreenBase
 			if(GameSession.CurrentSave.GetGold() >= health)
 			{
 				GameSession.CurrentSave.SpendGold(health);
-				GameSession.CurrentSave.RevivalCount++;
+				GameSession.CurrentSave.Ambushes++;
 				
 				hero.ResetHealth2();
 

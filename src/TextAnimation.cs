@@ -41,7 +41,7 @@ public class TextAnimation : MonoBehaviour
             else
             {
                 UpdateText();
-                ScreenBase.AudioControlInstance.PlayDialogVoice(v_Gender);
+                ScreenBase.AudioControlInstance.PlaySpeak(v_Gender);
             }
         }
     }

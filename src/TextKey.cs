@@ -300,8 +300,26 @@ public enum TextKey
 	Credits_Selrania1,
 	Credits_Selrania2,
 	Credits_Closing,
+	// Numbered runs: callers add an index to the first key of each run.
+	Graveyard_Quest0,
+	Graveyard_Quest1,
+	Graveyard_Quest2,
+	Dungeon_1,
+	Dungeon_2,
+	Dungeon_3,
+	GUI_TV_D_0,
+	GUI_TV_D_1,
+	GUI_TV_D_2,
+	GUI_TV_D_3,
+	Tavern_BarkeeperChatter0,
+	Tavern_BarkeeperChatter1,
+	Tavern_BandChatter0,
+	Tavern_BandChatter1,
+	GUI_TM_B_Campaign1,
+	GUI_TM_B_Campaign2,
+	GUI_TM_B_Campaign3,
 	/// <summary>
-	/// Equals the number of keys (289) only while it stays last. Add new keys above it.
+	/// Equals the number of keys (306) only while it stays last. Add new keys above it.
 	/// </summary>
 	COUNT
 }

@@ -396,7 +396,7 @@ public class TitleMenu : ScreenBase
 		{
 			// Requires at least 3 entries in v_Campaigns, each with objects 0 to 3. The profile is
 			// looked up by place name with the 1-based campaign number appended.
-			v_Campaigns[m].v_Objects[1].GetComponent<tk2dTextMesh>().SetText(NpcRegistry.FindProfileByPlace(NpcRegistry.CampaignPlace + (m+1).ToString()).GetEntry(1).Text);
+			v_Campaigns[m].v_Objects[1].GetComponent<tk2dTextMesh>().SetText(NpcRegistry.FindProfileByPlace(NpcRegistry.CampaignPlace + (m+1).ToString()).GetQuest(1).Name);
 			
 			// set text to campaign topoint
 			tk2dButton			button			= v_Campaigns[m].v_Objects[2].GetComponent<tk2dButton>();
@@ -560,7 +560,7 @@ public class TitleMenu : ScreenBase
 	public override void EventButtonPause()
 	{
 		p_BackToSplashscreen		= true;
-		v_Popup_Pause.HandleToggle();
+		v_Popup_Pause.OpenFromOptions();
 	}
 	/// <summary>
 	/// credit button pressed

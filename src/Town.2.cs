@@ -169,14 +169,9 @@ public class Town : ScreenBase
 
 		if (PendingRequest != null)
 		{
-			// An entrance door index below 11 starts the street at that door's x; any higher index
-			// starts it at the request's exit door.
-			if (PendingRequest.EntranceDoor < 11)
-			{
-				ScrollPosition = PendingRequest.GetEntranceDoorX();
-			} else { 
-				ScrollPosition = PendingRequest.GetExitDoorX();
-			}
+			// A continued save reads back what SyncTownState wrote: the scroll position first, then
+			// each NPC's x in InitNPCs.
+			ScrollPosition = PendingRequest.ReadInt();
 		} else if (PendingBuilding != BuildingType.COUNT){
 			// A pending building is consumed here, so it affects only the next build of this
 			// screen.
@@ -367,7 +362,7 @@ public class Town : ScreenBase
 		q.SetParent(v_ContainerNPCs);
 		// Index 0 is spawned at the blacksmith building x (494) and hidden, so it only serves as a
 		// list entry.
-		q.SetLocalPosition(Pf_BUILDINGX, 0f, -30f);
+		q.SetLocalPosition(PendingRequest != null ? PendingRequest.ReadInt() : Pf_BUILDINGX, 0f, -30f);
 		q.Initialize(GameSession.CurrentSave.Reinforcements.GetFirst<QuestGiver>(), false, 0f, 0f);
 		q.FaceDirection(eDirections.Left);
 		q.HideVisuals();
@@ -387,16 +382,11 @@ public class Town : ScreenBase
 
 			float num = Pf_LASTNPCX + a_step * (0.5f + (i3 - 1));
 			float input = num;
-			// After a dungeon request, every walker starts at the door x and then roams back into
-			// its own range.
+			// A continued save puts every walker back at its saved x, from where it roams in its
+			// own range.
 			if (PendingRequest != null)
 			{
-				if (PendingRequest.EntranceDoor < 11)
-				{
-					input = PendingRequest.GetEntranceDoorX();
-				} else { 
-					input = PendingRequest.GetExitDoorX();
-				}
+				input = PendingRequest.ReadInt();
 			}
 
 			// The z offset of -4 per NPC sets a fixed draw order for overlapping townsfolk.
@@ -852,7 +842,7 @@ public class Town : ScreenBase
 			Pv_NPC_Talking.DialogueSeen = false;
 			if(Pv_NPC_Talking == GetPlayerQuestNPC())
 			{
-				if (Pv_NPC_Talking.GetNpcData().IsBeatenGame(CampaignSave.eCampaigns.COUNT))
+				if (Pv_NPC_Talking.GetNpcData().IsInCampaign(CampaignSave.eCampaigns.COUNT))
 				{
 					AchievementManager.ProcessEventB();
 				}
@@ -931,7 +921,7 @@ public class Town : ScreenBase
 		ScreenBase.AudioControlInstance.PlayMenuSound(AudioControl.eSoundsMenu.QuestAccepted);
 		ScreenBase.RefreshUiElements();
 		v_Textmesh_QuestAcceptedQuestName.SetText(Globals.Quote + Pv_NPC_Talking.GetQuestName() + Globals.Quote);
-		v_Textmesh_QuestAcceptedDungeonName.SetText(GameSession.GetCurrentDungeon().GetNpcData().DungeonName);
+		v_Textmesh_QuestAcceptedDungeonName.SetText(GameSession.GetCurrentDungeon().GetDungeonData().Label);
 
 		SaveManager.SaveScores();
 	}
@@ -965,7 +955,7 @@ public class Town : ScreenBase
 				v_Textmesh_LeaveTownDestination.SetText(string.Empty);
 			} else { 
 				v_Textmesh_LeaveTownText.SetText(ScreenBase.LocalizeKey(TextKey.Town_PopupLeave_ToDestination));
-				v_Textmesh_LeaveTownDestination.SetText(GameSession.GetCurrentDungeon().GetNpcData().DungeonName);
+				v_Textmesh_LeaveTownDestination.SetText(GameSession.GetCurrentDungeon().GetDungeonData().Label);
 				deactivateSwitch = true;
 			}
 		}
@@ -1074,13 +1064,13 @@ public class Town : ScreenBase
 		{
 			return;
 		}
-		if (InputHandler.GetPressedButton(false) == v_Button_CtrlInp_MoveLeft)
+		if (ScreenBase.Current.InputController.GetPressedButton(false) == v_Button_CtrlInp_MoveLeft)
 		{
 			if (this.P_PlayerTargetX > Town.Pf_CTRLINPX)
 			{
 				this.SetEvaluateNewQuestTargetCheck(Town.Pf_CTRLINPX);
 			}
-		} else if (InputHandler.GetPressedButton(false) == v_Button_CtrlInp_MoveRight)
+		} else if (ScreenBase.Current.InputController.GetPressedButton(false) == v_Button_CtrlInp_MoveRight)
 		{
 			if (this.P_PlayerTargetX < Town.Pf_WALKZONE)
 			{

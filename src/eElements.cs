@@ -7,5 +7,9 @@ public enum eElements
 	Phoenix,
 	Griffon,
 	Wyrm,
-	Leviathan
+	Leviathan,
+	/// <summary>
+	/// An attack outside the element cycle: no relation, a multiplier of 1.
+	/// </summary>
+	Special
 }

@@ -6,5 +6,6 @@ public enum eItemPassiveTypes
 	/// <summary>
 	/// COUNT is 3, the number of passive types above it.
 	/// </summary>
-	COUNT
+	COUNT,
+	None
 }
