@@ -19,7 +19,6 @@ public enum DamageCategory
 	Pierce,
 	Random,
 	Single,
-	SingleTarget,
 	RandomOfTwo,
 	RandomOfThree,
 	FrontPair,
@@ -47,5 +46,9 @@ public enum DamageCategory
 	// Encounter kinds that are not regular encounters.
 	Boss,
 	Elite,
-	Ambush
+	Ambush,
+	/// <summary>
+	/// An enemy attack on one hero; EnemyTargetSelector treats it as the default category.
+	/// </summary>
+	SingleTarget = None
 }

@@ -17,14 +17,20 @@ namespace UnityEngine
 	{
 		private readonly Color[] m_Pixels;
 		private readonly int m_Width;
+		private readonly int m_Height;
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_Width = width;
+			m_Height = height;
 			m_Pixels = new Color[width * height];
 		}
 
-		public void SetPixel(int x, int y, Color color) { m_Pixels[y * m_Width + x] = color; }
+		/// <summary>Coordinates outside the texture repeat, as with the engine's default wrap mode.</summary>
+		public void SetPixel(int x, int y, Color color)
+		{
+			m_Pixels[(y % m_Height) * m_Width + (x % m_Width)] = color;
+		}
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 	}
 

@@ -22,11 +22,8 @@ public static class TestScene
 		prefabs.v_Prefab_ItemPassive.AddComponent<ItemPassive>();
 		prefabs.v_Prefab_ItemPotion = Item(library, "ItemPotion", "Sprite", "IndicatorCount");
 		prefabs.v_Prefab_ItemPotion.AddComponent<ItemPotion>();
-		prefabs.v_Prefab_Effect = Child(library, "Effect");
-		prefabs.v_Prefab_Effect.AddComponent<tk2dSprite>();
-		prefabs.v_Prefab_Effect.AddComponent<Animation2D>();
-		prefabs.v_Prefab_Effect.AddComponent<BehaviorMove>();
-		prefabs.v_Prefab_Effect.AddComponent<PixelEffect>();
+		prefabs.v_Prefab_Effect = Widget(library, "Effect");
+		Placeholders.Fill(prefabs.v_Prefab_Effect.AddComponent<PixelEffect>());
 		GameObject audio = Child(library, "AudioControl");
 		Placeholders.Fill(audio.AddComponent<AudioControl>());
 		prefabs.v_Prefab_AudioControl = audio;
@@ -71,6 +68,8 @@ public static class TestScene
 
 	static DamageAnimation Flash(GameObject character)
 	{
+		// the shadow the death animation hides
+		Widget(character, Shadow.AnimatedShadowName);
 		GameObject flash = Child(character, "DamageFlash");
 		DamageAnimation animation = flash.AddComponent<DamageAnimation>();
 		animation.v_Container = Child(flash, "Container").transform;
