@@ -20,6 +20,10 @@ public static class TestGame
 		foreach (string file in Directory.GetFiles(SaveFolder))
 			File.Delete(file);
 		Engine.Clear();
+		Engine.LevelLoader = null;
+		Popup.ClearOpenPopups();
+		tk2dButton.pAllButtonsBlocked = false;
+		ScreenBase.AudioControlInstance = null;
 		GameSettings.Initialize();
 		SaveManager.Initialize();
 		GameSession.ClearSave();

@@ -31,6 +31,9 @@ public static class TestScene
 		prefabs.v_Prefab_Fading.AddComponent<Fading>();
 		prefabs.v_Prefab_ControllerCursor = Child(library, "ControllerCursor");
 		Placeholders.Fill(prefabs.v_Prefab_ControllerCursor.AddComponent<DynamicFrame>());
+		prefabs.v_Prefab_NPC = Widget(library, "NPC");
+		prefabs.v_Prefab_NPC.AddComponent<BehaviorMove>();
+		Placeholders.Fill(prefabs.v_Prefab_NPC.AddComponent<NPC>());
 		prefabs.v_Prefab_Shadow = Widget(library, "Shadow");
 		prefabs.v_Prefab_Shadow.AddComponent<Shadow>();
 		PrefabManager.pPrefabManagerGlobalInstance = prefabs;
@@ -83,6 +86,7 @@ public static class TestScene
 		GameObject hero = Child(library, "Hero");
 		hero.AddComponent<tk2dSprite>();
 		hero.AddComponent<Animation2DSync>();
+		hero.AddComponent<BehaviorMove>();
 		CharacterHero character = hero.AddComponent<CharacterHero>();
 		Widget(hero, "Selector");
 		character.DamageFlash = Flash(hero);

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Xunit;
+
+public class HeroTests
+{
+	static Tavern Tavern()
+	{
+		TestGame.Start();
+		GameSession.StartNewCampaign(CampaignSave.eCampaigns.Campaign1);
+		return TestScene.Screen<Tavern>(eScenes.eSceneTavern, t => t.v_HeroSkillsPopupPositions = new UnityEngine.Vector3[2]);
+	}
+
+	static List<CharacterHero> Candidates(Tavern tavern)
+	{
+		return (List<CharacterHero>)typeof(Tavern).GetField("candidates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tavern);
+	}
+
+	static void Hire(Tavern tavern, CharacterHero hero)
+	{
+		typeof(Tavern).GetMethod("EventSelectHero", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tavern, new object[] { hero });
+		tavern.EventPopupHire();
+	}
+
+	[Fact]
+	public void TavernOffersUnlockedClassesAndHiresThreeHeroes()
+	{
+		Tavern tavern = Tavern();
+		List<CharacterHero> candidates = Candidates(tavern);
+
+		// six candidates in the first campaign, none of the classes an achievement still locks
+		Assert.Equal(6, candidates.Count);
+		Assert.All(candidates, c => Assert.True(AchievementManager.IsHeroUnlocked(c.GetHeroData()._class)));
+		Assert.DoesNotContain(candidates, c => c.GetHeroData()._class == HeroDatabase.eHeroesClasses.Lich);
+
+		for (int i = 0; i < 4; i++)
+			Hire(tavern, candidates[i]);
+		Assert.Equal(3, GameSession.CurrentSave.Heroes.Count);
+		Assert.DoesNotContain(candidates[3].GetHeroData(), GameSession.CurrentSave.Heroes);
+
+		tavern.EventButtonUnhire3();
+		Assert.Equal(2, GameSession.CurrentSave.Heroes.Count);
+		Hire(tavern, candidates[3]);
+		Assert.Contains(candidates[3].GetHeroData(), GameSession.CurrentSave.Heroes);
+	}
+
+	[Fact]
+	public void RerollNeedsCampaignProgress()
+	{
+		Tavern tavern = Tavern();
+		AchievementManager.ResetCurrentCampaign();
+		int rerolls = AchievementManager.GetCurrentCampaignIndex();
+		Assert.True(rerolls > 0);
+
+		for (int i = 0; i < rerolls; i++)
+			Assert.True(GameSession.TryRestartCampaign());
+		Assert.Equal(0, AchievementManager.GetCurrentCampaignIndex());
+		Assert.False(GameSession.TryRestartCampaign());
+	}
+}
