@@ -57,4 +57,35 @@ public class HeroTests
 		Assert.Equal(0, AchievementManager.GetCurrentCampaignIndex());
 		Assert.False(GameSession.TryRestartCampaign());
 	}
+
+	static string Name(PopupHeroRename popup)
+	{
+		return popup.Content.GetTextMesh(3).text;
+	}
+
+	[Fact]
+	public void RenamingNeedsItsAchievementAndRejectsAnEmptyName()
+	{
+		Tavern tavern = Tavern();
+		CharacterHero hero = Candidates(tavern)[0];
+		typeof(Tavern).GetMethod("EventSelectHero", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tavern, new object[] { hero });
+		string name = hero.GetName();
+
+		tavern.EventPopupChangeHeroName();
+		Assert.False(tavern.v_Popup_HeroRename.IsVisible());
+
+		AchievementManager.FindAchievement(53).Unlock();
+		tavern.EventPopupChangeHeroName();
+		PopupHeroRename popup = tavern.v_Popup_HeroRename;
+		Assert.True(popup.IsVisible());
+		while (Name(popup).Length > 0)
+			popup.OnKeyboardCharacter(KeyboardControl.EraseChar);
+		popup.EventButtonOK();
+		Assert.Equal(name, hero.GetName());
+
+		foreach (char c in "Bo")
+			popup.OnKeyboardCharacter(c);
+		popup.EventButtonOK();
+		Assert.Equal("Bo", hero.GetName());
+	}
 }

@@ -14,7 +14,7 @@ public static class Placeholders
 {
 	public static int ArrayLength = 6;
 
-	public static void Fill(Component target, int depth = 3)
+	public static void Fill(Component target, int depth = 5)
 	{
 		if (depth <= 0)
 			return;
@@ -64,6 +64,9 @@ public static class Placeholders
 			return go;
 		if (type == typeof(Transform))
 			return go.transform;
+		// a popup keeps its content in a Container beside it
+		if (typeof(Popup).IsAssignableFrom(type))
+			Fill(go.AddComponent<Container>(), depth - 1);
 		Component component = go.GetComponent(type) ?? go.AddComponent(type);
 		if (!(component is tk2dSprite || component is tk2dTextMesh || component is tk2dButton))
 			Fill(component, depth - 1);

@@ -23,6 +23,7 @@ public static class TestGame
 		Engine.LevelLoader = null;
 		Popup.ClearOpenPopups();
 		tk2dButton.pAllButtonsBlocked = false;
+		Globals.pPause = false;
 		ScreenBase.AudioControlInstance = null;
 		GameSettings.Initialize();
 		SaveManager.Initialize();
