@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class Placeholders
 {
-	public static int ArrayLength = 6;
+	public static int ArrayLength = 10;
 
 	public static void Fill(Component target, int depth = 5)
 	{
