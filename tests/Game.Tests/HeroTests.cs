@@ -88,4 +88,37 @@ public class HeroTests
 		popup.EventButtonOK();
 		Assert.Equal("Bo", hero.GetName());
 	}
+
+	[Fact]
+	public void AHeroIsWrittenAndReadBackWithTheCampaignSave()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Shapeshifter, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.Screen<Inventory>(eScenes.eSceneInventory);
+		Hero hero = GameSession.CurrentSave.Heroes[1];
+		hero.SetNickname("Bo");
+		hero._STR += 3;
+		hero.level = 4;
+		hero.currentExp = GameBalance.ExpTable[4] + 5;
+		hero.currentHP = 11;
+		hero.availableAttributePoints = 2;
+		hero._passiveItems[0] = null;
+		ItemActiveDatabase.eItemActiveClasses skill = hero._skillItems[1].ActiveClass;
+		SaveManager.SaveStats();
+
+		Assert.True(SaveManager.LoadAll());
+		SaveManager.OpenCollectionReader();
+		SaveManager.CloseReader();
+
+		Hero loaded = GameSession.CurrentSave.Heroes[1];
+		Assert.NotSame(hero, loaded);
+		Assert.Equal(HeroDatabase.eHeroesClasses.Shapeshifter, loaded._class);
+		Assert.Equal("Bo", loaded.GetNickname());
+		Assert.Equal(new[] { hero._LIF, hero._FAI, hero._STR, hero._DEX, hero._INT }, new[] { loaded._LIF, loaded._FAI, loaded._STR, loaded._DEX, loaded._INT });
+		Assert.Equal(new[] { 4, hero.currentExp, 11, 2 }, new[] { loaded.level, loaded.currentExp, loaded.currentHP, loaded.availableAttributePoints });
+		Assert.Equal(hero._activeItems[0].ActiveClass, loaded._activeItems[0].ActiveClass);
+		Assert.Null(loaded._passiveItems[0]);
+		Assert.Equal(hero._passiveItems[2].PassiveClass, loaded._passiveItems[2].PassiveClass);
+		Assert.Equal(skill, loaded._skillItems[1].ActiveClass);
+	}
 }
