@@ -3,18 +3,6 @@ using Xunit;
 
 public class BattleTests
 {
-	/// <summary>A party in the first room of the goblin outpost.</summary>
-	static void InDungeon()
-	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
-		QuestGiver giver = GameSession.FindNpcById(NpcRegistry.NpcKind.Ranger);
-		Assert.True(giver.TryStartQuest());
-		giver.SetQuestDungeon(DungeonRegistry.eDungeons.GoblinOutpost);
-		GameSession.StartDungeon(giver);
-		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Room1;
-	}
-
 	static BattleLogic Battle()
 	{
 		return TestScene.Screen<BattleLogic>(eScenes.eSceneBattle, logic =>
@@ -33,7 +21,7 @@ public class BattleTests
 	[Fact]
 	public void BattleStartsWithTheRoomsEnemiesAndGivesTheHeroesTheTurn()
 	{
-		InDungeon();
+		TestScene.InDungeon();
 		BattleLogic battle = Battle();
 
 		EnemyGroup room = GameSession.GetCurrentSceneInfo();
@@ -45,7 +33,7 @@ public class BattleTests
 	[Fact]
 	public void HeroStrikesTheChosenEnemyAndTheLogShowsIt()
 	{
-		InDungeon();
+		TestScene.InDungeon();
 		BattleLogic battle = Battle();
 		Assert.True(TestScene.RunUntil(() => battle.GetState() == BattleGUI.BattleState.SelectHand));
 		CharacterEnemy target = battle.EnemySlots[1];
@@ -172,7 +160,7 @@ public class BattleTests
 	/// <summary>A battle whose turn is the heroes'; the engine records the level asked for next.</summary>
 	static BattleLogic BattleAtHand()
 	{
-		InDungeon();
+		TestScene.InDungeon();
 		NextLevel = null;
 		UnityEngine.Engine.LevelLoader = level => NextLevel = level;
 		BattleLogic battle = Battle();

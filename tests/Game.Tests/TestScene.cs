@@ -158,6 +158,18 @@ public static class TestScene
 		GameBalance.RecalculateDamage();
 	}
 
+	/// <summary>A party in the first room of the goblin outpost.</summary>
+	public static void InDungeon()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		QuestGiver giver = GameSession.FindNpcById(NpcRegistry.NpcKind.Ranger);
+		giver.TryStartQuest();
+		giver.SetQuestDungeon(DungeonRegistry.eDungeons.GoblinOutpost);
+		GameSession.StartDungeon(giver);
+		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Room1;
+	}
+
 	public static CharacterHero[] SpawnParty()
 	{
 		CharacterHero[] heroes = null;
