@@ -278,12 +278,15 @@ public static class Program
 			I(1);
 			LSL(name);
 			bool questGiver = place == string.Empty || place.StartsWith(NpcRegistry.CampaignPlace);
-			I(questGiver ? 1 : 0);
-			if (questGiver)
+			// a townsman's quest is picked by his rank, which each finished quest raises up to MaxRank
+			int quests = !questGiver ? 0 : place == string.Empty ? NpcRank.MaxRank : 1;
+			I(quests);
+			for (int q = 0; q < quests; q++)
 			{
 				LS(name);
 				SL();
-				SL(place == string.Empty ? dungeons.ToArray() : new[] { "CyclopeanPyramid" });
+				if (q == 0)  // the later quests reuse the first one's dungeons
+					SL(place == string.Empty ? dungeons.ToArray() : new[] { "CyclopeanPyramid" });
 				LSL("Trinket_Ring");  // rewards: item class names
 				LSL(name);            // encounters
 				LSL(name);            // events
