@@ -25,11 +25,11 @@ public static class Placeholders
 			bool inspector = char.IsUpper(field.Name[0]) || (field.Name.Length > 1 && field.Name[0] == 'v' && (field.Name[1] == '_' || char.IsUpper(field.Name[1])));
 			if (inspector && type.IsArray && Unity(type.GetElementType()))
 			{
-				if (value != null && ((Array)value).Length > 0)
-					continue;
-				Array array = Array.CreateInstance(type.GetElementType(), ArrayLength);
+				// an array sized beforehand keeps its size
+				Array array = value != null && ((Array)value).Length > 0 ? (Array)value : Array.CreateInstance(type.GetElementType(), ArrayLength);
 				for (int i = 0; i < array.Length; i++)
-					array.SetValue(Make(target, field.Name + i, type.GetElementType(), depth), i);
+					if (array.GetValue(i) == null)
+						array.SetValue(Make(target, field.Name + i, type.GetElementType(), depth), i);
 				field.SetValue(target, array);
 			}
 			else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Unity(type.GetGenericArguments()[0]))

@@ -305,7 +305,7 @@ public static class Program
 			string name = e.ToString();
 			S(name);
 			E(eGender.Male);
-			S(name);
+			S(name + "_1");  // the first frame of its animation
 			LS(name);
 			LSL(name);
 			// two options: the first finds loot, the second a fight
