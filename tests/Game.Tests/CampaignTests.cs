@@ -116,4 +116,96 @@ public class CampaignTests
 		save.Rooms.RemoveAt(0);
 		Assert.False(GameSession.CanStartFinalBattle());
 	}
+
+	static string NextLevel(System.Action change)
+	{
+		string level = null;
+		UnityEngine.Engine.LevelLoader = l => level = l;
+		change();
+		Assert.True(TestScene.RunUntil(() => level != null, 5000));
+		return level;
+	}
+
+	[Fact]
+	public void TheRoomOverviewLeadsIntoABattleOrATreasureRoom()
+	{
+		TestScene.InDungeon();
+		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Room8;
+		GameSession.GenerateTreasure(true);
+		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Room8;
+		Inventory inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
+		inventory.EventButtonGo();
+		Assert.True(inventory.v_Popup_RoomOverview.IsVisible());
+		// no treasure room from the eighth room on
+		Assert.Equal("SceneBattle", NextLevel(inventory.EventButtonRoomOverviewEnterRoom));
+
+		// before it, a room is now and then a treasure room, while treasure is left
+		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Room1;
+		HashSet<string> rooms = new HashSet<string>();
+		for (int i = 0; i < 60 && rooms.Count < 2; i++)
+		{
+			ScreenBase screen = TestScene.Screen<Temple>(eScenes.eSceneTemple);
+			rooms.Add(NextLevel(() => GameSession.EnterRoom(screen)));
+		}
+		Assert.Equal(new HashSet<string> { "SceneBattle", "SceneRoomTreasure" }, rooms);
+	}
+
+	[Fact]
+	public void AfterTheBossRoomTheDungeonIsDoneAndThePartyGoesOnTheRoad()
+	{
+		TestScene.InDungeon();
+		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Boss;
+		Inventory inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
+		Assert.Equal("SceneInventory", NextLevel(GameSession.AdvanceDungeonStep));
+		Assert.Equal(NPC.QuestStatus.InProgress, GameSession.CurrentSave.Boss.GetNpcState());
+		Assert.Equal(Difficulty.COUNT, GameSession.CurrentSave.CurrentDifficulty);
+
+		inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
+		Assert.Equal("SceneOverland", NextLevel(inventory.EventButtonGo));
+	}
+
+	[Fact]
+	public void ASavedRunContinuesWithTheSameCampaignSceneAndRandomState()
+	{
+		TestScene.InDungeon();
+		Inventory inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
+		CampaignSave save = GameSession.CurrentSave;
+		save.AddGold(123);
+		SaveManager.SaveStats();
+		Assert.True(SaveManager.HasStatsFiles());
+		int roll = RandomUtil.RandomIntInRange(0, 1000000);
+
+		Assert.True(SaveManager.LoadAll());
+		SaveManager.OpenCollectionReader();
+		SaveManager.CloseReader();
+		CampaignSave loaded = GameSession.CurrentSave;
+		Assert.NotSame(save, loaded);
+		Assert.Equal(eScenes.eSceneInventory, SaveManager.GetCurrentScene());
+		Assert.Equal(save.CurrentCampaign, loaded.CurrentCampaign);
+		Assert.Equal(save.GetGold(), loaded.GetGold());
+		Assert.Equal(save.CurrentDifficulty, loaded.CurrentDifficulty);
+		Assert.Equal(save.Boss.NpcType, loaded.Boss.NpcType);
+		Assert.Equal(save.Heroes.ConvertAll(h => h.GetNickname()), loaded.Heroes.ConvertAll(h => h.GetNickname()));
+		Assert.Equal(roll, RandomUtil.RandomIntInRange(0, 1000000));
+
+		SaveManager.DeleteStatsFiles();
+		Assert.False(SaveManager.HasStatsFiles());
+	}
+
+	[Fact]
+	public void ASceneChangeFadesOutBeforeTheNextLevelLoads()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
+		string level = null;
+		UnityEngine.Engine.LevelLoader = l => level = l;
+		temple.ChangeScene(eScenes.eSceneTown, false, Fading.eFadingColors.Black, 0f);
+		Assert.Null(ScreenBase.Current);
+		UnityEngine.Engine.RunFrame();
+		Assert.Null(level);
+		Assert.True(TestScene.RunUntil(() => level != null));
+		Assert.Equal("SceneTown", level);
+		Assert.Equal(eScenes.eSceneTown, ScreenBase.CurrentScene);
+	}
 }
