@@ -12,10 +12,11 @@ namespace UnityEngine
 		private string m_Name = "";
 		internal bool m_Destroyed;
 
+		/// <summary>A component's name is its game object's.</summary>
 		public string name
 		{
-			get { return m_Name; }
-			set { m_Name = value; }
+			get { Component c = this as Component; return c != null && !ReferenceEquals(c.m_GameObject, null) ? c.m_GameObject.name : m_Name; }
+			set { Component c = this as Component; if (c != null && !ReferenceEquals(c.m_GameObject, null)) c.m_GameObject.name = value; else m_Name = value; }
 		}
 
 		internal bool IsAlive { get { return !m_Destroyed; } }

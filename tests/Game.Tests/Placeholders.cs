@@ -67,6 +67,9 @@ public static class Placeholders
 		// a popup keeps its content in a Container beside it
 		if (typeof(Popup).IsAssignableFrom(type))
 			Fill(go.AddComponent<Container>(), depth - 1);
+		// an animation names its frames after its sprite's first one
+		if (typeof(Animation2D).IsAssignableFrom(type))
+			go.GetComponent<tk2dSprite>().SetSprite(name + "_1");
 		Component component = go.GetComponent(type) ?? go.AddComponent(type);
 		if (!(component is tk2dSprite || component is tk2dTextMesh || component is tk2dButton))
 			Fill(component, depth - 1);

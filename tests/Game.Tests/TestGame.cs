@@ -21,6 +21,8 @@ public static class TestGame
 			File.Delete(file);
 		Engine.Clear();
 		Engine.LevelLoader = null;
+		// a level asked for with its logic kept, and never loaded, is forgotten
+		typeof(ScreenBase).GetField("mKeepLogic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		Popup.ClearOpenPopups();
 		tk2dButton.pAllButtonsBlocked = false;
 		Globals.pPause = false;

@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>
+/// What outlasts a run: achievements and the heroes they unlock, the graveyard's high scores, the
+/// title menu's choices and the options.
+/// </summary>
+public class ProgressTests
+{
+	static string NextLevel(System.Action change)
+	{
+		string level = null;
+		UnityEngine.Engine.LevelLoader = l => level = l;
+		change();
+		Assert.True(TestScene.RunUntil(() => level != null, 5000));
+		return level;
+	}
+
+	static void Party()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+	}
+
+	static TitleMenu Title()
+	{
+		return TestScene.Screen<TitleMenu>(eScenes.eSceneTitleMenu);
+	}
+
+	[Fact]
+	public void KillingTheAchievementsEnemyUnlocksItShowsItsPopupAndKeepsIt()
+	{
+		Party();
+		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
+		Achievement kill = AchievementManager.FindAchievement(1);
+		Assert.False(kill.IsUnlocked());
+
+		AchievementManager.EnsurePopupQueue();
+		AchievementManager.ProcessEnemies(new List<CharacterEnemy> { GameSession.SpawnEnemy(MonsterDatabase.MonsterId.Overland_BeeSwarm) });
+		Assert.False(kill.IsUnlocked());
+		AchievementManager.ProcessEnemies(new List<CharacterEnemy> { GameSession.SpawnEnemy(MonsterDatabase.MonsterId.GoblinOutpost_Boss_M_CT_GobArmy) });
+		Assert.True(kill.IsUnlocked());
+		Assert.False(temple.v_Popup_Achievement.IsVisible());
+
+		AchievementManager.CheckPopups();
+		Assert.True(temple.v_Popup_Achievement.IsVisible());
+		Assert.Equal(kill.GetTitle(), temple.v_Popup_Achievement.v_Container_Achievement.GetTextMesh(1).text);
+
+		AchievementManager.Clear();
+		SaveManager.LoadProgress();
+		Assert.True(AchievementManager.FindAchievement(1).IsUnlocked());
+		Assert.False(AchievementManager.FindAchievement(2).IsUnlocked());
+	}
+
+	[Fact]
+	public void ALuckyChestUnlocksAHeroShownAfterItsAchievement()
+	{
+		Party();
+		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
+		PopupAchievement popup = temple.v_Popup_Achievement;
+		// the hero page shows the hero's animation
+		Placeholders.Fill(popup.v_Container_Hero.v_Objects[0].AddComponent<Animation2D>());
+		Assert.False(AchievementManager.IsHeroUnlocked(HeroDatabase.eHeroesClasses.Psionic));
+
+		// a chest opened against a chance above the achievement's limit unlocks nothing
+		AchievementManager.ProcessValueB(50);
+		Assert.False(AchievementManager.IsHeroUnlocked(HeroDatabase.eHeroesClasses.Psionic));
+		AchievementManager.ProcessValueB(5);
+		Assert.True(AchievementManager.IsHeroUnlocked(HeroDatabase.eHeroesClasses.Psionic));
+
+		Assert.True(popup.v_Container_Achievement.gameObject.activeSelf);
+		popup.EventClose();
+		Assert.True(popup.IsVisible());
+		Assert.True(popup.v_Container_Hero.gameObject.activeSelf);
+		popup.EventClose();
+		Assert.False(popup.IsVisible());
+	}
+
+	[Fact]
+	public void ContinueIsOfferedOnlyWhenARunIsSaved()
+	{
+		TestGame.Start();
+		Assert.False(Title().v_Button_Continue.enabled);
+
+		Party();
+		TestScene.Screen<Temple>(eScenes.eSceneTemple);
+		SaveManager.SaveStats();
+		TitleMenu title = Title();
+		Assert.True(title.v_Button_Continue.enabled);
+		Assert.Equal("SceneTemple", NextLevel(title.EventButtonContinue));
+		Assert.Equal(3, GameSession.CurrentSave.Heroes.Count);
+	}
+
+	[Fact]
+	public void AbandoningARunScoresItDeletesItAndOffersTheUnlockedCampaigns()
+	{
+		Party();
+		TestScene.Screen<Temple>(eScenes.eSceneTemple);
+		SaveManager.SaveStats();
+		TitleMenu title = Title();
+
+		title.EventButtonNewGame();
+		Assert.True(title.v_Popup_AbandonGame.IsVisible());
+		title.EventPopupNewGameWarningButtonYesAbandon();
+		Assert.False(SaveManager.HasStatsFiles());
+		Assert.False(title.v_Button_Continue.enabled);
+		List<GameState> scores = null;
+		SaveManager.LoadHighScores(ref scores);
+		Assert.Equal(CampaignSave.Tier.High, Assert.Single(scores).Difficulty);
+
+		Assert.True(title.v_Popup_CampaignSelect.IsVisible());
+		Assert.True(title.v_Campaigns[0].v_Objects[2].GetComponent<tk2dButton>().enabled);
+		Assert.False(title.v_Campaigns[1].v_Objects[2].GetComponent<tk2dButton>().enabled);
+		Assert.True(title.v_Campaigns[1].v_Objects[3].activeSelf);
+		title.EventCampaign2();
+		Assert.Same(title, ScreenBase.Current);
+		Assert.Equal("SceneTavern", NextLevel(title.EventCampaign1));
+		Assert.Equal(CampaignSave.eCampaigns.Campaign1, GameSession.CurrentSave.CurrentCampaign);
+	}
+
+	[Fact]
+	public void AWonCampaignIsRecordedInTheGraveyardAndUnlocksTheNext()
+	{
+		Party();
+		Town town = TestScene.Screen<Town>(eScenes.eSceneTown);
+		Assert.Equal("SceneGraveyard", NextLevel(town.EventButtonFinalEndGame));
+		Assert.Null(GameSession.CurrentSave);
+
+		Graveyard graveyard = TestScene.Screen<Graveyard>(eScenes.eSceneGraveyard, g =>
+		{
+			// a tombstone: its sprite, and its button beneath it
+			g.v_Prefab_Tombstone = new UnityEngine.GameObject("Tombstone");
+			g.v_Prefab_Tombstone.AddComponent<tk2dSprite>();
+			TestScene.Child(g.v_Prefab_Tombstone, "Button").AddComponent<tk2dButton>();
+		});
+		Assert.Single(System.Array.FindAll(graveyard.v_ContainerTombstones.GetComponentsInChildren<tk2dSprite>(), t => t.name.StartsWith("Tombstone_")));
+		Assert.StartsWith("1 ", graveyard.v_SpeechBubbleGravedigger.text);
+
+		TitleMenu title = Title();
+		title.EventButtonNewGame();
+		Assert.True(title.v_Campaigns[1].v_Objects[2].GetComponent<tk2dButton>().enabled);
+		Assert.False(title.v_Campaigns[2].v_Objects[2].GetComponent<tk2dButton>().enabled);
+	}
+
+	[Fact]
+	public void OptionsAreWrittenAndANewLanguageReloadsTheData()
+	{
+		TestGame.Start();
+		TitleMenu title = Title();
+		title.EventButtonPause();
+		PopupPause options = title.v_Popup_Pause;
+		options.EventCheckboxMusic();
+		options.EventCheckboxSFX();
+		options.EventButtonResolution2();
+		options.EventButtonOptionsBack();
+		GameSettings.Initialize();
+		SaveManager.LoadSettings();
+		Assert.False(GameSettings.EnableHints);
+		Assert.False(GameSettings.EnableSound);
+		Assert.False(tk2dCamera.pOptionsResolutionFullscreen);
+
+		// the title menu again, as the next level would bring it
+		UnityEngine.Engine.Clear();
+		title = Title();
+		title.EventButtonPause();
+		Assert.Equal("SceneSplashscreen", NextLevel(title.v_Popup_Pause.EventCheckboxGerman));
+		Assert.Equal(GameSettings.eLanguages.German, GameSettings.CurrentLanguage);
+		Assert.False(GameDataLoader.IsLoaded());
+		GameSettings.Initialize();
+		SaveManager.LoadSettings();
+		Assert.Equal(GameSettings.eLanguages.German, GameSettings.CurrentLanguage);
+	}
+}
