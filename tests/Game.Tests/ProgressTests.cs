@@ -170,4 +170,36 @@ public class ProgressTests
 		SaveManager.LoadSettings();
 		Assert.Equal(GameSettings.eLanguages.German, GameSettings.CurrentLanguage);
 	}
+
+	[Fact]
+	public void TheProgressScreenSumsCampaignsWonAndAchievementsUnlocked()
+	{
+		// the first campaign won, the second lost: the high scores tell
+		Party();
+		SaveManager.SaveHighScore(new GameState(CampaignSave.Tier.Medium, GameSession.CurrentSave));
+		GameSession.CurrentSave.CurrentCampaign = CampaignSave.eCampaigns.Campaign2;
+		SaveManager.SaveHighScore(new GameState(CampaignSave.Tier.Low, GameSession.CurrentSave));
+		SaveManager.LoadProgress();
+		AchievementManager.FindAchievement(1).Unlock();
+		SaveManager.SaveProgress();
+
+		ScreenProgress progress = TestScene.Screen<ScreenProgress>(eScenes.eSceneProgress, p =>
+		{
+			p.v_PrefabNPCProgressDisplay = TestScene.Widget(p.gameObject, "NPCDisplay");
+			Placeholders.Fill(p.v_PrefabNPCProgressDisplay.AddComponent<Container>());
+			p.v_PrefabHeroProgressDisplay = TestScene.Widget(p.gameObject, "HeroDisplay");
+			Container hero = p.v_PrefabHeroProgressDisplay.AddComponent<Container>();
+			Placeholders.Fill(hero);
+			Placeholders.Fill(hero.v_Objects[0].AddComponent<Animation2D>());
+			p.v_PrefabManager.v_Prefab_Achievement = TestScene.Widget(p.gameObject, "AchievementDisplay");
+			Placeholders.Fill(p.v_PrefabManager.v_Prefab_Achievement.AddComponent<Container>());
+		});
+
+		Assert.Equal("1", progress.v_Campaigns[0].GetTextMesh(2).text);
+		Assert.Equal("1", progress.v_Campaigns[1].GetTextMesh(1).text);
+		// one campaign of three is a third of 40%, and every townsman is still at the first rank
+		Assert.Equal("13 %", progress.v_Gauges[0].v_OptionalPercentLabel.text);
+		Assert.Equal(Globals.RoundToInt(100f / AchievementManager.GetAchievementCount()) + " %", progress.v_Gauges[2].v_OptionalPercentLabel.text);
+		Assert.Equal("*** Achievement_AchievementUnlocked! ***", progress.v_TextMesh_AchievementsState.text);
+	}
 }
