@@ -121,4 +121,70 @@ public class HeroTests
 		Assert.Equal(hero._passiveItems[2].PassiveClass, loaded._passiveItems[2].PassiveClass);
 		Assert.Equal(skill, loaded._skillItems[1].ActiveClass);
 	}
+
+	static string NextLevel(System.Func<bool> step)
+	{
+		string level = null;
+		UnityEngine.Engine.LevelLoader = l => level = l;
+		for (int i = 0; i < 3000 && level == null; i++)
+			if (!step())
+				UnityEngine.Engine.RunFrame();
+		return level;
+	}
+
+	[Fact]
+	public void TheHiredPartyLeavesTheTavernForTheTown()
+	{
+		Tavern tavern = Tavern();
+		// the hired heroes' displays show their five attributes as segmented gauges, and no health counter
+		UnityEngine.GameObject gauge = TestScene.Widget(tavern.gameObject, "AttributeGauge");
+		Placeholders.Fill(gauge.AddComponent<GaugeSegmented>());
+		foreach (HeroDisplay display in tavern.v_HeroDisplays)
+		{
+			display.v_Prefab_HeroAttributeGauge = gauge;
+			display.v_HP_Text = null;
+			display.v_AttributeFactors = new tk2dTextMesh[5];
+		}
+		// the player reads the welcome, then picks three heroes, a second or so apart
+		tavern.EventPopupWelcomeButtonOK();
+		List<CharacterHero> candidates = Candidates(tavern);
+		for (int i = 0; i < 3; i++)
+		{
+			TestScene.RunUntil(() => false, 30);
+			Hire(tavern, candidates[i]);
+		}
+
+		// the start button's message; the barkeeper's farewell is read to its end
+		tavern.SendMessage("EventButtonStart");
+		string level = NextLevel(() =>
+		{
+			if (!tavern.v_Talkbox.HasLines() || !tavern.v_Talkbox.v_TalkingText.IsFinished())
+				return false;
+			tavern.v_Talkbox.EventTalkAdvance();
+			return true;
+		});
+		Assert.Equal("SceneTown", level);
+		Assert.True(SaveManager.HasStatsFiles());
+		Assert.Equal(3, GameSession.CurrentSave.Heroes.Count);
+		Assert.All(GameSession.CurrentSave.Heroes, h => Assert.True(h.currentHP > 0));
+	}
+
+	[Fact]
+	public void APartyInTheTavernBuysDrinksItCanPayForAndLeaves()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		int small = Globals.RoundToInt(GameBalance.GetSecondaryOutput()), large = Globals.RoundToInt(GameBalance.GetSecondaryOutput() * 5);
+		GameSession.CurrentSave.SpendGold(GameSession.CurrentSave.GetGold());
+		GameSession.CurrentSave.AddGold(large + small - 1);
+		Tavern tavern = TestScene.Screen<Tavern>(eScenes.eSceneTavern, t => t.v_HeroSkillsPopupPositions = new UnityEngine.Vector3[2]);
+
+		tavern.EventButtonDecisionDrink2();
+		tavern.EventButtonDecisionDrink1();
+		Assert.Equal(new[] { 0, 1, 0, 0 }, GameSession.CurrentSave.Tallies.ToArray());
+		Assert.Equal(small - 1, GameSession.CurrentSave.GetGold());
+
+		tavern.EventButtonDecisionLeave();
+		Assert.Equal("SceneTown", NextLevel(() => false));
+	}
 }
