@@ -208,4 +208,29 @@ public class CampaignTests
 		Assert.Equal("SceneTown", level);
 		Assert.Equal(eScenes.eSceneTown, ScreenBase.CurrentScene);
 	}
+
+	[Fact]
+	public void ThePartyWalksUpTheStreetAndEntersTheDoorBeforeIt()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		// tavern, casino, temple and library doors; the temple's is reached where a new party stops
+		float[] doors = { -300f, -150f, 10f, 220f };
+		Town town = TestScene.Screen<Town>(eScenes.eSceneTown, t =>
+		{
+			t.v_Doors = new Door[doors.Length];
+			for (int k = 0; k < doors.Length; k++)
+			{
+				UnityEngine.GameObject door = TestScene.Widget(t.gameObject, "Door" + k);
+				door.transform.localPosition = new UnityEngine.Vector3(doors[k], 0f, 0f);
+				Placeholders.Fill(t.v_Doors[k] = door.AddComponent<Door>());
+			}
+		});
+		Assert.True(TestScene.RunUntil(() => global::Town.ScrollPosition == 390f, 1000));
+		TestScene.RunUntil(() => false, 2);
+		Assert.Equal("Town_Building_Temple", town.v_Button_Context_Building.transform.FindChild("TextMesh").GetComponent<tk2dTextMesh>().text);
+
+		Assert.Equal("SceneTemple", NextLevel(town.EventButtonContextBuilding));
+		Assert.True(town.v_Doors[2].IsOpen());
+	}
 }
