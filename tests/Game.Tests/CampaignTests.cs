@@ -117,15 +117,6 @@ public class CampaignTests
 		Assert.False(GameSession.CanStartFinalBattle());
 	}
 
-	static string NextLevel(System.Action change)
-	{
-		string level = null;
-		UnityEngine.Engine.LevelLoader = l => level = l;
-		change();
-		Assert.True(TestScene.RunUntil(() => level != null, 5000));
-		return level;
-	}
-
 	[Fact]
 	public void TheRoomOverviewLeadsIntoABattleOrATreasureRoom()
 	{
@@ -137,7 +128,7 @@ public class CampaignTests
 		inventory.EventButtonGo();
 		Assert.True(inventory.v_Popup_RoomOverview.IsVisible());
 		// no treasure room from the eighth room on
-		Assert.Equal("SceneBattle", NextLevel(inventory.EventButtonRoomOverviewEnterRoom));
+		Assert.Equal("SceneBattle", TestScene.NextLevel(inventory.EventButtonRoomOverviewEnterRoom));
 
 		// before it, a room is now and then a treasure room, while treasure is left
 		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Room1;
@@ -145,7 +136,7 @@ public class CampaignTests
 		for (int i = 0; i < 60 && rooms.Count < 2; i++)
 		{
 			ScreenBase screen = TestScene.Screen<Temple>(eScenes.eSceneTemple);
-			rooms.Add(NextLevel(() => GameSession.EnterRoom(screen)));
+			rooms.Add(TestScene.NextLevel(() => GameSession.EnterRoom(screen)));
 		}
 		Assert.Equal(new HashSet<string> { "SceneBattle", "SceneRoomTreasure" }, rooms);
 	}
@@ -156,12 +147,12 @@ public class CampaignTests
 		TestScene.InDungeon();
 		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Boss;
 		Inventory inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
-		Assert.Equal("SceneInventory", NextLevel(GameSession.AdvanceDungeonStep));
+		Assert.Equal("SceneInventory", TestScene.NextLevel(GameSession.AdvanceDungeonStep));
 		Assert.Equal(NPC.QuestStatus.InProgress, GameSession.CurrentSave.Boss.GetNpcState());
 		Assert.Equal(Difficulty.COUNT, GameSession.CurrentSave.CurrentDifficulty);
 
 		inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
-		Assert.Equal("SceneOverland", NextLevel(inventory.EventButtonGo));
+		Assert.Equal("SceneOverland", TestScene.NextLevel(inventory.EventButtonGo));
 	}
 
 	[Fact]
@@ -230,7 +221,7 @@ public class CampaignTests
 		TestScene.RunUntil(() => false, 2);
 		Assert.Equal("Town_Building_Temple", town.v_Button_Context_Building.transform.FindChild("TextMesh").GetComponent<tk2dTextMesh>().text);
 
-		Assert.Equal("SceneTemple", NextLevel(town.EventButtonContextBuilding));
+		Assert.Equal("SceneTemple", TestScene.NextLevel(town.EventButtonContextBuilding));
 		Assert.True(town.v_Doors[2].IsOpen());
 	}
 }

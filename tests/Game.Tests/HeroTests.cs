@@ -122,16 +122,6 @@ public class HeroTests
 		Assert.Equal(skill, loaded._skillItems[1].ActiveClass);
 	}
 
-	static string NextLevel(System.Func<bool> step)
-	{
-		string level = null;
-		UnityEngine.Engine.LevelLoader = l => level = l;
-		for (int i = 0; i < 3000 && level == null; i++)
-			if (!step())
-				UnityEngine.Engine.RunFrame();
-		return level;
-	}
-
 	[Fact]
 	public void TheHiredPartyLeavesTheTavernForTheTown()
 	{
@@ -155,8 +145,7 @@ public class HeroTests
 		}
 
 		// the start button's message; the barkeeper's farewell is read to its end
-		tavern.SendMessage("EventButtonStart");
-		string level = NextLevel(() =>
+		string level = TestScene.NextLevel(() => tavern.SendMessage("EventButtonStart"), () =>
 		{
 			if (!tavern.v_Talkbox.HasLines() || !tavern.v_Talkbox.v_TalkingText.IsFinished())
 				return false;
@@ -184,7 +173,6 @@ public class HeroTests
 		Assert.Equal(new[] { 0, 1, 0, 0 }, GameSession.CurrentSave.Tallies.ToArray());
 		Assert.Equal(small - 1, GameSession.CurrentSave.GetGold());
 
-		tavern.EventButtonDecisionLeave();
-		Assert.Equal("SceneTown", NextLevel(() => false));
+		Assert.Equal("SceneTown", TestScene.NextLevel(tavern.EventButtonDecisionLeave));
 	}
 }

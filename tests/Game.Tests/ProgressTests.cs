@@ -7,15 +7,6 @@ using Xunit;
 /// </summary>
 public class ProgressTests
 {
-	static string NextLevel(System.Action change)
-	{
-		string level = null;
-		UnityEngine.Engine.LevelLoader = l => level = l;
-		change();
-		Assert.True(TestScene.RunUntil(() => level != null, 5000));
-		return level;
-	}
-
 	static void Party()
 	{
 		TestGame.Start();
@@ -87,7 +78,7 @@ public class ProgressTests
 		SaveManager.SaveStats();
 		TitleMenu title = Title();
 		Assert.True(title.v_Button_Continue.enabled);
-		Assert.Equal("SceneTemple", NextLevel(title.EventButtonContinue));
+		Assert.Equal("SceneTemple", TestScene.NextLevel(title.EventButtonContinue));
 		Assert.Equal(3, GameSession.CurrentSave.Heroes.Count);
 	}
 
@@ -114,7 +105,7 @@ public class ProgressTests
 		Assert.True(title.v_Campaigns[1].v_Objects[3].activeSelf);
 		title.EventCampaign2();
 		Assert.Same(title, ScreenBase.Current);
-		Assert.Equal("SceneTavern", NextLevel(title.EventCampaign1));
+		Assert.Equal("SceneTavern", TestScene.NextLevel(title.EventCampaign1));
 		Assert.Equal(CampaignSave.eCampaigns.Campaign1, GameSession.CurrentSave.CurrentCampaign);
 	}
 
@@ -123,7 +114,7 @@ public class ProgressTests
 	{
 		Party();
 		Town town = TestScene.Screen<Town>(eScenes.eSceneTown);
-		Assert.Equal("SceneGraveyard", NextLevel(town.EventButtonFinalEndGame));
+		Assert.Equal("SceneGraveyard", TestScene.NextLevel(town.EventButtonFinalEndGame));
 		Assert.Null(GameSession.CurrentSave);
 
 		Graveyard graveyard = TestScene.Screen<Graveyard>(eScenes.eSceneGraveyard, g =>
@@ -163,7 +154,7 @@ public class ProgressTests
 		UnityEngine.Engine.Clear();
 		title = Title();
 		title.EventButtonPause();
-		Assert.Equal("SceneSplashscreen", NextLevel(title.v_Popup_Pause.EventCheckboxGerman));
+		Assert.Equal("SceneSplashscreen", TestScene.NextLevel(title.v_Popup_Pause.EventCheckboxGerman));
 		Assert.Equal(GameSettings.eLanguages.German, GameSettings.CurrentLanguage);
 		Assert.False(GameDataLoader.IsLoaded());
 		GameSettings.Initialize();

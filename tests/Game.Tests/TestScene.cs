@@ -137,6 +137,21 @@ public static class TestScene
 		return screen;
 	}
 
+	/// <summary>
+	/// Makes the change, then runs frames until a level is asked for (a step, where given, acts
+	/// instead of a frame while it returns true); that level's name, or null.
+	/// </summary>
+	public static string NextLevel(System.Action change, System.Func<bool> step = null)
+	{
+		string level = null;
+		Engine.LevelLoader = l => level = l;
+		change();
+		for (int i = 0; i < 5000 && level == null; i++)
+			if (step == null || !step())
+				Engine.RunFrame();
+		return level;
+	}
+
 	/// <summary>Runs frames until the condition holds; false when it never did.</summary>
 	public static bool RunUntil(System.Func<bool> condition, int frames = 2000)
 	{
