@@ -43,20 +43,11 @@ public class CampaignTests
 		return TestScene.Screen<Town>(eScenes.eSceneTown);
 	}
 
-	/// <summary>Talks to the NPC as its context button does, and reads the talk to its end.</summary>
+	/// <summary>Talks to the NPC as its context button does.</summary>
 	static void TalkTo(Town town, NPC npc)
 	{
 		((NPC[])Field(town, "Pa_NPCs_Context"))[0] = npc;
 		town.EventButtonContextNPC1();
-	}
-
-	static void ReadToTheEnd(Town town)
-	{
-		for (int i = 0; i < 20 && town.v_Talkbox.HasLines(); i++)
-		{
-			TestScene.RunUntil(() => town.v_Talkbox.v_TalkingText.IsFinished());
-			town.v_Talkbox.EventTalkAdvance();
-		}
 	}
 
 	[Fact]
@@ -84,7 +75,7 @@ public class CampaignTests
 		int items = save.Items.Count + save.Boss.GetQuestData().Rewards.Count;
 		town = Town();
 		Assert.True(town.v_Talkbox.HasLines());
-		ReadToTheEnd(town);
+		ReadTalkToTheEnd(town.v_Talkbox);
 		Assert.Null(save.Boss);
 		Assert.Contains(giver.GetQuestGiver().NpcType, save.Npcs);
 		Assert.Equal(NPC.QuestStatus.Unavailable, giver.GetQuestGiver().GetNpcState());
@@ -223,5 +214,37 @@ public class CampaignTests
 
 		Assert.Equal("SceneTemple", TestScene.NextLevel(town.EventButtonContextBuilding));
 		Assert.True(town.v_Doors[2].IsOpen());
+	}
+
+	/// <summary>Reads a talk line by line to its end, as the player clicks on.</summary>
+	static void ReadTalkToTheEnd(Talkbox talk)
+	{
+		for (int i = 0; i < 20 && talk.HasLines(); i++)
+		{
+			TestScene.RunUntil(() => talk.v_TalkingText.IsFinished());
+			talk.EventTalkAdvance();
+		}
+	}
+
+	[Fact]
+	public void AfterATalkTheTempleAndTheLibraryAreLeftForTheTown()
+	{
+		TestGame.Start();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
+		temple.EventButtonDecisionTalk();
+		Assert.True(temple.v_Talkbox.HasLines());
+		ReadTalkToTheEnd(temple.v_Talkbox);
+		Assert.True(temple.v_Container_InterfaceDecision.activeSelf);
+		Assert.Equal("SceneTown", TestScene.NextLevel(temple.EventButtonDecisionLeave));
+
+		Library library = TestScene.Screen<Library>(eScenes.eSceneLibrary);
+		library.EventButtonDecisionTalk();
+		Assert.True(library.v_Talkbox.HasLines());
+		ReadTalkToTheEnd(library.v_Talkbox);
+		Assert.True(library.v_Container_InterfaceDecision.activeSelf);
+		Assert.Equal("SceneTown", TestScene.NextLevel(library.EventButtonDecisionLeave));
+		// the town puts the party before the library's door
+		Assert.Equal(global::Town.BuildingType.Library, global::Town.PendingBuilding);
 	}
 }
