@@ -55,15 +55,17 @@ public class InfoTests
 		TestGame.Start();
 		Credits credits = TestScene.Screen<Credits>(eScenes.eSceneCredits, c => c.v_Heroes = new BehaviorMove[3]);
 		Assert.Contains("Credits_Closing", credits.v_TextMesh_Credits.text);
-		float[] before = System.Array.ConvertAll(credits.v_Heroes, h => h.transform.localPosition.x);
-
+		// the heroes are shuffled to other places every few seconds
+		HashSet<string> places = new HashSet<string>();
+		System.Reflection.FieldInfo positions = typeof(Credits).GetField("mHeroPositions", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 		float highest = 0f;
 		Assert.True(TestScene.RunUntil(() =>
 		{
+			places.Add(string.Join(",", (int[])positions.GetValue(credits)));
 			highest = System.Math.Max(highest, credits.v_Scrolling.localPosition.y);
 			return credits.v_Scrolling.localPosition.y < highest;
 		}, 3000));
 		Assert.InRange(highest, 760f, 770f);
-		Assert.NotEqual(before, System.Array.ConvertAll(credits.v_Heroes, h => h.transform.localPosition.x));
+		Assert.True(places.Count > 1);
 	}
 }
