@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Xunit;
 
 public class CampaignTests
@@ -33,11 +32,6 @@ public class CampaignTests
 		Assert.Equal(heroes[2].GetMaxHealth(), heroes[2].GetHealth());
 	}
 
-	static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
 	static Town Town()
 	{
 		return TestScene.Screen<Town>(eScenes.eSceneTown);
@@ -46,19 +40,18 @@ public class CampaignTests
 	/// <summary>Talks to the NPC as its context button does.</summary>
 	static void TalkTo(Town town, NPC npc)
 	{
-		((NPC[])Field(town, "Pa_NPCs_Context"))[0] = npc;
+		((NPC[])TestScene.Field(town, "Pa_NPCs_Context"))[0] = npc;
 		town.EventButtonContextNPC1();
 	}
 
 	[Fact]
 	public void AQuestIsAcceptedInTownAndTurnedInAfterTheBoss()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		Town town = Town();
 		CampaignSave save = GameSession.CurrentSave;
 		Assert.Equal(NpcRegistry.BlacksmithPlace, save.Reinforcements[0].GetNpcData().Place);
-		List<NPC> npcs = (List<NPC>)Field(town, "Pl_NPCs_Talking");
+		List<NPC> npcs = (List<NPC>)TestScene.Field(town, "Pl_NPCs_Talking");
 		NPC giver = npcs.Find(n => n.GetQuestStatus() == NPC.QuestStatus.Available);
 		Assert.NotNull(giver);
 
@@ -177,8 +170,7 @@ public class CampaignTests
 	[Fact]
 	public void ASceneChangeFadesOutBeforeTheNextLevelLoads()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		string level = null;
 		UnityEngine.Engine.LevelLoader = l => level = l;
@@ -194,8 +186,7 @@ public class CampaignTests
 	[Fact]
 	public void ThePartyWalksUpTheStreetAndEntersTheDoorBeforeIt()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		// tavern, casino, temple and library doors; the temple's is reached where a new party stops
 		float[] doors = { -300f, -150f, 10f, 220f };
 		Town town = TestScene.Screen<Town>(eScenes.eSceneTown, t =>
@@ -229,8 +220,7 @@ public class CampaignTests
 	[Fact]
 	public void AfterATalkTheTempleAndTheLibraryAreLeftForTheTown()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		temple.EventButtonDecisionTalk();
 		Assert.True(temple.v_Talkbox.HasLines());

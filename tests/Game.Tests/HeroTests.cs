@@ -13,7 +13,7 @@ public class HeroTests
 
 	static List<CharacterHero> Candidates(Tavern tavern)
 	{
-		return (List<CharacterHero>)typeof(Tavern).GetField("candidates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tavern);
+		return (List<CharacterHero>)TestScene.Field(tavern, "candidates");
 	}
 
 	static void Hire(Tavern tavern, CharacterHero hero)
@@ -161,8 +161,7 @@ public class HeroTests
 	[Fact]
 	public void APartyInTheTavernBuysDrinksItCanPayForAndLeaves()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		int small = Globals.RoundToInt(GameBalance.GetSecondaryOutput()), large = Globals.RoundToInt(GameBalance.GetSecondaryOutput() * 5);
 		GameSession.CurrentSave.SpendGold(GameSession.CurrentSave.GetGold());
 		GameSession.CurrentSave.AddGold(large + small - 1);

@@ -7,8 +7,7 @@ public class InfoTests
 	[Fact]
 	public void TheHelpListsEveryStatusEffectWithItsTicks()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		temple.EventButtonHelp();
 
@@ -57,11 +56,10 @@ public class InfoTests
 		Assert.Contains("Credits_Closing", credits.v_TextMesh_Credits.text);
 		// the heroes are shuffled to other places every few seconds
 		HashSet<string> places = new HashSet<string>();
-		System.Reflection.FieldInfo positions = typeof(Credits).GetField("mHeroPositions", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 		float highest = 0f;
 		Assert.True(TestScene.RunUntil(() =>
 		{
-			places.Add(string.Join(",", (int[])positions.GetValue(credits)));
+			places.Add(string.Join(",", (int[])TestScene.Field(credits, "mHeroPositions")));
 			highest = System.Math.Max(highest, credits.v_Scrolling.localPosition.y);
 			return credits.v_Scrolling.localPosition.y < highest;
 		}, 3000));

@@ -10,8 +10,7 @@ public class InventoryTests
 {
 	static Inventory Inventory(System.Action before = null)
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		if (before != null)
 			before();
 		return TestScene.Screen<Inventory>(eScenes.eSceneInventory);
@@ -95,8 +94,7 @@ public class InventoryTests
 	[Fact]
 	public void AFullBackpackKeepsThePartyOut()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		string message = null;
 		while (GameSession.CurrentSave.Items.Count < GameSession.GetMaxBackpackSize())
 			GameSession.CurrentSave.Items.Add(ItemFactory.CreatePassiveItem(ItemPassiveCatalog.eItemPassiveClasses.Body_Robe));

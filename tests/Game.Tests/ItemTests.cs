@@ -1,14 +1,8 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Xunit;
 
 public class ItemTests
 {
-	static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
 	[Fact]
 	public void DropsAndNamedItemsJoinTheBackpack()
 	{
@@ -45,12 +39,12 @@ public class ItemTests
 
 		screen.Populate(LootScreen.LootSourceType.Fixed, GameSession.GetCurrentSceneInfo());
 
-		int looted = (int)Field(screen, "m_nGoldLooted");
+		int looted = (int)TestScene.Field(screen, "m_nGoldLooted");
 		Assert.True(looted > 0);
 		Assert.Equal(gold + looted, save.GetGold());
 		Assert.Equal(looted, save.GetGoldGained());
-		Assert.Equal(exp + (int)Field(screen, "m_nExpLooted"), save.Heroes[0].currentExp);
-		Assert.Equal(items + ((List<Item>)Field(screen, "m_lItemsToDisplay")).Count, save.Items.Count);
+		Assert.Equal(exp + (int)TestScene.Field(screen, "m_nExpLooted"), save.Heroes[0].currentExp);
+		Assert.Equal(items + ((List<Item>)TestScene.Field(screen, "m_lItemsToDisplay")).Count, save.Items.Count);
 		Assert.Equal(small + int.Parse(screen.v_Textmeshs_Potions[0].text), save.GetPotionCount(ItemPotion.PotionSize.Small));
 		Assert.Equal(big + int.Parse(screen.v_Textmeshs_Potions[1].text), save.GetPotionCount(ItemPotion.PotionSize.Big));
 	}
@@ -58,8 +52,7 @@ public class ItemTests
 	[Fact]
 	public void EveryItemKindIsWrittenAndReadBackWithTheCampaignSave()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		TestScene.Screen<Inventory>(eScenes.eSceneInventory);
 		ItemFactory.CreateItemByName("Unique_Bone");
 		ItemFactory.CreateItemByName("Weapon_Axe", ItemFactory.ItemTier.Shop);
@@ -91,8 +84,7 @@ public class ItemTests
 
 	static Library LibraryShop()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		Library library = TestScene.Screen<Library>(eScenes.eSceneLibrary);
 		library.EventButtonDecisionBuy();
 		return library;
@@ -102,7 +94,7 @@ public class ItemTests
 	public void TheMagicShopSellsPrayersAndSpellsAndBuysBack()
 	{
 		Library library = LibraryShop();
-		List<Item> stock = (List<Item>)Field(library.v_Shop, "l_ShopStock");
+		List<Item> stock = (List<Item>)TestScene.Field(library.v_Shop, "l_ShopStock");
 		Assert.Equal(7, GameSession.CurrentSave.BonusItems.Count);
 		Assert.Equal(2, GameSession.CurrentSave.BonusItems.FindAll(i => i.activeItem.GetActiveType() == eItemActiveTypes.Prayer).Count);
 		Assert.Equal(7, stock.Count);
@@ -135,8 +127,7 @@ public class ItemTests
 
 	static Temple Temple(int gold)
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		GameSession.CurrentSave.SpendGold(GameSession.CurrentSave.GetGold());
 		GameSession.CurrentSave.AddGold(gold);
 		return TestScene.Screen<Temple>(eScenes.eSceneTemple);
@@ -197,12 +188,7 @@ public class ItemTests
 
 	static string State(RoomTreasure room)
 	{
-		return Field(room, "m_eState").ToString();
-	}
-
-	static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		return TestScene.Field(room, "m_eState").ToString();
 	}
 
 	[Fact]
@@ -213,23 +199,23 @@ public class ItemTests
 		CharacterHero hero = room.Heroes[0];
 		int health = hero.GetHealth();
 		// the chance shown: the attribute between the level's bounds mapped onto 20..80%, 15 more or less by difficulty
-		eHeroAttributes attribute = (eHeroAttributes)Field(room, "m_Attribute");
+		eHeroAttributes attribute = (eHeroAttributes)TestScene.Field(room, "m_Attribute");
 		float chance = 0.2f + 0.6f * (hero.GetBaseStat(attribute) - GameBalance.GetLevelBase()) / (float)(GameBalance.GetLevelExp(hero.GetLevel()) - GameBalance.GetLevelBase());
-		chance += new[] { 0.15f, 0f, -0.15f }[(int)Field(room, "m_Difficulty")];
+		chance += new[] { 0.15f, 0f, -0.15f }[(int)TestScene.Field(room, "m_Difficulty")];
 		Assert.EndsWith("\n" + Globals.RoundToInt(100f * System.Math.Clamp(chance, 0.01f, 0.9f)) + "% Chance", room.v_HeroAttributes[0].text);
 		int items = GameSession.CurrentSave.Items.Count;
 
 		room.EventSelectHero1();
-		SetField(room, "m_DestroyModeHasHammer", false);
+		TestScene.SetField(room, "m_DestroyModeHasHammer", false);
 		Assert.True(TestScene.RunUntil(() => State(room) == "SelectingHero"));
 		float damage = 50f * GameBalance.SecondaryOutput;
 		// the hurt is capped by the health the hero had
 		Assert.InRange(health - hero.GetHealth(), System.Math.Min(health, Globals.RoundToInt(damage * 0.95f)), System.Math.Min(health, Globals.RoundToInt(damage * 1.05f)));
-		Assert.Equal(1, Field(room, "m_FailedAttempts"));
+		Assert.Equal(1, TestScene.Field(room, "m_FailedAttempts"));
 		Assert.Equal(1, GameSession.CurrentSave.ChestsOpenedUnlocked);
 
 		room.EventSelectHero2();
-		SetField(room, "m_DestroyModeHasHammer", true);
+		TestScene.SetField(room, "m_DestroyModeHasHammer", true);
 		Assert.True(TestScene.RunUntil(() => State(room) == "LootingGoods"));
 		Assert.Equal(1, GameSession.CurrentSave.ChestsOpenedLocked);
 		Assert.InRange(GameSession.CurrentSave.Items.Count - items, 1, 6);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,16 +8,10 @@ using Xunit;
 /// </summary>
 public class OverlandTests
 {
-	static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
 	/// <summary>A quest accepted in town; the party sets out for its dungeon.</summary>
 	static void QuestAccepted()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		TestScene.NewParty();
 		QuestGiver giver = GameSession.FindNpcById(NpcRegistry.NpcKind.Ranger);
 		giver.TryStartQuest();
 		GameSession.StartDungeon(giver);
@@ -50,7 +43,7 @@ public class OverlandTests
 
 	static string Mode(Overland road)
 	{
-		return Field(road, "e_Mode").ToString();
+		return TestScene.Field(road, "e_Mode").ToString();
 	}
 
 	/// <summary>Reads the event's text and picks the answer as its option button does.</summary>

@@ -7,12 +7,6 @@ using Xunit;
 /// </summary>
 public class ProgressTests
 {
-	static void Party()
-	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
-	}
-
 	static TitleMenu Title()
 	{
 		return TestScene.Screen<TitleMenu>(eScenes.eSceneTitleMenu);
@@ -21,7 +15,7 @@ public class ProgressTests
 	[Fact]
 	public void KillingTheAchievementsEnemyUnlocksItShowsItsPopupAndKeepsIt()
 	{
-		Party();
+		TestScene.NewParty();
 		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		Achievement kill = AchievementManager.FindAchievement(1);
 		Assert.False(kill.IsUnlocked());
@@ -46,7 +40,7 @@ public class ProgressTests
 	[Fact]
 	public void ALuckyChestUnlocksAHeroShownAfterItsAchievement()
 	{
-		Party();
+		TestScene.NewParty();
 		Temple temple = TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		PopupAchievement popup = temple.v_Popup_Achievement;
 		// the hero page shows the hero's animation
@@ -73,7 +67,7 @@ public class ProgressTests
 		TestGame.Start();
 		Assert.False(Title().v_Button_Continue.enabled);
 
-		Party();
+		TestScene.NewParty();
 		TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		SaveManager.SaveStats();
 		TitleMenu title = Title();
@@ -85,7 +79,7 @@ public class ProgressTests
 	[Fact]
 	public void AbandoningARunScoresItDeletesItAndOffersTheUnlockedCampaigns()
 	{
-		Party();
+		TestScene.NewParty();
 		TestScene.Screen<Temple>(eScenes.eSceneTemple);
 		SaveManager.SaveStats();
 		TitleMenu title = Title();
@@ -112,7 +106,7 @@ public class ProgressTests
 	[Fact]
 	public void AWonCampaignIsRecordedInTheGraveyardAndUnlocksTheNext()
 	{
-		Party();
+		TestScene.NewParty();
 		Town town = TestScene.Screen<Town>(eScenes.eSceneTown);
 		Assert.Equal("SceneGraveyard", TestScene.NextLevel(town.EventButtonFinalEndGame));
 		Assert.Null(GameSession.CurrentSave);
@@ -166,7 +160,7 @@ public class ProgressTests
 	public void TheProgressScreenSumsCampaignsWonAndAchievementsUnlocked()
 	{
 		// the first campaign won, the second lost: the high scores tell
-		Party();
+		TestScene.NewParty();
 		SaveManager.SaveHighScore(new GameState(CampaignSave.Tier.Medium, GameSession.CurrentSave));
 		GameSession.CurrentSave.CurrentCampaign = CampaignSave.eCampaigns.Campaign2;
 		SaveManager.SaveHighScore(new GameState(CampaignSave.Tier.Low, GameSession.CurrentSave));

@@ -173,11 +173,17 @@ public static class TestScene
 		GameBalance.RecalculateDamage();
 	}
 
+	/// <summary>A fresh game and a new campaign with a barbarian, a rogue and a priest.</summary>
+	public static void NewParty()
+	{
+		TestGame.Start();
+		Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+	}
+
 	/// <summary>A party in the first room of the goblin outpost.</summary>
 	public static void InDungeon()
 	{
-		TestGame.Start();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		NewParty();
 		QuestGiver giver = GameSession.FindNpcById(NpcRegistry.NpcKind.Ranger);
 		giver.TryStartQuest();
 		giver.SetQuestDungeon(DungeonRegistry.eDungeons.GoblinOutpost);
@@ -192,5 +198,16 @@ public static class TestScene
 		foreach (CharacterHero hero in heroes)
 			hero.ResetHealth();
 		return heroes;
+	}
+
+	/// <summary>A private field of a screen or part, as the scene would show it.</summary>
+	public static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+	}
+
+	public static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 	}
 }
