@@ -4,12 +4,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	public struct ObscuredInt
 	{
-		private static int s_CryptoKey = 444444;
+		private static int s_CryptoKey = 0;
 		private int m_Hidden;
 
 		public static void SetNewCryptoKey(int newKey) { s_CryptoKey = newKey; }
 		public void SetEncrypted(int encrypted) { m_Hidden = encrypted; }
-		public int GetEncrypted() { return m_Hidden; }
 
 		public static implicit operator ObscuredInt(int value)
 		{
@@ -23,12 +22,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 	public struct ObscuredFloat
 	{
-		private static int s_CryptoKey = 230887;
+		private static int s_CryptoKey = 0;
 		private int m_Hidden;
 
 		public static void SetNewCryptoKey(int newKey) { s_CryptoKey = newKey; }
 		public void SetEncrypted(int encrypted) { m_Hidden = encrypted; }
-		public int GetEncrypted() { return m_Hidden; }
 
 		public static implicit operator ObscuredFloat(float value)
 		{
@@ -45,7 +43,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 	public sealed class ObscuredString
 	{
-		private static string s_CryptoKey = "4441";
+		private static string s_CryptoKey = "";
 
 		public static void SetNewCryptoKey(string newKey) { s_CryptoKey = newKey; }
 	}

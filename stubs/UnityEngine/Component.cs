@@ -108,8 +108,6 @@ namespace UnityEngine
 
 		private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public int childCount { get { return Children.Count; } }
-
 		public Transform FindChild(string name)
 		{
 			foreach (Transform c in Children)
@@ -117,7 +115,5 @@ namespace UnityEngine
 					return c;
 			return null;
 		}
-
-		public Transform Find(string name) { return FindChild(name); }
 	}
 }

@@ -19,8 +19,6 @@ namespace UnityEngine
 			set { Component c = this as Component; if (c != null && !ReferenceEquals(c.m_GameObject, null)) c.m_GameObject.name = value; else m_Name = value; }
 		}
 
-		internal bool IsAlive { get { return !m_Destroyed; } }
-
 		public static bool operator ==(Object a, Object b)
 		{
 			bool aNull = ReferenceEquals(a, null) || a.m_Destroyed;

@@ -27,7 +27,6 @@ public class tk2dButton : MonoBehaviour
 	private bool m_Hidden;
 
 	public event ButtonHandlerDelegate ButtonDownEvent;
-	public event ButtonHandlerDelegate ButtonUpEvent;
 	public event ButtonHandlerDelegate ButtonPressedEvent;
 
 	public bool IsTriggerable()
@@ -37,19 +36,17 @@ public class tk2dButton : MonoBehaviour
 
 	public bool HasTriggerTarget()
 	{
-		return ButtonDownEvent != null || ButtonPressedEvent != null || ButtonUpEvent != null
+		return ButtonDownEvent != null || ButtonPressedEvent != null
 			|| (targetObject != null && messageName != "");
 	}
 
-	/// <summary>A whole click: down, up, pressed, then the message to the target.</summary>
+	/// <summary>A whole click: down, pressed, then the message to the target.</summary>
 	public void TriggerClick()
 	{
 		if (!IsTriggerable())
 			return;
 		if (ButtonDownEvent != null)
 			ButtonDownEvent(this);
-		if (ButtonUpEvent != null)
-			ButtonUpEvent(this);
 		if (ButtonPressedEvent != null)
 			ButtonPressedEvent(this);
 		if (targetObject != null && messageName != "")

@@ -195,8 +195,6 @@ public static class TestScene
 	{
 		CharacterHero[] heroes = null;
 		GameSession.SpawnPartyHeroes(ref heroes, true);
-		foreach (CharacterHero hero in heroes)
-			hero.ResetHealth();
 		return heroes;
 	}
 
