@@ -10,6 +10,7 @@ public class DefeatCountAchievement : Achievement
         // The graveyard reports how many runs ended in defeat; the count is kept in the progress
         // file so the progress bar can show it.
         AchievementManager.BonusCounter = graveCount;
+        SaveManager.SaveProgress();
         return graveCount >= numRequiredDefeats;
     }
     public override bool HasProgress()

@@ -275,7 +275,7 @@ public class Inventory : ScreenBase
 
 		// In town, or after coming from the library, the room overview is hidden. LastLoadedScene
 		// equal to COUNT chooses the town button, and any other scene chooses the shop button.
-		if( GameSession.GetCurrentStage() == GameStage.NoProgress ||
+		if( GameSession.GetCurrentStage() == GameStage.Battle ||
 		    ScreenBase.LastLoadedScene == eScenes.eSceneLibrary )
 		{
 			v_ButtonRoomOverview.Deactivate();

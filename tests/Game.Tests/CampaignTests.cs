@@ -83,6 +83,19 @@ public class CampaignTests
 	}
 
 	[Fact]
+	public void TheInventoryOpenedInTownLeadsBackToTown()
+	{
+		TestScene.NewParty();
+		Town town = Town();
+		Assert.Equal("SceneInventory", TestScene.NextLevel(town.EventButtonInventory));
+
+		Inventory inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
+		Assert.True(inventory.v_ButtonTown.gameObject.activeSelf);
+		Assert.False(inventory.v_ButtonRoomOverview.gameObject.activeSelf);
+		Assert.Equal("SceneTown", TestScene.NextLevel(inventory.EventButtonTown));
+	}
+
+	[Fact]
 	public void TheFinalBattleWaitsForEightQuestsAndNoBossAbroad()
 	{
 		TestScene.InDungeon();

@@ -103,6 +103,37 @@ public class ProgressTests
 		Assert.Equal(CampaignSave.eCampaigns.Campaign1, GameSession.CurrentSave.CurrentCampaign);
 	}
 
+	static Graveyard Graveyard()
+	{
+		return TestScene.Screen<Graveyard>(eScenes.eSceneGraveyard, g =>
+		{
+			// a tombstone: its sprite, and its button beneath it
+			g.v_Prefab_Tombstone = new UnityEngine.GameObject("Tombstone");
+			g.v_Prefab_Tombstone.AddComponent<tk2dSprite>();
+			TestScene.Child(g.v_Prefab_Tombstone, "Button").AddComponent<tk2dButton>();
+		});
+	}
+
+	[Fact]
+	public void TheGraveyardKeepsItsCountOfDefeats()
+	{
+		TestGame.Start();
+		for (int i = 0; i < 2; i++)
+		{
+			TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+			TestScene.Screen<Temple>(eScenes.eSceneTemple);
+			// a run lost, as a lost battle ends it
+			Assert.Equal("SceneGraveyard", TestScene.NextLevel(() => GameSession.FinishDungeon(CampaignSave.Tier.Low)));
+		}
+		Graveyard();
+		// the tables number each achievement after its type
+		int defeats = (int)AchievementDatabase.eAchievementTypes.DefeatCountPersistent + 1;
+		Assert.Equal(2, AchievementManager.FindAchievement(defeats).GetProgress());
+
+		SaveManager.LoadProgress();
+		Assert.Equal(2, AchievementManager.FindAchievement(defeats).GetProgress());
+	}
+
 	[Fact]
 	public void AWonCampaignIsRecordedInTheGraveyardAndUnlocksTheNext()
 	{
@@ -111,13 +142,7 @@ public class ProgressTests
 		Assert.Equal("SceneGraveyard", TestScene.NextLevel(town.EventButtonFinalEndGame));
 		Assert.Null(GameSession.CurrentSave);
 
-		Graveyard graveyard = TestScene.Screen<Graveyard>(eScenes.eSceneGraveyard, g =>
-		{
-			// a tombstone: its sprite, and its button beneath it
-			g.v_Prefab_Tombstone = new UnityEngine.GameObject("Tombstone");
-			g.v_Prefab_Tombstone.AddComponent<tk2dSprite>();
-			TestScene.Child(g.v_Prefab_Tombstone, "Button").AddComponent<tk2dButton>();
-		});
+		Graveyard graveyard = Graveyard();
 		Assert.Single(System.Array.FindAll(graveyard.v_ContainerTombstones.GetComponentsInChildren<tk2dSprite>(), t => t.name.StartsWith("Tombstone_")));
 		Assert.StartsWith("1 ", graveyard.v_SpeechBubbleGravedigger.text);
 
