@@ -24,7 +24,6 @@ public enum DamageCategory
 	FrontPair,
 	AllHeroes,
 	Self,
-	RandomAlly,
 	AllAllies,
 	Front,
 	FrontTwo,
@@ -33,20 +32,22 @@ public enum DamageCategory
 	AnyEnemy,
 	AllEnemies,
 	AnyHero,
-	AoE,
-	TargetAura,
 	BouncingTargetAura,
-	Segment,
-	Column,
-	Row,
-	All,
 	Ally_Self,
-	Ally_Single,
-	Ally_Group,
-	// Encounter kinds that are not regular encounters.
-	Boss,
-	Elite,
-	Ambush,
+	// Other names the files give the same ranges.
+	Segment = FrontTwo,
+	Column = AnyEnemy,
+	Row = Back,
+	All = AllEnemies,
+	TargetAura = AllEnemies,
+	Ally_Single = AnyHero,
+	RandomAlly = AnyHero,
+	Ally_Group = AllHeroes,
+	AoE = AllHeroes,
+	// The ranges that help their targets rather than damage them (GameSession.IsRegularEncounter).
+	Boss = AnyHero,
+	Elite = AllHeroes,
+	Ambush = Self,
 	/// <summary>
 	/// An enemy attack on one hero; EnemyTargetSelector treats it as the default category.
 	/// </summary>

@@ -158,14 +158,50 @@ public class BattleTests
 	static string NextLevel;
 
 	/// <summary>A battle whose turn is the heroes'; the engine records the level asked for next.</summary>
-	static BattleLogic BattleAtHand()
+	static BattleLogic BattleAtHand(System.Action before = null)
 	{
 		TestScene.InDungeon();
+		if (before != null)
+			before();
 		NextLevel = null;
 		UnityEngine.Engine.LevelLoader = level => NextLevel = level;
 		BattleLogic battle = Battle();
 		Assert.True(TestScene.RunUntil(() => battle.GetState() == BattleGUI.BattleState.SelectHand));
 		return battle;
+	}
+
+	[Fact]
+	public void APrayerAimedAtAWoundedHeroHealsIt()
+	{
+		// the first hero carries a prayer in his second hand
+		BattleLogic battle = BattleAtHand(() => GameSession.CurrentSave.Heroes[0]._activeItems[1] = ItemFactory.CreateActiveItem(ItemActiveDatabase.eItemActiveClasses.Prayer_Mercy));
+		CharacterHero hero = battle.Heroes[0];
+		hero.SetHealth(1);
+
+		battle.v_BattleGUI.EventSelectHand_1_2();
+		Assert.True(battle.v_BattleGUI.v_Selectors[0].IsTriggerable());
+		Assert.False(battle.v_BattleGUI.v_Selectors[3].IsTriggerable());
+		battle.v_BattleGUI.EventTargetHero1();
+		tk2dTextMesh number = hero.DamageFlash.v_TextDamageNumber;
+		Assert.True(TestScene.RunUntil(() => hero.GetHealth() > 1 && number.text != ""));
+		Assert.Equal((hero.GetHealth() - 1).ToString(), number.text);
+		Assert.Equal(new UnityEngine.Color(0f, 1f, 0f), number.color);
+	}
+
+	[Fact]
+	public void AnAttackSkillIsAimedAtTheEnemiesAndHurtsThem()
+	{
+		BattleLogic battle = BattleAtHand();
+		CharacterEnemy target = battle.EnemySlots[0];
+		int health = target.GetHealth();
+
+		battle.v_BattleGUI.EventSwitchHandModeHero1();
+		battle.v_BattleGUI.EventSelectHand_1_1();
+		Assert.Same(battle.Heroes[0].skills[0], TestScene.Field(battle.v_BattleGUI, "v_ItemSkill"));
+		Assert.False(battle.v_BattleGUI.v_Selectors[0].IsTriggerable());
+		Assert.True(battle.v_BattleGUI.v_Selectors[3].IsTriggerable());
+		battle.v_BattleGUI.EventTargetEnemy1();
+		Assert.True(TestScene.RunUntil(() => target.GetHealth() < health));
 	}
 
 	[Fact]

@@ -232,16 +232,25 @@ public static class Program
 			I(0);
 			I(0);
 			SL();
-			I(1);
-			LS(m.ToString());
-			E(DamageCategory.SingleTarget);
-			E(eDamageTypes.Physical);
-			E(eElements.Neutral);
-			I(0);
-			I(5);
-			I(8);
-			S("None"); S("None"); S("None"); S("None");
+			// every monster strikes one hero; a priest also heals one of his own side
+			bool priest = m.ToString().Contains("Priest");
+			I(priest ? 2 : 1);
+			Attack(m, DamageCategory.SingleTarget);
+			if (priest)
+				Attack(m, DamageCategory.RandomAlly);
 		}
+	}
+
+	static void Attack(MonsterDatabase.MonsterId m, DamageCategory range)
+	{
+		LS(m.ToString());
+		E(range);
+		E(eDamageTypes.Physical);
+		E(eElements.Neutral);
+		I(0);
+		I(5);
+		I(8);
+		S("None"); S("None"); S("None"); S("None");
 	}
 	#endregion
 
@@ -335,7 +344,8 @@ public static class Program
 		{
 			eItemActiveTypes type = ItemActiveDatabase.GetActiveType(c);
 			S(c.ToString());
-			E(type == eItemActiveTypes.Prayer || type == eItemActiveTypes.Skill ? DamageCategory.AnyHero : DamageCategory.AnyEnemy);
+			// ranges whose meaning no file disputes (unlike Self, Single, AllHeroes): prayers heal any hero, the rest strike any enemy
+			E(type == eItemActiveTypes.Prayer ? DamageCategory.AnyHero : DamageCategory.AnyEnemy);
 			I(10);
 			I(0); I(0); I(0); I(0);
 			switch (type)
