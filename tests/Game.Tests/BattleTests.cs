@@ -55,6 +55,30 @@ public class BattleTests
 		Assert.True(battle.Heroes[0].GetHealth() < heroHealth);
 	}
 
+	[Fact]
+	public void TheRoomsMonstersHaveElementsAndStatusEffects()
+	{
+		TestScene.InDungeon();
+		List<CharacterEnemy> enemies = Battle().GetEnemies();
+
+		Assert.Contains(enemies, e => e.GetData().Element != eElements.Neutral);
+		Assert.Contains(enemies, e => e.GetData().Hits.Exists(a => a.Effects.Exists(s => s.HasEffect())));
+	}
+
+	[Fact]
+	public void TheSecondCampaignsMonstersHaveAQuarterMoreHealth()
+	{
+		TestGame.Start();
+		TestScene.Prefabs();
+		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
+		int first = GameSession.SpawnEnemy(MonsterDatabase.MonsterId.HauntedMansion_Ghost).GetMaxHealth();
+
+		GameSession.CurrentSave.CurrentCampaign = CampaignSave.eCampaigns.Campaign2;
+		GameBalance.RecalculateDamage();
+		int second = GameSession.SpawnEnemy(MonsterDatabase.MonsterId.HauntedMansion_Ghost).GetMaxHealth();
+		Assert.Equal(1.25 * first, second, 1.0);
+	}
+
 	/// <summary>A hero holding the item and an enemy whose element is set for the test.</summary>
 	static EffectResult Strike(ItemActiveDatabase.eItemActiveClasses item, eElements enemyElement)
 	{

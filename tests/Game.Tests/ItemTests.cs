@@ -198,6 +198,7 @@ public class ItemTests
 		Assert.Equal(GameSession.TreasureRollCount - 1, GameSession.CurrentSave.Treasures.Count);
 		CharacterHero hero = room.Heroes[0];
 		int health = hero.GetHealth();
+		Assert.Equal(hero.GetMaxHealth(), health);
 		// the chance shown: the attribute between the level's bounds mapped onto 20..80%, 15 more or less by difficulty
 		eHeroAttributes attribute = (eHeroAttributes)TestScene.Field(room, "m_Attribute");
 		float chance = 0.2f + 0.6f * (hero.GetBaseStat(attribute) - GameBalance.GetLevelBase()) / (float)(GameBalance.GetLevelExp(hero.GetLevel()) - GameBalance.GetLevelBase());
@@ -209,8 +210,8 @@ public class ItemTests
 		TestScene.SetField(room, "m_DestroyModeHasHammer", false);
 		Assert.True(TestScene.RunUntil(() => State(room) == "SelectingHero"));
 		float damage = 50f * GameBalance.SecondaryOutput;
-		// the hurt is capped by the health the hero had
-		Assert.InRange(health - hero.GetHealth(), System.Math.Min(health, Globals.RoundToInt(damage * 0.95f)), System.Math.Min(health, Globals.RoundToInt(damage * 1.05f)));
+		Assert.InRange(health - hero.GetHealth(), Globals.RoundToInt(damage * 0.95f), Globals.RoundToInt(damage * 1.05f));
+		Assert.True(hero.IsAlive());
 		Assert.Equal(1, TestScene.Field(room, "m_FailedAttempts"));
 		Assert.Equal(1, GameSession.CurrentSave.ChestsOpenedUnlocked);
 

@@ -91,7 +91,8 @@ public static class Program
 			S(c.ToString());
 			E(HeroDatabase.eRaces.Human);
 			E(eGender.Male);
-			IL(2, 2, 2, 2, 2);
+			// life, strength, dexterity, intelligence, faith: 90 health, so a failed chest hurts a fresh hero without killing him
+			IL(7, 2, 2, 2, 2);
 			// two actives, then body, head and trinket without their prefixes
 			SL("Weapon_Sword", "0", "Leather", "Cap", "Ring");
 			LS(c.ToString());
@@ -209,7 +210,9 @@ public static class Program
 	#region Data06 balance
 	static void Balance()
 	{
-		F(100f); F(2f); F(10f); F(25f); F(100f); F(2f);  // power and secondary output (percent)
+		F(100f); F(2f); F(10f);                          // power (percent)
+		F(0.25f);                                        // campaign bonus: +25 % in campaign 2, +50 % in campaign 3
+		F(100f); F(2f);                                  // secondary output (percent)
 		I(10); I(1); I(10); I(10); I(2);                 // damage base and step, exp factor, level base and step
 		F(0.25f); F(0.25f); F(0.25f); F(0.25f);          // resistance weights
 		F(0.5f); F(0.25f);                               // normal attack weights
@@ -225,8 +228,10 @@ public static class Program
 		{
 			if (m == MonsterDatabase.MonsterId.None)
 				continue;
+			// four in five monsters have an element, and strike with it
+			eElements element = (eElements)((int)m % 5);
 			LS(m.ToString());
-			E(eElements.Neutral);
+			E(element);
 			I(20);
 			I(0);
 			I(0);
@@ -235,22 +240,38 @@ public static class Program
 			// every monster strikes one hero; a priest also heals one of his own side
 			bool priest = m.ToString().Contains("Priest");
 			I(priest ? 2 : 1);
-			Attack(m, DamageCategory.SingleTarget);
+			Attack(m, DamageCategory.SingleTarget, element, InflictedBy((int)m));
 			if (priest)
-				Attack(m, DamageCategory.RandomAlly);
+				Attack(m, DamageCategory.RandomAlly, element, eStatusEffects.None);
 		}
 	}
 
-	static void Attack(MonsterDatabase.MonsterId m, DamageCategory range)
+	static void Attack(MonsterDatabase.MonsterId m, DamageCategory range, eElements element, eStatusEffects effect)
 	{
 		LS(m.ToString());
 		E(range);
 		E(eDamageTypes.Physical);
-		E(eElements.Neutral);
-		I(0);
+		E(element);
+		if (effect == eStatusEffects.None)
+			I(0);
+		else
+		{
+			I(1);
+			I(50);  // percent chance, then the effect
+			E(effect);
+		}
 		I(5);
 		I(8);
 		S("None"); S("None"); S("None"); S("None");
+	}
+
+	static readonly eStatusEffects[] Inflicted = { eStatusEffects.Poisoned, eStatusEffects.Burning, eStatusEffects.Bleeding,
+		eStatusEffects.Stunned, eStatusEffects.Confused, eStatusEffects.Cursed };
+
+	/// <summary>Every third monster's strike, spell, unique and skill inflicts a harmful status effect, each in turn.</summary>
+	static eStatusEffects InflictedBy(int index)
+	{
+		return index % 3 == 0 ? Inflicted[index / 3 % Inflicted.Length] : eStatusEffects.None;
 	}
 	#endregion
 
@@ -353,7 +374,7 @@ public static class Program
 				case eItemActiveTypes.Spell:
 					// every element has spells, so the magic shop finds one of each
 					E((eElements)(spell++ % 5));
-					I(0);
+					ItemEffects(InflictedBy((int)c));
 					break;
 				case eItemActiveTypes.Prayer:
 					I(0);
@@ -361,12 +382,12 @@ public static class Program
 				case eItemActiveTypes.Unique:
 					E(eDamageTypes.Physical);
 					E(eElements.Neutral);
-					I(0);
+					ItemEffects(InflictedBy((int)c));
 					break;
 				case eItemActiveTypes.Skill:
 					E(eDamageTypes.Physical);
 					I(3);
-					I(0);
+					ItemEffects(InflictedBy((int)c));
 					break;
 			}
 			S("None"); S("None"); S("None"); S("None");
@@ -376,6 +397,20 @@ public static class Program
 				LS(c.ToString());
 			LS(c.ToString());
 		}
+	}
+
+	/// <summary>An item's effects as ReadEffects reads them: none, or the status effect at half chance.</summary>
+	static void ItemEffects(eStatusEffects effect)
+	{
+		if (effect == eStatusEffects.None)
+		{
+			I(0);
+			return;
+		}
+		I(1);
+		I(0);  // a status effect, then its percent chance
+		E(effect);
+		I(50);
 	}
 	#endregion
 
