@@ -365,7 +365,7 @@ public static class Program
 		{
 			eItemActiveTypes type = ItemActiveDatabase.GetActiveType(c);
 			S(c.ToString());
-			// ranges whose meaning no file disputes (unlike Self, Single, AllHeroes): prayers heal any hero, the rest strike any enemy
+			// ranges the files agree on (not Self or AllHeroes, which they use for other ranges): prayers heal any hero, the rest strike any enemy
 			E(type == eItemActiveTypes.Prayer ? DamageCategory.AnyHero : DamageCategory.AnyEnemy);
 			I(10);
 			I(0); I(0); I(0); I(0);
