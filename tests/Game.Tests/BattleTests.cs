@@ -68,9 +68,8 @@ public class BattleTests
 	[Fact]
 	public void TheSecondCampaignsMonstersHaveAQuarterMoreHealth()
 	{
-		TestGame.Start();
+		TestScene.NewParty();
 		TestScene.Prefabs();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
 		int first = GameSession.SpawnEnemy(MonsterDatabase.MonsterId.HauntedMansion_Ghost).GetMaxHealth();
 
 		GameSession.CurrentSave.CurrentCampaign = CampaignSave.eCampaigns.Campaign2;
@@ -82,9 +81,8 @@ public class BattleTests
 	/// <summary>A hero holding the item and an enemy whose element is set for the test.</summary>
 	static EffectResult Strike(ItemActiveDatabase.eItemActiveClasses item, eElements enemyElement)
 	{
-		TestGame.Start();
+		TestScene.NewParty();
 		TestScene.Prefabs();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
 		CharacterHero hero = TestScene.SpawnParty()[0];
 		MonsterDatabase.GetMonster(MonsterDatabase.MonsterId.GoblinOutpost_Troll).Element = enemyElement;
 		CharacterEnemy enemy = GameSession.SpawnEnemy(MonsterDatabase.MonsterId.GoblinOutpost_Troll);
@@ -115,9 +113,8 @@ public class BattleTests
 	[Fact]
 	public void EnemiesActInTurnAConfusedOneFirstAndAStunnedOneNot()
 	{
-		TestGame.Start();
+		TestScene.NewParty();
 		TestScene.Prefabs();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
 		List<CharacterHero> heroes = new List<CharacterHero>(TestScene.SpawnParty());
 		List<CharacterEnemy> enemies = new List<CharacterEnemy>();
 		for (int i = 0; i < 3; i++)
@@ -149,9 +146,8 @@ public class BattleTests
 	[Fact]
 	public void StatusEffectsLandAgainstResistanceTickAndExpire()
 	{
-		TestGame.Start();
+		TestScene.NewParty();
 		TestScene.Prefabs();
-		TestScene.Party(HeroDatabase.eHeroesClasses.Barbarian, HeroDatabase.eHeroesClasses.Rogue, HeroDatabase.eHeroesClasses.Priest);
 		MonsterDatabase.GetMonster(MonsterDatabase.MonsterId.GoblinOutpost_Troll).StatusEffects.Add(eStatusEffects.Poisoned);
 		CharacterEnemy immune = GameSession.SpawnEnemy(MonsterDatabase.MonsterId.GoblinOutpost_Troll);
 		CharacterEnemy target = GameSession.SpawnEnemy(MonsterDatabase.MonsterId.GoblinOutpost_SpearGob);
