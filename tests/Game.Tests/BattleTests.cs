@@ -225,6 +225,23 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void TheEnchantresssDispelIsAimedAtAHeroAndClearsHerPoison()
+	{
+		// the Enchantress leads the party
+		BattleLogic battle = BattleAtHand(() => GameSession.CurrentSave.Heroes[0] = GameSession.BuildHero(GameSession.CreateHeroTemplate(HeroDatabase.eHeroesClasses.Enchantress)));
+		CharacterHero hero = battle.Heroes[0];
+		hero.ApplyStatusEffect(eStatusEffects.Poisoned);
+
+		battle.v_BattleGUI.EventSwitchHandModeHero1();
+		battle.v_BattleGUI.EventSelectHand_1_2();
+		Assert.Equal(ItemActiveDatabase.eItemActiveClasses.Skill_Enchantress_2_Dispel, ((ItemActive)TestScene.Field(battle.v_BattleGUI, "v_ItemSkill")).GetData().activeItem.ActiveClass);
+		Assert.True(battle.v_BattleGUI.v_Selectors[0].IsTriggerable());
+		Assert.False(battle.v_BattleGUI.v_Selectors[3].IsTriggerable());
+		battle.v_BattleGUI.EventTargetHero1();
+		Assert.True(TestScene.RunUntil(() => !hero.HasStatusEffect(eStatusEffects.Poisoned)));
+	}
+
+	[Fact]
 	public void WinningGivesLootAndAdvancesTheDungeonStep()
 	{
 		BattleLogic battle = BattleAtHand();

@@ -365,8 +365,8 @@ public static class Program
 		{
 			eItemActiveTypes type = ItemActiveDatabase.GetActiveType(c);
 			S(c.ToString());
-			// ranges the files agree on (not Self or AllHeroes, which they use for other ranges): prayers heal any hero, the rest strike any enemy
-			E(type == eItemActiveTypes.Prayer ? DamageCategory.AnyHero : DamageCategory.AnyEnemy);
+			// ranges the files agree on (not Self or AllHeroes, which they use for other ranges): prayers heal any hero and the dispel clears one, the rest strike any enemy
+			E(type == eItemActiveTypes.Prayer || c == ItemActiveDatabase.eItemActiveClasses.Skill_Enchantress_2_Dispel ? DamageCategory.AnyHero : DamageCategory.AnyEnemy);
 			I(10);
 			I(0); I(0); I(0); I(0);
 			switch (type)
