@@ -234,7 +234,7 @@ public class BattleTests
 
 		battle.v_BattleGUI.EventSwitchHandModeHero1();
 		battle.v_BattleGUI.EventSelectHand_1_2();
-		Assert.Equal(ItemActiveDatabase.eItemActiveClasses.Skill_Enchantress_2_Dispel, ((ItemActive)TestScene.Field(battle.v_BattleGUI, "v_ItemSkill")).GetData().activeItem.ActiveClass);
+		Assert.Equal(ItemActiveDatabase.eItemActiveClasses.Skill_Enchantress_2_Dispel, ((ItemActive)TestScene.Field(battle.v_BattleGUI, "v_ItemSkill")).GetItemActiveClass());
 		Assert.True(battle.v_BattleGUI.v_Selectors[0].IsTriggerable());
 		Assert.False(battle.v_BattleGUI.v_Selectors[3].IsTriggerable());
 		battle.v_BattleGUI.EventTargetHero1();
