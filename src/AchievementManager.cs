@@ -25,7 +25,7 @@ public static class AchievementManager
 	/// <summary>
 	/// This rebuilds the derived lists into a fixed shape. There are always 3 campaign counters,
 	/// rebuilt from the high scores, and always 30 hero-class counters. NPC ranks cover exactly the
-	/// available kinds in 0..18, and there is one achievement per database id, sorted by id. Call
+	/// available kinds in 0..18, and there is one achievement per database id of a handled type, sorted by id. Call
 	/// it after Load, because Load restores lists with whatever counts the save held.
 	/// </summary>
 	public static void RefreshAchievements ()
@@ -116,7 +116,11 @@ public static class AchievementManager
 			}
 			if (!flag3)
 			{
-				AchievementManager.achievements.Add(AchievementManager.CreateAchievement(num2, null, false));
+				Achievement created = AchievementManager.CreateAchievement(num2, null, false);
+				if (created != null)
+				{
+					AchievementManager.achievements.Add(created);
+				}
 			}
 		}
 		AchievementManager.achievements.Sort(new System.Comparison<Achievement>(AchievementManager.CompareAchievements));
