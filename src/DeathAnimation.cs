@@ -445,10 +445,10 @@ public class DeathAnimation : MonoBehaviour
 
             m_TimeElapsed = m_TimeElapsed - m_TimeStep;
 
-            // Each entry writes a 2 by 2 block, starting at twice the entry's coordinates.
-            for (int x = m_ListPixels[m_ListIterator].x * 2; x < m_ListPixels[m_ListIterator].x * 2 + 2; x++)
+            // Each entry writes the single texel at the entry's coordinates.
+            for (int x = m_ListPixels[m_ListIterator].x; x < m_ListPixels[m_ListIterator].x + 1; x++)
             {
-                for (int y = m_ListPixels[m_ListIterator].y * 2; y < m_ListPixels[m_ListIterator].y * 2 + 2; y++)
+                for (int y = m_ListPixels[m_ListIterator].y; y < m_ListPixels[m_ListIterator].y + 1; y++)
                 {
                     m_Texture.SetPixel(x, y, color);
                 }
