@@ -104,9 +104,9 @@ public class Graveyard : ScreenBase
 			btn.ButtonDownEvent += new tk2dButton.ButtonHandlerDelegate(EventSelectTombstone);
 			
 			tombstone.SetParent(v_ContainerTombstones.transform);
-			// The first tombstone sits at x=80, and each one after moves 30 further right: 80,
-			// 110, 140...
-			tombstone.SetLocalPosition(kTombstoneWidth + kTombstonePadding * count, kTombstoneY, 0f);
+			// The first tombstone sits at x=80, and each one after moves 110 further right: 80,
+			// 190, 300...
+			tombstone.SetLocalPosition(kTombstoneWidth + (kTombstoneWidth + kTombstonePadding) * count, kTombstoneY, 0f);
 			// The name must stay "Tombstone_<index>" with no other underscores, because
 			// EventSelectTombstone splits on '_' and reads the second part.
 			tombstone.name = "Tombstone_" + i;
@@ -152,7 +152,7 @@ public class Graveyard : ScreenBase
 		else
 		{
 			// The graveyard scroll range is the last tombstone's x plus padding, minus 300,
-			// floored at 0. With 10 entries, x=350, so the range is 350+30-300=80.
+			// floored at 0. With 10 entries, x=1070, so the range is 1070+30-300=800.
 			v_ScrollbarGraveyard.v_ScrollValueMax = Globals.RoundToInt(Globals.ClampNonNegativeFloat(tombstones.Last().GetLocalPosition().x + kTombstonePadding - 300.0f));
 			// Setting the statistics scrollbar to its max and then to 0 leaves it at the top. The
 			// order of the two calls matters.
