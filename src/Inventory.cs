@@ -1449,8 +1449,11 @@ public class Inventory : ScreenBase
 
 	public override tk2dButton GetDefaultButton()
 	{
-		// This throws if the backpack has no visible item.
-		return( v_Container_Backpack.GetFirstVisibleItem().GetComponentInChildren<tk2dButton>() );
+		// Without a visible backpack item, the first hero's selector is used.
+		Item firstVisibleItem = v_Container_Backpack.GetFirstVisibleItem();
+		if( firstVisibleItem == null )
+			return( Heroes[0].GetSelectorButton() );
+		return( firstVisibleItem.GetComponentInChildren<tk2dButton>() );
 	}
 
 	protected override void OnScreenReady()
