@@ -442,7 +442,10 @@ public abstract class ItemActive : Item
 		
 		for (int i = 0; i < shadowSprites.Length; i++)
 		{
-			shadowSprites[i].FlipX(flipped);
+			if(shadowSprites[i] != null)
+			{
+				shadowSprites[i].FlipX(flipped);
+			}
 		}
 		
 		MagicIndicator.FlipX(flipped);
