@@ -179,7 +179,7 @@ public static class ItemFactory
                 switch (the_type)
                 {
                     case eItemActiveTypes.Unique:
-                        result = CreateUniqueActiveItem(item_class, class_unique_mult);
+                        result = CreateUniqueActiveItem(item_class, GameBalance.SecondaryOutput * class_unique_mult);
                         break;
                     default:
                         result = CreateActiveItem(item_class, actives_level, eElements.Neutral, false, class_unique_mult);
