@@ -91,7 +91,7 @@ public class LogScreen : MonoBehaviour {
 		m_PrevScroll = entriesSumToSkip;
 
 		// A list holding only a room header still shows the empty-log text.
-		if (s_Entries.Count > 1) {
+		if (s_Entries.Count > 1 || (s_Entries.Count == 1 && s_Entries[0].entryType != eEntryTypes.eEntryNewBattle)) {
 
 			int entriesSumSkipped = 0;
 			int i = 0;
