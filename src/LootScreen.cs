@@ -506,6 +506,7 @@ public class LootScreen : MonoBehaviour
     public bool TryLootEnemy(EventStep SpecialRaid)
     {
         m_bAttackUntilDone = false;
+        m_bHasPotions = false;
         m_nExpLooted = Globals.RoundToInt(SpecialRaid.MinAmount * GameBalance.RollDamage());
         GameSession.CurrentSave.GiveExp(m_nExpLooted);
         //Gold looted
@@ -530,6 +531,7 @@ public class LootScreen : MonoBehaviour
     public void LoadItemNames(System.Collections.Generic.List<string> arrItemNames, ItemFactory.ItemTier eItemKeep = ItemFactory.ItemTier.Basic, float fItemQualityMultiplyer = 1.0f)
     {
         m_bAttackUntilDone = false;
+        m_bHasPotions = false;
         m_nExpLooted = 0;
         m_nGoldLooted = 0;
 
