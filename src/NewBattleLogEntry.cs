@@ -19,6 +19,8 @@ public class NewBattleLogEntry : LogEntry {
 	/// consumed by the caller.
 	/// </summary>
 	public NewBattleLogEntry(EncryptedBinaryReader theMessage) : base() {
+		entryType			= LogScreen.eEntryTypes.eEntryNewBattle;
+
 		battleId = theMessage.ReadInt();
 	} // NewBattleLogEntry
 
