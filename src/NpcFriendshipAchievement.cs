@@ -12,8 +12,8 @@ public class NpcFriendshipAchievement : Achievement
         // COUNT as the NPC means "every qualifying NPC"; any other value targets that one NPC.
         if (inspectedNPC == NpcRegistry.NpcKind.COUNT)
         {
-            // Goals of 2 or less pass at once without inspecting any rank.
-            if (numRequiredCampFires <= 2)
+            // Goals up to the starting rank pass at once without inspecting any rank.
+            if (numRequiredCampFires <= NpcRank.MinRank)
                 return true;
             System.Collections.Generic.List<NpcRank>.Enumerator npcEnumerator = AchievementManager.GetNPCEnumerator();
             while (npcEnumerator.MoveNext())
