@@ -121,9 +121,11 @@ public class OverlandDeco : MonoBehaviour
 						b = true;
 						var value = RandomUtil.Range(16f, 48f);
 						if (Speed >= 0f)
-							GeneralExtensions.SetLocalX(this, GeneralExtensions.GetWorldLeft(v2) - GeneralExtensions.GetWidth(v_Animation) * 0.5f - value);
+							GeneralExtensions.SetLocalX(this, GeneralExtensions.GetWorldLeft(v2) - GeneralExtensions.GetWidth(v_Animation) * 0.5f - value -
+							                                  GeneralExtensions.GetLocalPosition(transform.parent).x);
 						else if (Speed < 0f)
-							GeneralExtensions.SetLocalX(this, GeneralExtensions.GetWorldRight(v2) + GeneralExtensions.GetWidth(v_Animation) * 0.5f + value);
+							GeneralExtensions.SetLocalX(this, GeneralExtensions.GetWorldRight(v2) + GeneralExtensions.GetWidth(v_Animation) * 0.5f + value -
+							                                  GeneralExtensions.GetLocalPosition(transform.parent).x);
 						// The position changed, so the scan starts over from the first tree.
 						break;
 					}
