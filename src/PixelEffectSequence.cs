@@ -106,7 +106,7 @@ public class PixelEffectSequence
 	public void Begin(float duration = 0f)
 	{
 		SpawnNext();
-		_spawnTimer.Restart();
+		_spawnTimer.Play(_interval, 0f);
 		_isActive = true;
 		if (duration > 0f)
 		{
