@@ -568,7 +568,12 @@ public class RoomTreasure : ScreenBase
     private void Destroy_DecisionMode_1(int idx_Chosen, bool isRestored = false)
     {
         if (!Heroes[idx_Chosen].IsAlive())
+        {
+            // A restored hero who already fell goes straight to the failed-attempt outcome.
+            if (isRestored)
+                Finish_Outcome();
             return;
+        }
 
         m_eState = RoomState.Choosing;
         m_DestroyMode = ChestOutcome.SelectHero;
