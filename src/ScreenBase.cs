@@ -295,11 +295,11 @@ public abstract class ScreenBase : MonoBehaviour
             }
             else
             {
-                // Dead heroes share one ghost material that takes the hero's own texture; the
-                // ghost is overwritten per hero, so all dead heroes end up showing the last one's
+                // Each dead hero gets its own copy of the ghost material that takes the hero's own
                 // texture.
-                v_Mat_HeroGhost.SetTexture("_MainTex", mHeroMaterials[i].GetTexture("_MainTex"));
-                Heroes[i].renderer.material = v_Mat_HeroGhost;
+                Material lGhost = new Material(v_Mat_HeroGhost);
+                lGhost.SetTexture("_MainTex", mHeroMaterials[i].GetTexture("_MainTex"));
+                Heroes[i].renderer.material = lGhost;
             }
         }
     }

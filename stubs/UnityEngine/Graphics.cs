@@ -38,6 +38,11 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
 
+		public Material() { }
+
+		/// <summary>A copy of the source's properties.</summary>
+		public Material(Material source) { m_Properties = new Dictionary<string, object>(source.m_Properties); }
+
 		public Texture GetTexture(string propertyName)
 		{
 			object t;
