@@ -82,7 +82,7 @@ public class ShadowTextMesh
     {
         // Only the first shadow is checked, because all shadows are always given the same text
         // together.
-        if (p_TextMesh.text == p_Shadows[0].text) {
+        if (p_TextMesh.text == p_Shadows[0].text && p_TextMesh.pVisibleCharCount == p_Shadows[0].pVisibleCharCount) {
             return;
         }
 
