@@ -307,7 +307,7 @@ public class SpeechBubble : MonoBehaviour
                 var lIndex = v_TextMeshs[i].text.LastIndexOf(' ');
                 if (lIndex < 0)
                 {
-                    lIndex = v_TextMeshs[i].text.LastIndexOf('-');
+                    lIndex = v_TextMeshs[i].text.TrimEnd('-').LastIndexOf('-');
                     if (lIndex >= 0)
                     {
                         // The hyphen is doubled so one copy stays at the line end while the break
