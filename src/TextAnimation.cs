@@ -96,6 +96,7 @@ public class TextAnimation : MonoBehaviour
 
     public bool IsFinished()
     {
+        v_Init();
         // ShowInstant pauses the timer, so instant text also counts as finished.
         return !v_Timer.IsRunning();
     }
