@@ -164,7 +164,7 @@ public class Timer
         // A loop rather than a single check, so a frame longer than several durations runs one
         // cycle per elapsed duration and fires each callback. A zero or negative duration would
         // never exit this loop.
-        while (m_fTimer >= m_fTime)
+        while (m_bStart && m_fTimer >= m_fTime)
         {
             m_fTimer -= m_fTime;
 
