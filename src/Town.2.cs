@@ -175,8 +175,7 @@ public class Town : ScreenBase
 		} else if (PendingBuilding != BuildingType.COUNT){
 			// A pending building is consumed here, so it affects only the next build of this
 			// screen.
-			Vector3 newPosition = v_Doors[(int)PendingBuilding].transform.position;
-			ScrollPosition = newPosition.x;
+			ScrollPosition = GetDoorPosX((int)PendingBuilding);
 			PendingBuilding = BuildingType.COUNT;
 		}
 
@@ -295,37 +294,37 @@ public class Town : ScreenBase
 							liste.Add(GameSession.CurrentSave.Enemies[i]);
 					}
 
-					// With no NPC able to start a quest, the function returns here. Reinforcements
-					// is then left empty and no NPC is spawned.
-					if (liste.IsEmpty<QuestGiver>())
-						return;
-
-					liste.Shuffle<QuestGiver>();
-
-					QuestGiver first = liste.GetFirst<QuestGiver>();
-					QuestGiver second = null;
-
-					liste.RemoveAt(0);
-					// The second quest giver must accept the same dungeon as the first, or it is
-					// skipped.
-					first.TryStartQuest(DungeonRegistry.eDungeons.COUNT); 
-				
+					// With no NPC able to start a quest, no quest is assigned and only filler
+					// townsfolk are added below.
 					if (!liste.IsEmpty<QuestGiver>())
 					{
-						for (i = 0; i < liste.Count; i++)
+						liste.Shuffle<QuestGiver>();
+
+						QuestGiver first = liste.GetFirst<QuestGiver>();
+						QuestGiver second = null;
+
+						liste.RemoveAt(0);
+						// The second quest giver must accept the same dungeon as the first, or it is
+						// skipped.
+						first.TryStartQuest(DungeonRegistry.eDungeons.COUNT); 
+					
+						if (!liste.IsEmpty<QuestGiver>())
 						{
-							if (liste[i].TryStartQuest(first.GetQuestDungeon()))
+							for (i = 0; i < liste.Count; i++)
 							{
-								second = liste[i];
-								break;
+								if (liste[i].TryStartQuest(first.GetQuestDungeon()))
+								{
+									second = liste[i];
+									break;
+								}
 							}
 						}
-					}
 
-					GameSession.CurrentSave.Reinforcements.Add(first);
-					if (second != null)
-					{
-						GameSession.CurrentSave.Reinforcements.Add(second);
+						GameSession.CurrentSave.Reinforcements.Add(first);
+						if (second != null)
+						{
+							GameSession.CurrentSave.Reinforcements.Add(second);
+						}
 					}
 				}
 			}
