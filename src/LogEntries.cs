@@ -33,6 +33,7 @@ public class StunLogEntry : LogEntry
 	/// </summary>
 	public StunLogEntry( EncryptedBinaryReader _Reader )
 	{
+		entryType = LogScreen.eEntryTypes.eEntryStunned;
 		character = _Reader.ReadEnum<Character.Faction>();
 		order = _Reader.ReadInt();
 	}
@@ -185,6 +186,7 @@ public class ActionLogEntry : LogEntry
     /// </summary>
     public ActionLogEntry( EncryptedBinaryReader _Reader )
 	{
+		entryType = LogScreen.eEntryTypes.eEntryAction;
 		character = _Reader.ReadEnum<Character.Faction>();
 		order = _Reader.ReadInt();
 		RawSourceActionButtonIndex = _Reader.ReadInt();
