@@ -202,7 +202,7 @@ public class CampaignTests
 		TestScene.NewParty();
 		// tavern, casino, temple and library doors; the temple's is reached where a new party stops
 		float[] doors = { -300f, -150f, 10f, 220f };
-		Town town = TestScene.Screen<Town>(eScenes.eSceneTown, t =>
+		System.Func<Town> street = () => TestScene.Screen<Town>(eScenes.eSceneTown, t =>
 		{
 			t.v_Doors = new Door[doors.Length];
 			for (int k = 0; k < doors.Length; k++)
@@ -212,12 +212,18 @@ public class CampaignTests
 				Placeholders.Fill(t.v_Doors[k] = door.AddComponent<Door>());
 			}
 		});
+		Town town = street();
 		Assert.True(TestScene.RunUntil(() => global::Town.ScrollPosition == 390f, 1000));
 		TestScene.RunUntil(() => false, 2);
 		Assert.Equal("Town_Building_Temple", town.v_Button_Context_Building.transform.FindChild("TextMesh").GetComponent<tk2dTextMesh>().text);
 
 		Assert.Equal("SceneTemple", TestScene.NextLevel(town.EventButtonContextBuilding));
 		Assert.True(town.v_Doors[2].IsOpen());
+
+		// leaving the temple, the party stands before its door again
+		Assert.Equal("SceneTown", TestScene.NextLevel(TestScene.Screen<Temple>(eScenes.eSceneTemple).EventButtonDecisionLeave));
+		street();
+		Assert.Equal(390f, global::Town.ScrollPosition);
 	}
 
 	/// <summary>Reads a talk line by line to its end, as the player clicks on.</summary>

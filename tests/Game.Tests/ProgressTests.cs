@@ -125,7 +125,10 @@ public class ProgressTests
 			// a run lost, as a lost battle ends it
 			Assert.Equal("SceneGraveyard", TestScene.NextLevel(() => GameSession.FinishDungeon(CampaignSave.Tier.Low)));
 		}
-		Graveyard();
+		Graveyard graveyard = Graveyard();
+		// the two tombstones stand side by side, a tombstone's width and more apart
+		float[] x = System.Array.ConvertAll(new[] { "Tombstone_0", "Tombstone_1" }, n => graveyard.v_ContainerTombstones.transform.FindChild(n).localPosition.x);
+		Assert.True(System.Math.Abs(x[1] - x[0]) > 80f);
 		// the tables number each achievement after its type
 		int defeats = (int)AchievementDatabase.eAchievementTypes.DefeatCountPersistent + 1;
 		Assert.Equal(2, AchievementManager.FindAchievement(defeats).GetProgress());
