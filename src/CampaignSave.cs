@@ -43,7 +43,7 @@ public class CampaignSave
     {
         Heroes = new List<Hero>();
         Items = new List<Item2>();
-        gold = GameBalance.MaxDamageCap;
+        gold = GameBalance.StartingGold;
         companion = null;
         CurrentDifficulty = Difficulty.COUNT;
         Treasures = new List<TreasureTable.eTreasureTypes>();

@@ -35,7 +35,7 @@ public static class GameBalance
     static float hasteEnd = 0f;
     static float resistBase = 0f;
 
-    public static readonly int MaxDamageCap = 800;
+    public static readonly int StartingGold = 800;
     public static readonly int MaxLevel = 25;
     public static readonly float[] CritChances = new float[] { 0.4f, 0.8f };
     public static readonly int[] PotionScales = new int[] { 200, 375 };

@@ -13,7 +13,7 @@ public class Graveyard : ScreenBase
 	private static readonly float kTombstonePadding = 30.0f;
 	private static readonly float kTombstoneY = 0.0f;
 	
-	private static readonly int	  kCloudsMaximum = -6;
+	private static readonly int	  kCloudsSpeed = -6;
 	
 	#endregion
 	
@@ -86,7 +86,7 @@ public class Graveyard : ScreenBase
 			v_SpeechBubbleGravedigger.SetText(text + GetLocalizedText(TextKey.Graveyard_Title_Multiple, false));
 		}
 		
-		v_Clouds.Initialize(kCloudsMaximum, string.Empty);
+		v_Clouds.Initialize(kCloudsSpeed, string.Empty);
 		
 		int count = 0;
 		int graveCount = 0;

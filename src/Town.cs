@@ -101,7 +101,7 @@ public class Town : ScreenBase
 	private static readonly float Pf_NPCQUESTSPEED = 1f;
 	private static readonly float Pf_WALKSPEED = 50f;
 
-	private static readonly int Pf_NPCQUESTNPCMIN = 2;
+	private static readonly int Pf_CLOUDS_SPEED = 2;
 	private static readonly float Pf_BUILDINGX = 494f;
 	private static readonly float Pf_EXCLAMATIONGUYSX = 694f;
 	private static readonly int Pf_NPCQUESTNPCMAX = 5;
@@ -180,7 +180,7 @@ public class Town : ScreenBase
 		}
 
 		UpdateSongOnScreen();
-		v_Clouds.Initialize(Pf_NPCQUESTNPCMIN, string.Empty);
+		v_Clouds.Initialize(Pf_CLOUDS_SPEED, string.Empty);
 		v_ParalaxBackground.Initialize(-1f, string.Empty);
 		v_ParalaxBackground.Pause();
 		// The shop stock is created on first need only, so later visits keep what is already
