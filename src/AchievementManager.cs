@@ -229,8 +229,8 @@ public static class AchievementManager
 	private static bool IsNpcAvailable (NpcRegistry.NpcKind id)
 	{
 		NpcProfile profile = NpcRegistry.GetProfile(id);
-		// An NPC counts as available only when it has a profile, no quests and an empty Place.
-		return profile != null && profile.HasNoQuests() && profile.Place == string.Empty;
+		// An NPC counts as available only when it has a profile, quests and an empty Place.
+		return profile != null && profile.HasQuests() && profile.Place == string.Empty;
 	}
 	public static int GetNpcCount ()
 	{

@@ -20,9 +20,9 @@ public class NpcFriendshipAchievement : Achievement
             {
                 NpcRank npcRank = npcEnumerator.Current;
                 NpcProfile npcProfile = NpcRegistry.GetProfile(npcRank.GetNPCID());
-                // Fails if any NPC with no quests and not in the COUNT campaign ranks below the
+                // Fails if any NPC with quests and not in the COUNT campaign ranks below the
                 // goal; an empty list passes.
-                if (npcProfile.HasNoQuests() && !npcProfile.IsInCampaign(CampaignSave.eCampaigns.COUNT) && npcRank.GetRank() < numRequiredCampFires)
+                if (npcProfile.HasQuests() && !npcProfile.IsInCampaign(CampaignSave.eCampaigns.COUNT) && npcRank.GetRank() < numRequiredCampFires)
                 {
                     return false;
                 }

@@ -42,10 +42,9 @@ public class NpcProfile
         quests.Add(questArgument);
     }
     /// <summary>
-    /// Returns true when the quest list is not empty, the opposite of what the name says; callers
-    /// rely on the returned value, not the name.
+    /// Returns true when the quest list is not empty.
     /// </summary>
-    public bool HasNoQuests()
+    public bool HasQuests()
     {
         return !Extensions.GeneralExtensions.IsEmpty<DungeonInfo2>(quests);
     }

@@ -10,7 +10,7 @@ public class QuestGiver
     public NpcRegistry.NpcKind NpcType;
     private NPC.QuestStatus m_eState;
     private DungeonRegistry.eDungeons m_eDungeon;
-    private List<int> m_eAshkievonPool;
+    private List<int> m_GreetingPool;
 
     public QuestGiver(NpcRegistry.NpcKind _Name)
     {
@@ -19,7 +19,7 @@ public class QuestGiver
         // COUNT stands for no dungeon chosen.
         m_eDungeon = DungeonRegistry.eDungeons.COUNT;
         m_eState = NPC.QuestStatus.None;
-        m_eAshkievonPool = new List<int>();
+        m_GreetingPool = new List<int>();
     }
 
     /// <summary>
@@ -31,7 +31,7 @@ public class QuestGiver
         m_eState = _Packer.ReadEnum<NPC.QuestStatus>();
         m_eDungeon = _Packer.ReadEnum<DungeonRegistry.eDungeons>();
         // The greeting pool starts empty after loading, so the next PickDialogueLine reshuffles.
-        m_eAshkievonPool = new List<int>();
+        m_GreetingPool = new List<int>();
     }
 
     public void Serialize(EncryptedFileWriter _Packer)
@@ -60,16 +60,16 @@ public class QuestGiver
         NpcProfile m_Data = GetNpcData();
 
         // An NPC with no greetings leaves the pool empty, so PopLast runs on an empty list.
-        if (m_eAshkievonPool.IsEmpty())
+        if (m_GreetingPool.IsEmpty())
         {
             for (int i = 0; i < m_Data.Greetings.Count; i++)
             {
-                m_eAshkievonPool.Add(i);
+                m_GreetingPool.Add(i);
             }
-            m_eAshkievonPool.Shuffle();
+            m_GreetingPool.Shuffle();
         }
 
-        return m_Data.Greetings[m_eAshkievonPool.PopLast()];
+        return m_Data.Greetings[m_GreetingPool.PopLast()];
     }
 
     public List<string> GetDialogueLines()
@@ -125,11 +125,11 @@ public class QuestGiver
     }
 
     /// <summary>
-    /// Returns the profile's HasNoQuests result as stated, with no inversion.
+    /// Returns the profile's HasQuests result.
     /// </summary>
     public bool HasQuest()
     {
-        return GetNpcData().HasNoQuests();
+        return GetNpcData().HasQuests();
     }
 
     public NPC.QuestStatus GetNpcState()
@@ -185,7 +185,7 @@ public class QuestGiver
         }
         NpcProfile m_pData = GetNpcData();
 
-        if (!m_pData.HasNoQuests())
+        if (!m_pData.HasQuests())
         {
             return false;
         }
