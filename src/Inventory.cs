@@ -614,11 +614,11 @@ public class Inventory : ScreenBase
 				{
 					v_DragAndDropItemSprites[s].Deactivate();
 				}
-				// A stackable item shows only its last shadow sprite while dragged; any other item
+				// A unique item shows only its last shadow sprite while dragged; any other item
 				// shows every shadow sprite from index 0. The loop indexes
 				// v_DragAndDropItemSprites with the same index, so that array must hold at least
 				// as many sprites as shadowSprites.
-				for( int s = v_ItemSelected.IsStackable() ? v_ItemSelected.shadowSprites.Length - 1 : 0; s < v_ItemSelected.shadowSprites.Length; ++s )
+				for( int s = v_ItemSelected.IsUnique() ? v_ItemSelected.shadowSprites.Length - 1 : 0; s < v_ItemSelected.shadowSprites.Length; ++s )
 				{
 					v_DragAndDropItemSprites[s].Activate();
 					v_DragAndDropItemSprites[s].spriteId = v_ItemSelected.shadowSprites[s].spriteId;

@@ -29,7 +29,7 @@ public abstract class Item : MonoBehaviour {
 
 	public abstract Item2 GetData ();
 	
-	public abstract bool IsStackable ();
+	public abstract bool IsUnique ();
 	
 	public abstract bool IsUsable ();
 
@@ -94,7 +94,7 @@ public abstract class Item : MonoBehaviour {
 	/// <summary>
 	/// Clones each non-null entry of shadowSprites as a black, 70%-opaque child offset by (1, -1,
 	/// 1) from its source. For weapons whose active item is a spell or prayer, only index 0 gets a
-	/// shadow; for stackable ones, only index 2. If both hold, no entry gets one.
+	/// shadow; for unique ones, only index 2. If both hold, no entry gets one.
 	/// </summary>
 	public void CreateShadows() {
 	
@@ -103,7 +103,7 @@ public abstract class Item : MonoBehaviour {
 			
 			// Reads activeItem, so a weapon-type item must have activeItem set before this runs.
 			if(GetItemType() == eItemTypes.Active && activeItem.IsSpellOrPrayer() && i!=0) continue;
-			if(GetItemType() == eItemTypes.Active && activeItem.IsStackable() && i!=2) continue;
+			if(GetItemType() == eItemTypes.Active && activeItem.IsUnique() && i!=2) continue;
 			
 			tk2dSprite spriteShadow = (tk2dSprite)Instantiate (shadowSprites[i], Globals.ZeroVector, shadowSprites[i].transform.rotation);
 			// Each clone takes Shadow.AnimatedShadowName so shadows can be found by name later.

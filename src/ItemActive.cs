@@ -240,7 +240,7 @@ public abstract class ItemActive : Item
 		return GetActiveType() == eItemActiveTypes.Skill;
 	}
 	
-	public override bool IsStackable()
+	public override bool IsUnique()
 	{
 		return GetActiveType() == eItemActiveTypes.Unique;
 	}
@@ -252,7 +252,7 @@ public abstract class ItemActive : Item
 
 	public bool IsWeaponOrUnique()
 	{
-		return IsWeapon() || IsStackable();
+		return IsWeapon() || IsUnique();
 	}
 
 	public override eItemTypes GetItemType()
@@ -361,7 +361,7 @@ public abstract class ItemActive : Item
 
 	public override string GetDescription(bool longVersion = false)
 	{
-		if(IsStackable())
+		if(IsUnique())
 		{
 			return GetName();
 		}
@@ -478,7 +478,7 @@ public abstract class ItemActive : Item
 	
 	/// <summary>
 	/// Price order matters: shield x5, stat bonuses, range multiplier over both, then flat extras,
-	/// the stackable multiplier, the weak-grade discount, and a clamp to 1..999999.
+	/// the unique multiplier, the weak-grade discount, and a clamp to 1..999999.
 	/// </summary>
 	public override int GetPrice()
 	{
@@ -559,7 +559,7 @@ public abstract class ItemActive : Item
 			damageMin += Globals.RoundToInt(gearElement.Seconds * 100f * DifficultyMod_100 * 1.25f);
 		}
 
-		if(IsStackable())
+		if(IsUnique())
 		{
 			damageMin = Globals.RoundToInt(GameBalance.StunDuration * damageMin);
 		}

@@ -10,8 +10,8 @@ public class ItemActiveWeapon : ItemActive
 	{
         // Rebuilt on every CreateBehaviour so effects never pile up between calls.
         requiredItems = new List<StatusEffectEntry>();
-        // Stackable weapons, or weapons without an effect, report an empty modifier list.
-        if (!IsStackable() && Data.SecondaryDungeon.Status.HasEffect())
+        // Unique weapons, or weapons without an effect, report an empty modifier list.
+        if (!IsUnique() && Data.SecondaryDungeon.Status.HasEffect())
         {
             requiredItems.Add(Data.SecondaryDungeon.Status);
         }

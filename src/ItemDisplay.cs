@@ -15,7 +15,7 @@ public class ItemDisplay : MonoBehaviour
 		eInventoryValues
 	}
 
-	/// <summary>Name colour of unique (stackable) items.</summary>
+	/// <summary>Name colour of unique items.</summary>
 	public static readonly Color UniqueColor = new Color(1f, 0.8f, 0.2f);
 
 	public tk2dTextMesh			v_Name = null;
@@ -26,7 +26,7 @@ public class ItemDisplay : MonoBehaviour
 	{
 		this.Activate();
 
-		v_Name.color = item.IsStackable() ? UniqueColor : Color.white;
+		v_Name.color = item.IsUnique() ? UniqueColor : Color.white;
 		v_Name.SetText(item.GetName());
 
 		switch(mode)

@@ -26,8 +26,8 @@ public class ItemPassive : Item
       this.shadowSprites = new tk2dSprite[1];
       this.shadowSprites[0] = this.transform.FindChild("Sprite").GetComponent<tk2dSprite>();
 
-      // Stackable passives use one shared sprite without the numbered variation suffix.
-      if (this.IsStackable())
+      // Unique passives use one shared sprite without the numbered variation suffix.
+      if (this.IsUnique())
       {
          spriteNameNeutral = spriteName; 
       }
@@ -124,7 +124,7 @@ public class ItemPassive : Item
 
    public override string GetDescription(bool followsComma = false)
    {
-      if (this.IsStackable())
+      if (this.IsUnique())
       {
          return this.GetName();
       }
@@ -132,7 +132,7 @@ public class ItemPassive : Item
       return GermanGrammar.JoinWithGenderEnding(this.passiveData.PrimaryDungeon.Name, this.passiveData.GetText(false)) + " " + this.passiveData.SecondaryDungeon.Name; 
    }
 
-   public override bool IsStackable()
+   public override bool IsUnique()
    {
       return this.passiveData.IsUnique();
    }
@@ -161,11 +161,11 @@ public class ItemPassive : Item
 
    private int BonusAttribute(int inValue)
    {
-      // With upgradeFactor 1.5 and inValue 4 a stackable item gives 6; otherwise the primary
+      // With upgradeFactor 1.5 and inValue 4 a unique item gives 6; otherwise the primary
       // dungeon value multiplies it further.
       float value = passiveData.value * inValue;
 
-      if (!this.IsStackable())
+      if (!this.IsUnique())
       {
          value *= this.passiveData.PrimaryDungeon.Weight;
       }
@@ -177,7 +177,7 @@ public class ItemPassive : Item
    {
       int value = 0;
 
-      if (this.IsStackable())
+      if (this.IsUnique())
       {
          value = passiveData.GetData().GetAttributeBonus(atts);
       }
@@ -219,7 +219,7 @@ public class ItemPassive : Item
 
       float value = 0.0f;
 
-      if (this.IsStackable())
+      if (this.IsUnique())
       {
          value = this.passiveData.GetData().GetElementBonus(eElement);
       }
@@ -249,7 +249,7 @@ public class ItemPassive : Item
 
       float value = 0.0f;
 
-      if (this.IsStackable())
+      if (this.IsUnique())
       {
          value = this.passiveData.GetData().GetStatusBonus(eStatus);
       }
@@ -295,8 +295,8 @@ public class ItemPassive : Item
          gold += Globals.RoundToInt(this.GetStatusBonus((eStatusEffects)i) * 100.0f * scalingLevel * 3);
       }
 
-      // The two adjustments run in order, so a stackable item of type None gets both multipliers.
-      if (this.IsStackable())
+      // The two adjustments run in order, so a unique item of type None gets both multipliers.
+      if (this.IsUnique())
       {
          gold = Globals.RoundToInt(GameBalance.StunDuration * gold);
       }

@@ -67,7 +67,7 @@ public class ItemPotion : Item
       return this.GetName();
    }
 
-   public override bool IsStackable()
+   public override bool IsUnique()
    {
       return this.baseData.IsUnique();
    }

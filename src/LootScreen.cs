@@ -364,8 +364,8 @@ public class LootScreen : MonoBehaviour
         {
             Item itm = GeneralExtensions.GetFirst<Item>(m_lItemsToDisplay);
             v_TextmeshItemName.text = itm.GetDescription(false);
-            // Stackable items are shown in the unique colour, and all others in white.
-            if (itm.IsStackable())
+            // Unique items are shown in the unique colour, and all others in white.
+            if (itm.IsUnique())
                 v_TextmeshItemName.color = ItemDisplay.UniqueColor;
             else
                 v_TextmeshItemName.color = Color.white;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The catalog data of one passive item class (Data11). Stackable (unique) passives take their
+/// The catalog data of one passive item class (Data11). Unique passives take their
 /// bonuses from here; the others from their dungeon records.
 /// </summary>
 public class PassiveItemData
