@@ -11,7 +11,7 @@ public class CampaignEventAchievement : Achievement
     public override bool CheckNpcs()
     {
         // The action total must equal the goal exactly, so going past it never passes.
-        if (GameSession.CanStartFinalBattle() && GameSession.CurrentSave.GetTotalActions() == requiredValue && GameSession.CurrentSave.CurrentCampaign >= requiredCampaign)
+        if (GameSession.CanStartFinalBattle() && GameSession.CurrentSave.GetTotalKnockouts() == requiredValue && GameSession.CurrentSave.CurrentCampaign >= requiredCampaign)
         {
             return true;
         }

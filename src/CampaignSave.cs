@@ -376,14 +376,14 @@ public class CampaignSave
         return 0;
     }
     /// <summary>
-    /// Sums Knockouts across the heroes, not actions taken.
+    /// Sums the knockouts across the heroes.
     /// </summary>
-    public int GetTotalActions()
+    public int GetTotalKnockouts()
     {
         int total = 0;
         foreach (Hero hero in Heroes)
         {
-            total += hero._alive;
+            total += hero._knockouts;
         }
         return total;
     }
@@ -406,7 +406,7 @@ public class CampaignSave
         {
             if (Heroes[i].currentHP > 0)
             {
-                Heroes[i]._killMarksPerTurn += amount;
+                Heroes[i]._healingReceived += amount;
             }
         }
     }
@@ -492,7 +492,7 @@ public class CampaignSave
                 if (batch.Context.GetSourceItem().IsUsable())
                 {
                     ItemClassesEquipped.Add((int)batch.Context.GetSourceItem().GetItemActiveClass());
-                    actingHero._itemsUsed++;
+                    actingHero._skillsUsed++;
                 }
                 else
                 {
@@ -519,22 +519,22 @@ public class CampaignSave
                     }
                     if (result.Value > 0)
                     {
-                        targetHero._timeToRescue += result.Value;
+                        targetHero._damageTaken += result.Value;
                     }
-                    // The knockout is counted when the result is resisted or the hero is already
+                    // The knockout is counted when the result killed the hero or the hero is already
                     // at 0 health. DeathRound is the number of round markers at this moment.
-                    if (result.IsResisted || targetHero.currentHP <= 0)
+                    if (result.IsKilled || targetHero.currentHP <= 0)
                     {
-                        targetHero._alive++;
-                        targetHero._killedThisTurn = RoundMarkers.Count;
-                        targetHero._inDungeonOrHide = GameSession.GetCurrentDungeonInfo().Dungeon;
+                        targetHero._knockouts++;
+                        targetHero._knockoutRound = RoundMarkers.Count;
+                        targetHero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
                         if (actor != null && actor.IsEnemy())
                         {
-                            targetHero._possessionState = ((CharacterEnemy)actor).Kind;
+                            targetHero._knockedOutBy = ((CharacterEnemy)actor).Kind;
                         }
                         else
                         {
-                            targetHero._possessionState = MonsterDatabase.MonsterId.None;
+                            targetHero._knockedOutBy = MonsterDatabase.MonsterId.None;
                         }
                         targetHero._statusEffect = result.Status;
                     }
@@ -552,12 +552,12 @@ public class CampaignSave
                             StatusesApplied.Add((int)status);
                         }
                     }
-                    if (result.IsResisted)
+                    if (result.IsKilled)
                     {
                         defeatedEnemies.Add((CharacterEnemy)result.Target);
                         if (actingHero != null)
                         {
-                            actingHero._killMarksTotal++;
+                            actingHero._kills++;
                         }
                     }
                 }
@@ -567,11 +567,11 @@ public class CampaignSave
                 {
                     if (result.Value >= 0)
                     {
-                        actingHero._foulPlaysThisTurn += result.Value;
+                        actingHero._damageDealt += result.Value;
                     }
                     else
                     {
-                        actingHero._cash += -result.Value;
+                        actingHero._healingDone += -result.Value;
                     }
                 }
             }
@@ -587,12 +587,12 @@ public class CampaignSave
         // with a knockout count of at least 1 and the death fields filled in.
         foreach (Hero hero in Heroes)
         {
-            if (hero.currentHP <= 0 && hero._alive <= 0)
+            if (hero.currentHP <= 0 && hero._knockouts <= 0)
             {
-                hero._alive = 1;
-                hero._killedThisTurn = RoundMarkers.Count;
-                hero._inDungeonOrHide = GameSession.GetCurrentDungeonInfo().Dungeon;
-                hero._possessionState = MonsterDatabase.MonsterId.None;
+                hero._knockouts = 1;
+                hero._knockoutRound = RoundMarkers.Count;
+                hero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
+                hero._knockedOutBy = MonsterDatabase.MonsterId.None;
                 hero._statusEffect = eStatusEffects.None;
             }
         }
@@ -635,10 +635,10 @@ public class CampaignSave
             if (!character.IsAlive())
             {
                 Hero hero = character.GetHeroData();
-                hero._alive = 1;
-                hero._killedThisTurn = 0;
-                hero._inDungeonOrHide = GameSession.GetCurrentDungeonInfo().Dungeon;
-                hero._possessionState = MonsterDatabase.MonsterId.None;
+                hero._knockouts = 1;
+                hero._knockoutRound = 0;
+                hero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
+                hero._knockedOutBy = MonsterDatabase.MonsterId.None;
                 hero._statusEffect = DefaultStatus;
             }
         }

@@ -345,8 +345,7 @@ public abstract class CombatActionBase
 			//Flag targets that were killed by this action.
 			if(targetWasAlive && outcomeData.Target.IsAlive() == false)
 			{
-				// IsResisted is set for targets this action killed.
-				outcomeData.IsResisted = true;
+				outcomeData.IsKilled = true;
 			}
 		}
 	}

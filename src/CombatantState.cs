@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// keep the same field order.
 /// </summary>
 public class CombatantState {
-	public bool							isAlive;
+	public bool							isKilled;
 	public Character.Faction			character;
 	public int							slotIndex;
 	public bool							hasOutcome;
@@ -19,7 +19,7 @@ public class CombatantState {
 
 	public CombatantState() {}
 	public CombatantState(EncryptedBinaryReader theMessage) {
-		isAlive = theMessage.ReadBool();
+		isKilled = theMessage.ReadBool();
 		theMessage.ReadEnum<Character.Faction>(ref character);
 		theMessage.ReadInt(ref slotIndex);
 
@@ -53,7 +53,7 @@ public class CombatantState {
 
 
 	public void WriteState(EncryptedFileWriter theMessage) {
-		theMessage.Write(isAlive);
+		theMessage.Write(isKilled);
 		theMessage.Write(character);
 		theMessage.Write(slotIndex);
 

@@ -54,16 +54,16 @@ public class GameState {
             data.Level = hero.level;
             data.Name = hero.GetNickname();
             data.Experience = hero.currentExp;
-            data.Deaths = hero._alive;
-            data.Turns = hero._killedThisTurn;
-            data.Dungeon = hero._inDungeonOrHide;
-            data.Cause = hero._possessionState;
+            data.Deaths = hero._knockouts;
+            data.Turns = hero._knockoutRound;
+            data.Dungeon = hero._knockoutDungeon;
+            data.Cause = hero._knockedOutBy;
             data.Status = hero._statusEffect;
-            data.Damage = hero._foulPlaysThisTurn;
-            data.DamageTaken = hero._timeToRescue;
-            data.Healing = hero._cash;
-            data.Kills = hero._killMarksTotal;
-            data.SkillsUsed = hero._itemsUsed;
+            data.Damage = hero._damageDealt;
+            data.DamageTaken = hero._damageTaken;
+            data.Healing = hero._healingDone;
+            data.Kills = hero._kills;
+            data.SkillsUsed = hero._skillsUsed;
             DeadHeroes.Add(data);
         }
         Dungeons = new System.Collections.Generic.List<DungeonRegistry.eDungeons>();

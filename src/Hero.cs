@@ -35,22 +35,22 @@ public class Hero
 	public int currentExp;
 	public int currentHP;
 	public int availableAttributePoints;
-	public int _itemsUsed;
+	public int _skillsUsed;
 
 	private List<int>[] opponentsFromTexts;
 
     private List<int> _distributesForShapeshifter;
     public List<eItemActiveClasses> _activesForShapeshifter;
 
-    public int _alive;
-	public int _killedThisTurn;
-	public int _foulPlaysThisTurn;
-	public int _timeToRescue;
-	public int _cash;
-	public int _killMarksTotal;
-	public int _killMarksPerTurn;
-    public eDungeons _inDungeonOrHide;
-    public MonsterId _possessionState;
+    public int _knockouts;
+	public int _knockoutRound;
+	public int _damageDealt;
+	public int _damageTaken;
+	public int _healingDone;
+	public int _kills;
+	public int _healingReceived;
+    public eDungeons _knockoutDungeon;
+    public MonsterId _knockedOutBy;
     public eStatusEffects _statusEffect;
 	public int _skillShapeshifter1Opponent;
 	public int _skillShapeshifter2Opponent;
@@ -78,10 +78,10 @@ public class Hero
 
         _nickName = string.Empty;
 
-		_killMarksTotal = 0;
-		_killMarksPerTurn = 0;
-        _inDungeonOrHide = eDungeons.COUNT;
-        _possessionState = MonsterId.None;
+		_kills = 0;
+		_healingReceived = 0;
+        _knockoutDungeon = eDungeons.COUNT;
+        _knockedOutBy = MonsterId.None;
         _statusEffect = eStatusEffects.None;
         _skillShapeshifter1Opponent = 0;
         _skillShapeshifter2Opponent = 0;
@@ -236,22 +236,22 @@ public class Hero
             }
         }
 
-		endOfYearData.Write(_alive);
-		endOfYearData.Write(_killedThisTurn);
-		endOfYearData.Write(_foulPlaysThisTurn);
-		endOfYearData.Write(_timeToRescue);
-		endOfYearData.Write(_cash);
-		endOfYearData.Write(_killMarksTotal);
-		endOfYearData.Write(_killMarksPerTurn);
-        endOfYearData.Write(_inDungeonOrHide);
-        endOfYearData.Write(_possessionState);
+		endOfYearData.Write(_knockouts);
+		endOfYearData.Write(_knockoutRound);
+		endOfYearData.Write(_damageDealt);
+		endOfYearData.Write(_damageTaken);
+		endOfYearData.Write(_healingDone);
+		endOfYearData.Write(_kills);
+		endOfYearData.Write(_healingReceived);
+        endOfYearData.Write(_knockoutDungeon);
+        endOfYearData.Write(_knockedOutBy);
         endOfYearData.Write(_statusEffect);
         endOfYearData.Write(_INT);
         endOfYearData.Write(level);
         endOfYearData.Write(currentExp);
         endOfYearData.Write(currentHP);
         endOfYearData.Write(availableAttributePoints);
-        endOfYearData.Write(_itemsUsed);
+        endOfYearData.Write(_skillsUsed);
     }
 
     public void WriteToSavedDataPart2(
@@ -302,22 +302,22 @@ public class Hero
             }
         }
 
-        _alive = endOfYearData.ReadObscuredInt();
-        _killedThisTurn = endOfYearData.ReadObscuredInt();
-        _foulPlaysThisTurn = endOfYearData.ReadObscuredInt();
-        _timeToRescue = endOfYearData.ReadObscuredInt();
-        _cash = endOfYearData.ReadObscuredInt();
-        _killMarksTotal = endOfYearData.ReadObscuredInt();
-        endOfYearData.ReadInt(ref _killMarksPerTurn);
-        endOfYearData.ReadEnum<eDungeons>(ref _inDungeonOrHide);
-        endOfYearData.ReadEnum<MonsterId>(ref _possessionState);
+        _knockouts = endOfYearData.ReadObscuredInt();
+        _knockoutRound = endOfYearData.ReadObscuredInt();
+        _damageDealt = endOfYearData.ReadObscuredInt();
+        _damageTaken = endOfYearData.ReadObscuredInt();
+        _healingDone = endOfYearData.ReadObscuredInt();
+        _kills = endOfYearData.ReadObscuredInt();
+        endOfYearData.ReadInt(ref _healingReceived);
+        endOfYearData.ReadEnum<eDungeons>(ref _knockoutDungeon);
+        endOfYearData.ReadEnum<MonsterId>(ref _knockedOutBy);
         endOfYearData.ReadEnum<eStatusEffects>(ref _statusEffect);
         endOfYearData.ReadInt(ref _INT);
         endOfYearData.ReadInt(ref level);
         endOfYearData.ReadInt(ref currentExp);
         endOfYearData.ReadInt(ref currentHP);
         endOfYearData.ReadInt(ref availableAttributePoints);
-        endOfYearData.ReadInt(ref _itemsUsed);
+        endOfYearData.ReadInt(ref _skillsUsed);
     }
 
     public void LoadFromSavedDataPart2(

@@ -147,8 +147,8 @@ public class ActionLogEntry : LogEntry
 		{
 			EffectResult ActionTargetIn = _ActionDatablock.Results[ i ];
 			CombatantState LogTargetIn = new CombatantState();
-			// isAlive takes IsResisted, and GetLines uses this flag to choose the killed text.
-			LogTargetIn.isAlive = ActionTargetIn.IsResisted;
+			// GetLines uses this flag to choose the killed text.
+			LogTargetIn.isKilled = ActionTargetIn.IsKilled;
 			LogTargetIn.character = ActionTargetIn.Target.GetFaction();
 			switch( LogTargetIn.character )
 			{
@@ -273,9 +273,9 @@ public class ActionLogEntry : LogEntry
 		foreach( CombatantState LogTargetIn in LogTargetEntryList )
 		{
 			_OutputString = "";
-			// A flagged target gets the killed text in place of the tree indent, so both branches
+			// A killed target gets the killed text in place of the tree indent, so both branches
 			// line up before the "> " marker.
-			if( LogTargetIn.isAlive == true )
+			if( LogTargetIn.isKilled == true )
 			{
 				_OutputString += GeneralExtensions.FormatValue( this, TextKey.LogTargetWasKilled );
 			}

@@ -29,7 +29,7 @@ public class EffectResult
    public int Value;
    public eElements Element;
    public eStatusEffects Status;
-   public bool IsResisted;
+   public bool IsKilled;
    public eNumberDisplayModes DisplayMode;
    public EffectProfile Modifiers;
    public eElementRelations Relation;
@@ -52,7 +52,7 @@ public class EffectResult
       this.Value = 0;
       this.Element = eElements.Neutral;
       this.Status = eStatusEffects.None;
-      this.IsResisted = false;
+      this.IsKilled = false;
       // A result counts as success with nothing shown until the effect logic sets otherwise.
       this.Outcome = eOutcomeModes.Success;
       this.DisplayMode = eNumberDisplayModes.NoDisplay;

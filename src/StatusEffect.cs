@@ -185,7 +185,7 @@ public abstract class StatusEffect
 
 	protected void ShowDamage(int amount)
 	{
-		// Sets IsResisted only when this damage takes the target from alive to dead.
+		// Sets IsKilled only when this damage takes the target from alive to dead.
 		bool wasAlive = target.IsAlive();
 		numberPopup = new EffectResult(target);
 		numberPopup.DisplayMode = EffectResult.eNumberDisplayModes.Damage;
@@ -193,7 +193,7 @@ public abstract class StatusEffect
 		target.TakeDamage(numberPopup.Value);
 		if (wasAlive && !target.IsAlive())
 		{
-			numberPopup.IsResisted = true;
+			numberPopup.IsKilled = true;
 		}
 	}
 
