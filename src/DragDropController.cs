@@ -71,7 +71,7 @@ public class DragDropController {
 		
 		// With controller input, navigation is kept inside this drag group until release clears
 		// it.
-		if (ScreenBase.IsInputEnabled())
+		if (ScreenBase.IsNavigationEnabled())
 			ScreenBase.Current.InputController.SetButtonGroup(this);
 	} 
 	
@@ -82,7 +82,7 @@ public class DragDropController {
 			return;
 		
 		bool upEvent = false; Vector2 position = new Vector2();
-		if (ScreenBase.IsInputEnabled())
+		if (ScreenBase.IsNavigationEnabled())
 		{
 			ControllerCursorNavigator navigator = ScreenBase.Current.InputController;
 			// Under controller input, having no pressed button counts as release.
@@ -107,7 +107,7 @@ public class DragDropController {
 		}
 		
 		if (state == DragState.Dragging || state == DragState.Hovering) {
-			pressedItem.PositionOnScreen(position, ScreenBase.IsInputEnabled() ? null : mouseData);
+			pressedItem.PositionOnScreen(position, ScreenBase.IsNavigationEnabled() ? null : mouseData);
 			float left = pressedItem.GetLeft(); float right = pressedItem.GetRight();
 			float top = pressedItem.GetTop(); float bottom = pressedItem.GetBottom();
 			
@@ -172,7 +172,7 @@ public class DragDropController {
 				break;
 			}
 			
-			if (ScreenBase.IsInputEnabled())
+			if (ScreenBase.IsNavigationEnabled())
 			{
 				ScreenBase.Current.InputController.ClearButtonGroup();
 				if (pressedItem != null)

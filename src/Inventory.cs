@@ -380,10 +380,10 @@ public class Inventory : ScreenBase
 		}
 
 		bool isDragging = false;
-		// With input enabled, drags go through the backpack DragDropController. Otherwise the
-		// mouse-driven state machine in UpdateDragAndDrop runs. Both set isDragging, which swaps
-		// the button bar for the trash button.
-		if( ScreenBase.IsInputEnabled() )
+		// With controller navigation on, drags go through the backpack DragDropController.
+		// Otherwise the mouse-driven state machine in UpdateDragAndDrop runs. Both set isDragging,
+		// which swaps the button bar for the trash button.
+		if( ScreenBase.IsNavigationEnabled() )
 		{
 			dragAndDropMonitorBackpack.Update();
 			isDragging = dragAndDropMonitorBackpack.IsDragActive();
@@ -1112,9 +1112,9 @@ public class Inventory : ScreenBase
 		// use null to remove an item from a selected spot and nullify the displays
 		if( v_ItemSelected != null )
 		{
-			// A drag can only start on a fresh left-button press while input is disabled, and only
-			// for items that are not usable.
-			if( !ScreenBase.IsInputEnabled() 
+			// A drag can only start on a fresh left-button press while controller navigation is
+			// off, and only for items that are not usable.
+			if( !ScreenBase.IsNavigationEnabled() 
 			    && Input.GetMouseButtonDown( 0 ) // mouse left down
 			    && !v_ItemSelected.IsUsable() )
 			{
@@ -1493,7 +1493,7 @@ public class Inventory : ScreenBase
 
 	private void StartItemDrag()
 	{
-		if( !ScreenBase.IsInputEnabled() )
+		if( !ScreenBase.IsNavigationEnabled() )
 			return;
 
 		List<ClickRegion> dragAndDropMonitorComponents = new List<ClickRegion>();

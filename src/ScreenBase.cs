@@ -537,7 +537,7 @@ public abstract class ScreenBase : MonoBehaviour
         iCheckmark.SetSprite(iIsTurnedOn ? "Checkbox_Checked" : "Checkbox_Unchecked");
     }
 
-    public static bool IsInputEnabled()
+    public static bool IsNavigationEnabled()
     {
         return ControllerCursorNavigator.NavigationEnabled;
     }

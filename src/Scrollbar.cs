@@ -267,7 +267,7 @@ public class Scrollbar : MonoBehaviour {
 		if(!IsEnabled())
 			return;
 		
-		if(ScreenBase.IsInputEnabled())
+		if(ScreenBase.IsNavigationEnabled())
 			return;
 		
 		mTimerSpeed.Stop();

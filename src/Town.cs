@@ -214,7 +214,7 @@ public class Town : ScreenBase
 		} else
 		if (ScrollPosition < -2000f)
 		{
-			if (ScreenBase.IsInputEnabled())
+			if (ScreenBase.IsNavigationEnabled())
 			{
 				ScrollPosition = Pf_CTRLINPX;
 				Pf_OldScreenX = ScrollPosition;
@@ -233,7 +233,7 @@ public class Town : ScreenBase
 		UpdateScrolling();
 		do_UpdateCameraHUDMove();
 
-		if (ScreenBase.IsInputEnabled())
+		if (ScreenBase.IsNavigationEnabled())
 		{
 			v_Button_SykSelector.SetVisible(false);
 			v_Button_CtrlInp_MoveLeft.SetVisible(true);
@@ -525,7 +525,7 @@ public class Town : ScreenBase
 			break;
 		}
 
-		if (ScreenBase.IsInputEnabled())
+		if (ScreenBase.IsNavigationEnabled())
 		{
 			bool show = Pe_State == TownState.Walking;
 			// The buttons are switched only when their state differs, so they are not reset every
@@ -1059,7 +1059,7 @@ public class Town : ScreenBase
 
 	private void UpdateHandlerMoveClick()
 	{
-		if (!ScreenBase.IsInputEnabled())
+		if (!ScreenBase.IsNavigationEnabled())
 		{
 			return;
 		}
