@@ -276,7 +276,7 @@ public class SpeechBubble : MonoBehaviour
             }
             else
             {
-                v_TextAnimation.Replay();
+                v_TextAnimation.FinishTyping();
             }
         }
     }

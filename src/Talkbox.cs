@@ -415,15 +415,15 @@ public class Talkbox : MonoBehaviour
 
     public void EventTalkAdvance()
     {
-        // A press while text is still typing calls Replay instead of advancing, so a line can't be
-        // skipped before it is typed out.
+        // A press while text is still typing shows the line whole instead of advancing, so no line
+        // is skipped unread.
         if (v_TalkingText.IsFinished())
         {
             AdvanceToNextLine();
         }
         else
         {            
-            v_TalkingText.Replay();
+            v_TalkingText.FinishTyping();
         }
     }
 

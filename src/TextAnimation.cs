@@ -89,7 +89,7 @@ public class TextAnimation : MonoBehaviour
         v_Gender = a_Gender;
     }
 
-    public void Replay()
+    public void FinishTyping()
     {
         ShowInstant(v_FullText);
     }
