@@ -20,8 +20,8 @@ public static class GameBalance
     static float campaignBonus = 0f;
     static float secondaryBase = 0f;
     static float secondaryPerLevel = 0f;
-    static Int32 damageBase = 0;
-    static Int32 damagePerLevel = 0;
+    static Int32 lootExpBase = 0;
+    static Int32 lootExpPerLevel = 0;
     static Int32 expFactor = 0;
     static Int32 levelBase = 0;
     static Int32 levelStep = 0;
@@ -39,15 +39,15 @@ public static class GameBalance
     public static readonly int MaxLevel = 25;
     public static readonly float[] CritChances = new float[] { 0.4f, 0.8f };
     public static readonly int[] PotionScales = new int[] { 200, 375 };
-    public static readonly int[] ElementAdvantage = new int[] { 1, 0 };
-    public static readonly int[] ElementWeakness = new int[] { 2, 1 };
-    public static readonly int ShieldLimit = 200;
-    public static readonly int ComboWindow = 20;
-    public static readonly int CooldownFrames = 120;
+    public static readonly int[] PotionLootMin = new int[] { 1, 0 };
+    public static readonly int[] PotionLootMax = new int[] { 2, 1 };
+    public static readonly int RoomLootGold = 200;
+    public static readonly int BossLootGold = 20;
+    public static readonly int EventLootGoldScale = 120;
     private static readonly int SecondaryScale = 330;
     public static readonly float CritMultiplier = 0.5f;
     public static readonly float SpreadChance = 0.1f;
-    public static readonly float StunDuration = 3f;
+    public static readonly float UniquePriceFactor = 3f;
 
     /// <summary>
     /// Fields must be read in exactly this order, matching the stream layout; reordering or
@@ -61,8 +61,8 @@ public static class GameBalance
         campaignBonus = reader.ReadFloat();
         secondaryBase = reader.ReadFloat();
         secondaryPerLevel = reader.ReadFloat();
-        damageBase = reader.ReadInt();
-        damagePerLevel = reader.ReadInt();
+        lootExpBase = reader.ReadInt();
+        lootExpPerLevel = reader.ReadInt();
         expFactor = reader.ReadInt();
         levelBase = reader.ReadInt();
         levelStep = reader.ReadInt();
@@ -124,12 +124,12 @@ public static class GameBalance
     /// <summary>
     /// Uses scalingLevel from the last RecalculateDamage call; before that it is zero.
     /// </summary>
-    public static int RollDamage()
+    public static int RollLootExp()
     {
-        int damage = damageBase + Globals.RoundToInt((scalingLevel + 1f) * damagePerLevel);
+        int exp = lootExpBase + Globals.RoundToInt((scalingLevel + 1f) * lootExpPerLevel);
         // Multiplier is uniform in 0.8 to 1.2, so a base of 100 rolls between 80 and 120.
-        damage = Globals.RoundToInt((1f + RandomUtil.Range(0f, 0.4f) - 0.2f) * damage);
-        return damage;
+        exp = Globals.RoundToInt((1f + RandomUtil.Range(0f, 0.4f) - 0.2f) * exp);
+        return exp;
     }
 
     private static void BuildExpTable()

@@ -484,71 +484,71 @@ public abstract class ItemActive : Item
 	{
 		float DifficultyMod_100 = GameBalance.Identity(Data.value);
 		
-		int damageMin = Globals.RoundToInt(1.3f * GetBaseDamage());
+		int price = Globals.RoundToInt(1.3f * GetBaseDamage());
 		
 		// Adjust for Shields
 		if(IsShield())
 		{
-			damageMin = Globals.RoundToInt(5f * damageMin);
+			price = Globals.RoundToInt(5f * price);
 		}
 		
-		damageMin += Globals.RoundToInt(GetStrengthBonus() * 100f * DifficultyMod_100);
-		damageMin += Globals.RoundToInt(GetDexterityBonus() * 100f * DifficultyMod_100);
-		damageMin += Globals.RoundToInt(GetIntelligenceBonus() * 100f * DifficultyMod_100);
-		damageMin += Globals.RoundToInt(GetFaithBonus() * 100f * DifficultyMod_100);
+		price += Globals.RoundToInt(GetStrengthBonus() * 100f * DifficultyMod_100);
+		price += Globals.RoundToInt(GetDexterityBonus() * 100f * DifficultyMod_100);
+		price += Globals.RoundToInt(GetIntelligenceBonus() * 100f * DifficultyMod_100);
+		price += Globals.RoundToInt(GetFaithBonus() * 100f * DifficultyMod_100);
 		
-		float RangeDamage = 1f;
+		float rangeFactor = 1f;
 		
 		switch(GetRange())
 		{
 			case DamageCategory.Self:
 			case DamageCategory.Ally_Self:
 			case DamageCategory.Ally_Single:
-			RangeDamage = 1f;
+			rangeFactor = 1f;
 			break;
 			
 			case DamageCategory.Segment:
 			case DamageCategory.Row:
-			RangeDamage = 1.1f;
+			rangeFactor = 1.1f;
 			break;
 			
 			case DamageCategory.Column:
-			RangeDamage = 1.15f;
+			rangeFactor = 1.15f;
 			break;
 			
 			case DamageCategory.Single:
-			RangeDamage = 1.22f;
+			rangeFactor = 1.22f;
 			break;
 			
 			case DamageCategory.All:
 			case DamageCategory.Ally_Group:
-			RangeDamage = 1.3f;
+			rangeFactor = 1.3f;
 			break;
 			
 		}
-		// Example: damageMin 200 with Column range becomes 230; ranges not listed keep 1.
-		damageMin = Globals.RoundToInt(RangeDamage * damageMin);
+		// Example: price 200 with Column range becomes 230; ranges not listed keep 1.
+		price = Globals.RoundToInt(rangeFactor * price);
 		
 		
 		// Additional Damage
 		if(GetElement() != eElements.Neutral)
 		{
-			damageMin += Globals.RoundToInt(100 * DifficultyMod_100);
+			price += Globals.RoundToInt(100 * DifficultyMod_100);
 		}
 		
 		if(IsWeapon() && GetDamageType() == eDamageTypes.Magical)
 		{
-			damageMin += Globals.RoundToInt(70 * DifficultyMod_100);
+			price += Globals.RoundToInt(70 * DifficultyMod_100);
 		}
 
 		if(IsSpell())
 		{
-			damageMin += Globals.RoundToInt(80 * DifficultyMod_100);
+			price += Globals.RoundToInt(80 * DifficultyMod_100);
 		}
 		
 		if(IsPrayer())
 		{
-			damageMin += Globals.RoundToInt(100 * DifficultyMod_100);
+			price += Globals.RoundToInt(100 * DifficultyMod_100);
 		}
 
 		List<StatusEffectEntry> gearElements = GetModifiers();
@@ -556,20 +556,20 @@ public abstract class ItemActive : Item
 		{
 			// Each status modifier adds by its duration, e.g. 2 seconds at a difficulty factor of
 			// 1 adds 250.
-			damageMin += Globals.RoundToInt(gearElement.Seconds * 100f * DifficultyMod_100 * 1.25f);
+			price += Globals.RoundToInt(gearElement.Seconds * 100f * DifficultyMod_100 * 1.25f);
 		}
 
 		if(IsUnique())
 		{
-			damageMin = Globals.RoundToInt(GameBalance.StunDuration * damageMin);
+			price = Globals.RoundToInt(GameBalance.UniquePriceFactor * price);
 		}
 
 		if(Data.GraphicalLevel == eItemActiveGraphicalLevels.Weak)
 		{
 			// A weak-grade item sells at 40% of the computed value.
-			damageMin = Globals.RoundToInt(0.4f * damageMin);
+			price = Globals.RoundToInt(0.4f * price);
 		}
 		
-		return Globals.ClampInt(damageMin, 1, 999999);
+		return Globals.ClampInt(price, 1, 999999);
 	}
 }

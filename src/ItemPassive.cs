@@ -298,7 +298,7 @@ public class ItemPassive : Item
       // The two adjustments run in order, so a unique item of type None gets both multipliers.
       if (this.IsUnique())
       {
-         gold = Globals.RoundToInt(GameBalance.StunDuration * gold);
+         gold = Globals.RoundToInt(GameBalance.UniquePriceFactor * gold);
       }
       if (this.passiveData.GetPassiveType() == eItemPassiveTypes.None)
       {

@@ -417,15 +417,15 @@ public class LootScreen : MonoBehaviour
         m_bAttackUntilDone = true;
         // Room and Boss scale the rolled experience by their bonus factors. Fixed keeps the roll
         // unchanged.
-        m_nExpLooted = GameBalance.RollDamage();
+        m_nExpLooted = GameBalance.RollLootExp();
 
         switch (eLoot)
         {
             case LootSourceType.Room:
-                m_nExpLooted = Globals.RoundToInt(RoomTreasure.highlightScale * m_nExpLooted);
+                m_nExpLooted = Globals.RoundToInt(RoomTreasure.RoomExpFactor * m_nExpLooted);
                 break;
             case LootSourceType.Boss:
-                m_nExpLooted = Globals.RoundToInt(RoomTreasure.dimAlpha * m_nExpLooted);
+                m_nExpLooted = Globals.RoundToInt(RoomTreasure.BossExpFactor * m_nExpLooted);
                 break;
         }
 
@@ -436,13 +436,13 @@ public class LootScreen : MonoBehaviour
         switch (eLoot)
         {
             case LootSourceType.Fixed:
-                m_nGoldLooted = RandomUtil.VaryInt(50, RoomTreasure.shakeAmount);
+                m_nGoldLooted = RandomUtil.VaryInt(50, RoomTreasure.LootGoldVariance);
                 break;
             case LootSourceType.Room:
-                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.ShieldLimit, RoomTreasure.shakeAmount);
+                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.RoomLootGold, RoomTreasure.LootGoldVariance);
                 break;
             case LootSourceType.Boss:
-                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.ComboWindow, RoomTreasure.shakeAmount);
+                m_nGoldLooted = RandomUtil.VaryInt(GameBalance.BossLootGold, RoomTreasure.LootGoldVariance);
                 break;
         }
         // Every gold roll is then scaled by the same secondary output factor and rounded.
@@ -479,7 +479,7 @@ public class LootScreen : MonoBehaviour
         {
             if (eLoot == LootSourceType.Fixed)
             {
-                arrRandomPotions[p] = RandomUtil.RandomIntInclusive(GameBalance.ElementAdvantage[p], GameBalance.ElementWeakness[p]);
+                arrRandomPotions[p] = RandomUtil.RandomIntInclusive(GameBalance.PotionLootMin[p], GameBalance.PotionLootMax[p]);
             }
             else
                 arrRandomPotions[p] = 0;
@@ -507,10 +507,10 @@ public class LootScreen : MonoBehaviour
     {
         m_bAttackUntilDone = false;
         m_bHasPotions = false;
-        m_nExpLooted = Globals.RoundToInt(SpecialRaid.MinAmount * GameBalance.RollDamage());
+        m_nExpLooted = Globals.RoundToInt(SpecialRaid.MinAmount * GameBalance.RollLootExp());
         GameSession.CurrentSave.GiveExp(m_nExpLooted);
         //Gold looted
-        m_nGoldLooted = Globals.RoundToInt(SpecialRaid.MaxAmount * GameBalance.GetSecondaryOutput() * GameBalance.CooldownFrames);
+        m_nGoldLooted = Globals.RoundToInt(SpecialRaid.MaxAmount * GameBalance.GetSecondaryOutput() * GameBalance.EventLootGoldScale);
         GameSession.CurrentSave.AddGold(m_nGoldLooted, false);
 
         m_lItemsToDisplay = new System.Collections.Generic.List<Item>();

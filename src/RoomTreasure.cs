@@ -72,9 +72,9 @@ public class RoomTreasure : ScreenBase
     private readonly float m_DIFF_SPREAD_BY = 0.15f;
 
     private readonly static float[] m_HERO_Y_POSITIONS = new float[3] { 227f, 211f, 196f };
-    public readonly static float highlightScale = 1.1f;
-    public readonly static float dimAlpha = 0.3f;
-    public readonly static float shakeAmount = 0.1f;
+    public readonly static float RoomExpFactor = 1.1f;
+    public readonly static float BossExpFactor = 0.3f;
+    public readonly static float LootGoldVariance = 0.1f;
     #endregion
 
 

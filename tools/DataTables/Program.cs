@@ -213,7 +213,7 @@ public static class Program
 		F(100f); F(2f); F(10f);                          // power (percent)
 		F(0.25f);                                        // campaign bonus: +25 % in campaign 2, +50 % in campaign 3
 		F(100f); F(2f);                                  // secondary output (percent)
-		I(10); I(1); I(10); I(10); I(2);                 // damage base and step, exp factor, level base and step
+		I(10); I(1); I(10); I(10); I(2);                 // loot exp base and step, exp factor, level base and step
 		F(0.25f); F(0.25f); F(0.25f); F(0.25f);          // resistance weights
 		F(0.5f); F(0.25f);                               // normal attack weights
 		F(1f); F(0.25f);                                 // health weights
