@@ -401,17 +401,17 @@ public class DeathAnimation : MonoBehaviour
     {
         // The shadow child is looked up by name, so the unit must have a child named
         // Shadow.AnimatedShadowName.
-        GeneralExtensions.Deactivate(((Component)m_Character).transform.FindChild(Shadow.AnimatedShadowName).gameObject);
-        v_Material_DeathAnimation.SetFloat("v_ObjectWidth", ((Component)m_Character).renderer.bounds.size.x);
-        v_Material_DeathAnimation.SetFloat("v_ObjectHeight", ((Component)m_Character).renderer.bounds.size.y);
-        float camera_space = ((Component)tk2dCamera.inst).transform.localScale.x;
+        GeneralExtensions.Deactivate(m_Character.transform.FindChild(Shadow.AnimatedShadowName).gameObject);
+        v_Material_DeathAnimation.SetFloat("v_ObjectWidth", m_Character.renderer.bounds.size.x);
+        v_Material_DeathAnimation.SetFloat("v_ObjectHeight", m_Character.renderer.bounds.size.y);
+        float camera_space = tk2dCamera.inst.transform.localScale.x;
         // Width of one of the 32 texture cells, in camera-unscaled units.
-        v_Material_DeathAnimation.SetFloat("v_FactorX", ((Component)m_Character).renderer.bounds.size.x / camera_space / (float)c_MaterialSize);
-        v_Material_DeathAnimation.SetFloat("v_FactorY", ((Component)m_Character).renderer.bounds.size.y / camera_space / (float)c_MaterialSize);
+        v_Material_DeathAnimation.SetFloat("v_FactorX", m_Character.renderer.bounds.size.x / camera_space / c_MaterialSize);
+        v_Material_DeathAnimation.SetFloat("v_FactorY", m_Character.renderer.bounds.size.y / camera_space / c_MaterialSize);
         // The unit's own texture is read before its material is replaced on the next line. In the
         // other order it would read the death material's texture instead.
-        v_Material_DeathAnimation.SetTexture("_MainTex", ((Component)m_Character).renderer.material.GetTexture("_MainTex"));
-        ((Component)m_Character).renderer.material = v_Material_DeathAnimation;
+        v_Material_DeathAnimation.SetTexture("_MainTex", m_Character.renderer.material.GetTexture("_MainTex"));
+        m_Character.renderer.material = v_Material_DeathAnimation;
         // Also resets the step counter and elapsed time, so the pass starts from the first
         // shuffled entry.
         InitMaterialColor();
@@ -499,7 +499,7 @@ public class DeathAnimation : MonoBehaviour
         GeneralExtensions.Deactivate(v_Soul);
         // Moves the unit far out of view instead of destroying it.
         GeneralExtensions.SetLocalY(m_Character, 10000f);
-        ((Component)m_Character).renderer.material = m_Character.FlashMaterial;
+        m_Character.renderer.material = m_Character.FlashMaterial;
         // Going back to Alive is what makes IsFinished report true.
         m_Routine = DeathStage.Alive;
     }

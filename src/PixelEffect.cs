@@ -96,7 +96,7 @@ public class PixelEffect : MonoBehaviour {
                 // After the delay, the stored override position is applied before the impact
                 // starts, because the effect was parked off screen while it waited.
                 if (p_Timer.IsComplete()) {
-                    Extensions.GeneralExtensions.SetLocalPosition((Component)this, p_PositionOverride);
+                    Extensions.GeneralExtensions.SetLocalPosition(this, p_PositionOverride);
                     SetState(eEffectStates.Impact, p_Effect, false);
                 }
                 break;
@@ -107,7 +107,7 @@ public class PixelEffect : MonoBehaviour {
                 if (v_AnimationElement.IsPlaying() == false) {
                     // The element overlay often ends before the main animation, so it is moved off
                     // screen rather than left on its final frame.
-                    Extensions.GeneralExtensions.SetLocalPosition((Component)v_AnimationElement, -10000f, -10000f);
+                    Extensions.GeneralExtensions.SetLocalPosition(v_AnimationElement, -10000f, -10000f);
                 }
 
 
@@ -131,7 +131,7 @@ public class PixelEffect : MonoBehaviour {
 
     public void Finish() {
         p_Enabled = false;
-        Extensions.GeneralExtensions.Deactivate((Component)this);
+        Extensions.GeneralExtensions.Deactivate(this);
     }
 
     /// <summary>
@@ -149,7 +149,7 @@ public class PixelEffect : MonoBehaviour {
         if (p_Effect.ProjectileType != EffectTypes.eEffectTypesProjectile.None) {
             SetState(eEffectStates.Projectile, p_Effect, true);
             //Used to reset the top-left position of this effect as it is located inside of the container.
-            Extensions.GeneralExtensions.SetLocalPosition((Component)this, positionX, BattleGUI.HeroRowY + 16f, BattleGUI.MoveDuration - 15f);
+            Extensions.GeneralExtensions.SetLocalPosition(this, positionX, BattleGUI.HeroRowY + 16f, BattleGUI.MoveDuration - 15f);
             // Zero or a negative override falls back to p_ShotDelay (0.65).
             if (p_ShotDelayOverride <= 0f) {
                 p_ShotDelayOverride = p_ShotDelay;
@@ -159,7 +159,7 @@ public class PixelEffect : MonoBehaviour {
         else {
             SetState(eEffectStates.Impact, p_Effect, false);
             float whitespace = 16f;
-            Extensions.GeneralExtensions.SetLocalPosition((Component)this, targetX, BattleGUI.HeroRowY + whitespace, BattleGUI.MoveDuration - 15f);
+            Extensions.GeneralExtensions.SetLocalPosition(this, targetX, BattleGUI.HeroRowY + whitespace, BattleGUI.MoveDuration - 15f);
         }
     }
 
@@ -175,7 +175,7 @@ public class PixelEffect : MonoBehaviour {
         p_Element = eElements.Neutral;
         if (p_Effect.ProjectileType != EffectTypes.eEffectTypesProjectile.None) {
             SetState(eEffectStates.Projectile, p_Effect, true);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)this, position);
+            Extensions.GeneralExtensions.SetLocalPosition(this, position);
             if (p_ShotDelayOverride <= 0f) {
                 p_ShotDelayOverride = p_ShotDelay;
             }
@@ -183,7 +183,7 @@ public class PixelEffect : MonoBehaviour {
         }
         else {
             SetState(eEffectStates.Impact, p_Effect, false);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)this, target);
+            Extensions.GeneralExtensions.SetLocalPosition(this, target);
         }
     }
 
@@ -202,11 +202,11 @@ public class PixelEffect : MonoBehaviour {
             p_PositionOverride.y = p_PositionNewY;
             // Parked off screen while the delay runs; Update moves it to p_PositionOverride when
             // the timer completes.
-            Extensions.GeneralExtensions.SetLocalPosition((Component)this, -10000f, -10000f);
+            Extensions.GeneralExtensions.SetLocalPosition(this, -10000f, -10000f);
             StartDelay(ImpactDelay);
         }
         else {
-            Extensions.GeneralExtensions.SetLocalPosition((Component)this, p_PositionNewX, p_PositionNewY);
+            Extensions.GeneralExtensions.SetLocalPosition(this, p_PositionNewX, p_PositionNewY);
             SetState(eEffectStates.Impact, p_Effect, false);
         }
     }
@@ -244,7 +244,7 @@ public class PixelEffect : MonoBehaviour {
             return;
         }
 
-        Extensions.GeneralExtensions.Activate((Component)this);
+        Extensions.GeneralExtensions.Activate(this);
         p_Enabled = true;
 
         // Clearing v_Frames drops any custom frame order left over from an earlier play.
@@ -267,7 +267,7 @@ public class PixelEffect : MonoBehaviour {
         }
         else {
             v_AnimationElement.Stop();
-            Extensions.GeneralExtensions.SetLocalPosition((Component)v_AnimationElement, -10000f, -10000f);
+            Extensions.GeneralExtensions.SetLocalPosition(v_AnimationElement, -10000f, -10000f);
         }
 
         if (soundName != EffectTypes.eEffectSounds.None) {
@@ -282,7 +282,7 @@ public class PixelEffect : MonoBehaviour {
         }
         p_Timer.Play(ImpactDelay, 0f);
         p_State = eEffectStates.Delay;
-        Extensions.GeneralExtensions.Activate((Component)this);
+        Extensions.GeneralExtensions.Activate(this);
         p_Enabled = true;
     }
     public bool IsIdle() {
@@ -294,7 +294,7 @@ public class PixelEffect : MonoBehaviour {
     private void PlayElementEffect(float Tick) {
         string elementName = p_Element.ToString();
 
-        Extensions.GeneralExtensions.SetLocalPosition((Component)v_AnimationElement, 0f, 0f);
+        Extensions.GeneralExtensions.SetLocalPosition(v_AnimationElement, 0f, 0f);
         // Each frame is listed twice, so the overlay lasts twice as long as the main animation at
         // the same tick: 10 ticks, e.g. 1.0s at 0.1.
         v_AnimationElement.v_Frames = "1,1,2,2,3,3,4,4,5,5";

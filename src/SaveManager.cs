@@ -38,9 +38,9 @@ public static class SaveManager
   private static readonly string OnValue = "ON";
   private static readonly string OffValue = "OFF";
   private static string savePath = string.Empty;
-  private static List<GameState> highScores = (List<GameState>) null;
-  private static EncryptedBinaryReader reader = (EncryptedBinaryReader) null;
-  private static EncryptedFileWriter writer = (EncryptedFileWriter) null;
+  private static List<GameState> highScores = null;
+  private static EncryptedBinaryReader reader = null;
+  private static EncryptedFileWriter writer = null;
   private static eScenes currentScene = eScenes.COUNT;
   public static int SaveCounter = 0;
 
@@ -98,7 +98,7 @@ public static class SaveManager
     catch (Exception ex)
     {
     }
-    disposable = (IDisposable) null;
+    disposable = null;
   }
 
   /// <summary>
@@ -110,8 +110,8 @@ public static class SaveManager
   {
     // Reader and writer share static fields, so any open handle is dropped first; only one file is
     // ever open at a time.
-    SaveManager.Dispose((IDisposable) SaveManager.reader);
-    SaveManager.Dispose((IDisposable) SaveManager.writer);
+    SaveManager.Dispose(SaveManager.reader);
+    SaveManager.Dispose(SaveManager.writer);
     try
     {
       SaveManager.writer = new EncryptedFileWriter(path);
@@ -123,7 +123,7 @@ public static class SaveManager
     catch (Exception ex)
     {
     }
-    SaveManager.Dispose((IDisposable) SaveManager.writer);
+    SaveManager.Dispose(SaveManager.writer);
   }
 
   /// <summary>
@@ -135,8 +135,8 @@ public static class SaveManager
   {
     if (!SaveManager.FileExists(path))
       return false;
-    SaveManager.Dispose((IDisposable) SaveManager.reader);
-    SaveManager.Dispose((IDisposable) SaveManager.writer);
+    SaveManager.Dispose(SaveManager.reader);
+    SaveManager.Dispose(SaveManager.writer);
     bool flag = false;
     try
     {
@@ -156,7 +156,7 @@ public static class SaveManager
       flag = false;
     }
     if (!keepOpen)
-      SaveManager.Dispose((IDisposable) SaveManager.reader);
+      SaveManager.Dispose(SaveManager.reader);
     return flag;
   }
 
@@ -263,7 +263,7 @@ public static class SaveManager
 
   public static void WriteSettings()
   {
-    StreamWriter streamWriter = (StreamWriter) null;
+    StreamWriter streamWriter = null;
     try
     {
       string str = "=";
@@ -287,7 +287,7 @@ public static class SaveManager
     catch (Exception ex)
     {
     }
-    SaveManager.Dispose((IDisposable) streamWriter);
+    SaveManager.Dispose(streamWriter);
   }
 
   /// <summary>
@@ -321,7 +321,7 @@ public static class SaveManager
     bool flag = false;
     if (File.Exists(SaveManager.savePath + SaveManager.SettingsFileName))
     {
-      StreamReader streamReader = (StreamReader) null;
+      StreamReader streamReader = null;
       try
       {
         streamReader = new StreamReader(SaveManager.savePath + SaveManager.SettingsFileName, Encoding.UTF8);
@@ -346,7 +346,7 @@ public static class SaveManager
       catch (Exception ex)
       {
       }
-      SaveManager.Dispose((IDisposable) streamReader);
+      SaveManager.Dispose(streamReader);
     }
     // Defaults are applied whenever loading failed, including when the file is missing.
     if (!flag)
@@ -360,12 +360,12 @@ public static class SaveManager
   /// </summary>
   public static void SaveHighScore(GameState gameState)
   {
-    SaveManager.highScores = (List<GameState>) null;
+    SaveManager.highScores = null;
     SaveManager.LoadHighScores(ref SaveManager.highScores);
     SaveManager.highScores.Add(gameState);
     SaveManager.WriteFile(SaveManager.savePath + SaveManager.HighScoresFileName, SaveManager.HighScoresVersion, new SaveManager.WriteAction(SaveManager.WriteHighScores));
     SaveManager.highScores.Clear();
-    SaveManager.highScores = (List<GameState>) null;
+    SaveManager.highScores = null;
   }
 
   public static void DeleteHighScores()
@@ -532,7 +532,7 @@ public static class SaveManager
 
   public static void CloseReader()
   {
-    SaveManager.Dispose((IDisposable) SaveManager.reader);
+    SaveManager.Dispose(SaveManager.reader);
   }
 
   private static bool ReadStats()

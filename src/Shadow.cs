@@ -105,8 +105,8 @@ public class Shadow : MonoBehaviour {
         p_OffsetX = pOffsetX;
         p_OffsetY = pOffsetY;
 
-        Extensions.GeneralExtensions.SetParent((Component)this, (Component)p_ObjectToShadow);
-        Extensions.GeneralExtensions.SetLocalPosition((Component)this, p_OffsetX, p_OffsetY, Shadow.p_ShadowDepth);
+        Extensions.GeneralExtensions.SetParent(this, p_ObjectToShadow);
+        Extensions.GeneralExtensions.SetLocalPosition(this, p_OffsetX, p_OffsetY, Shadow.p_ShadowDepth);
 
         p_Shadow.SetSprite(p_ObjectToShadow.Collection, p_ObjectToShadow.spriteId);
         // Black, with alpha equal to half the session ratio.
@@ -115,7 +115,7 @@ public class Shadow : MonoBehaviour {
 
     private void AddChild(Shadow shadow) {
         p_Shadows.Add(shadow);
-        Extensions.GeneralExtensions.SetParent((Component)shadow, (Component)this);
+        Extensions.GeneralExtensions.SetParent(shadow, this);
     }
 
     #endregion
@@ -133,10 +133,10 @@ public class Shadow : MonoBehaviour {
         // A flipped sprite mirrors the X offset so the shadow stays on the same visual side.
         if (p_ObjectToShadow.IsFlippedX() != p_FlippedX) {
             if (p_ObjectToShadow.IsFlippedX()) {
-                Extensions.GeneralExtensions.SetLocalPosition((Component)this, -p_OffsetX, p_OffsetY, Shadow.p_ShadowDepth);
+                Extensions.GeneralExtensions.SetLocalPosition(this, -p_OffsetX, p_OffsetY, Shadow.p_ShadowDepth);
             }
             else {
-                Extensions.GeneralExtensions.SetLocalPosition((Component)this, p_OffsetX, p_OffsetY, Shadow.p_ShadowDepth);
+                Extensions.GeneralExtensions.SetLocalPosition(this, p_OffsetX, p_OffsetY, Shadow.p_ShadowDepth);
             }
             p_FlippedX = p_ObjectToShadow.IsFlippedX();
         }

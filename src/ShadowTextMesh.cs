@@ -32,7 +32,7 @@ public class ShadowTextMesh
             p_Shadows[0] = ((GameObject)GameObject.Instantiate(textMesh.gameObject)).GetComponent<tk2dTextMesh>();
             SetupShadow(p_Shadows[0]);
 
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[0], p_OffsetIndie, -p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[0], p_OffsetIndie, -p_OffsetIndie);
         }
 
         if (textMesh._shadowMode == 2) {
@@ -43,14 +43,14 @@ public class ShadowTextMesh
             for (int ii = 0; ii < p_Shadows.Length; ii++) {
                 SetupShadow(p_Shadows[ii]);
             }
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[0], p_OffsetIndie, 0f);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[1], -p_OffsetIndie, 0f);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[2], 0f, p_OffsetIndie);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[3], 0f, -p_OffsetIndie);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[4], p_OffsetIndie, p_OffsetIndie);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[5], -p_OffsetIndie, -p_OffsetIndie);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[6], p_OffsetIndie, -p_OffsetIndie);
-            Extensions.GeneralExtensions.SetLocalPosition((Component)p_Shadows[7], -p_OffsetIndie, p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[0], p_OffsetIndie, 0f);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[1], -p_OffsetIndie, 0f);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[2], 0f, p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[3], 0f, -p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[4], p_OffsetIndie, p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[5], -p_OffsetIndie, -p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[6], p_OffsetIndie, -p_OffsetIndie);
+            Extensions.GeneralExtensions.SetLocalPosition(p_Shadows[7], -p_OffsetIndie, p_OffsetIndie);
         }
 
         tk2dTextMesh.pShadowUpdateLocked = false;
@@ -69,10 +69,10 @@ public class ShadowTextMesh
         // Mode 0 stops each clone from creating shadows of its own.
         shadow._shadowMode = 0;
         shadow.name = Shadow.ShadowName;
-        Extensions.GeneralExtensions.SetParent((Component)shadow, (Component)p_TextMesh);
+        Extensions.GeneralExtensions.SetParent(shadow, p_TextMesh);
 
         // z of 1 puts the shadow behind the text. The callers then overwrite x and y.
-        Extensions.GeneralExtensions.SetLocalPosition((Component)shadow, 0f, 0f, 1f);
+        Extensions.GeneralExtensions.SetLocalPosition(shadow, 0f, 0f, 1f);
 
         shadow.color = Color.black;
         shadow.Commit();
