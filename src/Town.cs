@@ -83,12 +83,12 @@ public class Town : ScreenBase
 
 	private BuildingType Pe_Door = BuildingType.COUNT;
 
-	private static readonly float Pf_SPKSXBorder = 83f;
-	private static readonly float Pf_SPKSX = 30f;
-	private static readonly float Pf_CTRLINPX = 32f;
+	private static readonly float Pf_HEROY = 83f;
+	private static readonly float Pf_STARTX = 30f;
+	private static readonly float Pf_STREET_LEFT = 32f;
 	private static readonly float Pf_WALKZONE = 720f;
 
-	private static readonly float Pf_FIRSTNPCX = 80f;
+	private static readonly float Pf_HEROZ = 80f;
 	private static readonly float Pf_SECONDNPCX = 64f;
 	private static readonly float Pf_LASTNPCX = 20f;
 	private static readonly float Pf_BLACKSMITHX = 650f;
@@ -96,7 +96,7 @@ public class Town : ScreenBase
 	private static readonly float Pf_CONTEXT_NPC_X_RANGE = 36f;
 	private static readonly float Pf_CONTEXT_VIEWRANGE = 42;
 
-	private static readonly float[] Paf_POSXESWITHSPRITEOFF = {16f, 0f, -16f};
+	private static readonly float[] Paf_HERO_OFFSETX = {16f, 0f, -16f};
 
 	private static readonly float Pf_NPCQUESTSPEED = 1f;
 	private static readonly float Pf_WALKSPEED = 50f;
@@ -207,7 +207,7 @@ public class Town : ScreenBase
 		// at once.
 		if (GetPlayerQuestNPC() != null)
 		{
-			ScrollPosition = Pf_SPKSX;
+			ScrollPosition = Pf_STARTX;
 			P_PlayerTargetX = Pf_OldScreenX = ScrollPosition;
 
 			SetNewTargetHandlerTown(GetPlayerQuestNPC(), eTalkingModes.Npc);
@@ -216,9 +216,9 @@ public class Town : ScreenBase
 		{
 			if (ScreenBase.IsNavigationEnabled())
 			{
-				ScrollPosition = Pf_CTRLINPX;
+				ScrollPosition = Pf_STREET_LEFT;
 				Pf_OldScreenX = ScrollPosition;
-				EvaluateNewTargetPosTown(Pf_CTRLINPX);
+				EvaluateNewTargetPosTown(Pf_STREET_LEFT);
 			} else { 
 				ScrollPosition = 0f;
 				Pf_OldScreenX = ScrollPosition;
@@ -569,7 +569,7 @@ public class Town : ScreenBase
 		// This assumes exactly three heroes, matching the three sprite offsets.
 		for (int i = 0; i < 3; i++)
 		{
-			this.Heroes[i].animationBehavior.SetLocalPosition(heroOffSet + Paf_POSXESWITHSPRITEOFF[i], Pf_SPKSXBorder, Pf_FIRSTNPCX + 5f * i);
+			this.Heroes[i].animationBehavior.SetLocalPosition(heroOffSet + Paf_HERO_OFFSETX[i], Pf_HEROY, Pf_HEROZ + 5f * i);
 		}
 	}
 
@@ -786,7 +786,7 @@ public class Town : ScreenBase
 			{
 				BehaviorAnimation v_Animation = this.Heroes[i].animationBehavior;
 				int num;
-				if (Pv_NPC_Talking.GetLocalPosition().x <= ScrollPosition + Paf_POSXESWITHSPRITEOFF[i])
+				if (Pv_NPC_Talking.GetLocalPosition().x <= ScrollPosition + Paf_HERO_OFFSETX[i])
 				{
 					num = 1;
 				}
@@ -1052,7 +1052,7 @@ public class Town : ScreenBase
 			return;
 		}
 		// Walk targets are kept between 32 and 720. A new walk cancels any queued door.
-		float camX = Globals.ClampFloat(newCamX, Town.Pf_CTRLINPX, Town.Pf_WALKZONE);
+		float camX = Globals.ClampFloat(newCamX, Town.Pf_STREET_LEFT, Town.Pf_WALKZONE);
 		EvaluateNewTargetPosTown(camX);
 		Pe_Door_To_Open = BuildingType.COUNT;
 	}
@@ -1065,9 +1065,9 @@ public class Town : ScreenBase
 		}
 		if (ScreenBase.Current.InputController.GetPressedButton(false) == v_Button_CtrlInp_MoveLeft)
 		{
-			if (this.P_PlayerTargetX > Town.Pf_CTRLINPX)
+			if (this.P_PlayerTargetX > Town.Pf_STREET_LEFT)
 			{
-				this.SetEvaluateNewQuestTargetCheck(Town.Pf_CTRLINPX);
+				this.SetEvaluateNewQuestTargetCheck(Town.Pf_STREET_LEFT);
 			}
 		} else if (ScreenBase.Current.InputController.GetPressedButton(false) == v_Button_CtrlInp_MoveRight)
 		{
