@@ -21,21 +21,21 @@ public class CampaignSave
     public Overland.EventProgress Area;
     public List<NpcRegistry.NpcKind> Npcs;
     private int goldGained;
-    public int Turns;
-    public int Rounds;
-    public int Steps;
-    public List<int> RoundMarkers;
+    public int ItemsBought;
+    public int ItemsLooted;
+    public int UniquesLooted;
+    public List<int> BattleTurns;
     public FrequencyTable ItemClassesUsed;
-    public FrequencyTable ItemClassesEquipped;
-    public FrequencyTable StatusesApplied;
-    public FrequencyTable StatusesResisted;
-    public int Ambushes;
-    public int Retreats;
-    public int ChestsOpenedLocked;
-    public int ChestsOpenedUnlocked;
-    public int AltarsUsed;
-    public int CachesUsed;
-    public List<int> Tallies;
+    public FrequencyTable SkillClassesUsed;
+    public FrequencyTable StatusesInflicted;
+    public FrequencyTable StatusesSuffered;
+    public int Revives;
+    public int PotionsUsed;
+    public int TreasuresSucceeded;
+    public int TreasuresFailed;
+    public int TreasuresDestroyed;
+    public int TreasuresIgnored;
+    public List<int> Drinks;
     public eCampaigns CurrentCampaign = eCampaigns.COUNT;
     public List<QuestRecord> Rooms = new List<QuestRecord>();
 
@@ -56,21 +56,21 @@ public class CampaignSave
         Area = Overland.EventProgress.NoProgress;
         Npcs = new List<NpcRegistry.NpcKind>();
         goldGained = 0;
-        Turns = 0;
-        Rounds = 0;
-        Steps = 0;
-        RoundMarkers = new List<int>();
+        ItemsBought = 0;
+        ItemsLooted = 0;
+        UniquesLooted = 0;
+        BattleTurns = new List<int>();
         ItemClassesUsed = new FrequencyTable();
-        ItemClassesEquipped = new FrequencyTable();
-        StatusesApplied = new FrequencyTable();
-        StatusesResisted = new FrequencyTable();
-        Ambushes = 0;
-        Retreats = 0;
-        ChestsOpenedLocked = 0;
-        ChestsOpenedUnlocked = 0;
-        AltarsUsed = 0;
-        CachesUsed = 0;
-        Tallies = new List<int> { 0, 0, 0, 0 };
+        SkillClassesUsed = new FrequencyTable();
+        StatusesInflicted = new FrequencyTable();
+        StatusesSuffered = new FrequencyTable();
+        Revives = 0;
+        PotionsUsed = 0;
+        TreasuresSucceeded = 0;
+        TreasuresFailed = 0;
+        TreasuresDestroyed = 0;
+        TreasuresIgnored = 0;
+        Drinks = new List<int> { 0, 0, 0, 0 };
     }
 
     public static readonly eStatusEffects DefaultStatus = eStatusEffects.Barreled;
@@ -200,16 +200,16 @@ public class CampaignSave
 
         writer.Write(Area);
         writer.Write(goldGained);
-        writer.Write(Turns);
-        writer.Write(Rounds);
-        writer.Write(Steps);
-        writer.Write(Ambushes);
-        writer.Write(Retreats);
-        writer.Write(ChestsOpenedLocked);
-        writer.Write(ChestsOpenedUnlocked);
-        writer.Write(AltarsUsed);
-        writer.Write(CachesUsed);
-        writer.WriteList(Tallies);
+        writer.Write(ItemsBought);
+        writer.Write(ItemsLooted);
+        writer.Write(UniquesLooted);
+        writer.Write(Revives);
+        writer.Write(PotionsUsed);
+        writer.Write(TreasuresSucceeded);
+        writer.Write(TreasuresFailed);
+        writer.Write(TreasuresDestroyed);
+        writer.Write(TreasuresIgnored);
+        writer.WriteList(Drinks);
     }
     /// <summary>
     /// Call this after ReadCampaignSummary so Heroes holds the heroes whose state follows. Items,
@@ -301,22 +301,22 @@ public class CampaignSave
         // These ref reads have to stay in the same order as the counters written at the end of
         // WriteState.
         reader.ReadInt(ref goldGained);
-        reader.ReadInt(ref Turns);
-        reader.ReadInt(ref Rounds);
-        reader.ReadInt(ref Steps);
-        reader.ReadInt(ref Ambushes);
-        reader.ReadInt(ref Retreats);
-        reader.ReadInt(ref ChestsOpenedLocked);
-        reader.ReadInt(ref ChestsOpenedUnlocked);
-        reader.ReadInt(ref AltarsUsed);
-        reader.ReadInt(ref CachesUsed);
-        // Replaces Tallies outright, so its length follows the saved list rather than the four
+        reader.ReadInt(ref ItemsBought);
+        reader.ReadInt(ref ItemsLooted);
+        reader.ReadInt(ref UniquesLooted);
+        reader.ReadInt(ref Revives);
+        reader.ReadInt(ref PotionsUsed);
+        reader.ReadInt(ref TreasuresSucceeded);
+        reader.ReadInt(ref TreasuresFailed);
+        reader.ReadInt(ref TreasuresDestroyed);
+        reader.ReadInt(ref TreasuresIgnored);
+        // Replaces Drinks outright, so its length follows the saved list rather than the four
         // zeros the constructor sets.
-        Tallies = reader.ReadIntList();
+        Drinks = reader.ReadIntList();
     }
     /// <summary>
-    /// Mirrors ReadLogs. Hero logs come first, with no hero count, then the round markers and the
-    /// four frequency tables in a fixed order.
+    /// Mirrors ReadLogs. Hero logs come first, with no hero count, then the battle turn counts and
+    /// the four frequency tables in a fixed order.
     /// </summary>
     public void WriteLogs(EncryptedFileWriter writer)
     {
@@ -325,11 +325,11 @@ public class CampaignSave
             Heroes[i].WriteToSavedDataPart2(writer);
         }
 
-        writer.WriteList(RoundMarkers);
+        writer.WriteList(BattleTurns);
         ItemClassesUsed.Serialize(writer);
-        ItemClassesEquipped.Serialize(writer);
-        StatusesApplied.Serialize(writer);
-        StatusesResisted.Serialize(writer);
+        SkillClassesUsed.Serialize(writer);
+        StatusesInflicted.Serialize(writer);
+        StatusesSuffered.Serialize(writer);
     }
     public void ReadLogs(EncryptedBinaryReader reader)
     {
@@ -338,11 +338,11 @@ public class CampaignSave
             Heroes[i].LoadFromSavedDataPart2(reader);
         }
 
-        RoundMarkers = reader.ReadIntList();
+        BattleTurns = reader.ReadIntList();
         ItemClassesUsed = new FrequencyTable(reader);
-        ItemClassesEquipped = new FrequencyTable(reader);
-        StatusesApplied = new FrequencyTable(reader);
-        StatusesResisted = new FrequencyTable(reader);
+        SkillClassesUsed = new FrequencyTable(reader);
+        StatusesInflicted = new FrequencyTable(reader);
+        StatusesSuffered = new FrequencyTable(reader);
     }
     public DungeonLayout GetCompanion()
     {
@@ -387,12 +387,12 @@ public class CampaignSave
         }
         return total;
     }
-    public int GetTotalTallies()
+    public int GetTotalDrinks()
     {
         int total = 0;
-        foreach (int tally in Tallies)
+        foreach (int drinks in Drinks)
         {
-            total += tally;
+            total += drinks;
         }
         return total;
     }
@@ -491,7 +491,7 @@ public class CampaignSave
                 actingHero = ((CharacterHero)batch.Context.GetLastTarget()).GetHeroData();
                 if (batch.Context.GetSourceItem().IsUsable())
                 {
-                    ItemClassesEquipped.Add((int)batch.Context.GetSourceItem().GetItemActiveClass());
+                    SkillClassesUsed.Add((int)batch.Context.GetSourceItem().GetItemActiveClass());
                     actingHero._skillsUsed++;
                 }
                 else
@@ -501,8 +501,8 @@ public class CampaignSave
             }
             foreach (EffectResult result in batch.Results)
             {
-                // When the target is a hero, statuses from a player actor go to StatusesApplied
-                // and statuses from an enemy actor go to StatusesResisted.
+                // When the target is a hero, statuses from a player actor go to StatusesInflicted
+                // and statuses from an enemy actor go to StatusesSuffered.
                 if (result.Target.IsPlayer())
                 {
                     Hero targetHero = ((CharacterHero)result.Target).GetHeroData();
@@ -510,11 +510,11 @@ public class CampaignSave
                     {
                         if (actor != null && actor.IsPlayer())
                         {
-                            StatusesApplied.Add((int)status);
+                            StatusesInflicted.Add((int)status);
                         }
                         else if (actor != null && actor.IsEnemy())
                         {
-                            StatusesResisted.Add((int)status);
+                            StatusesSuffered.Add((int)status);
                         }
                     }
                     if (result.Value > 0)
@@ -522,11 +522,11 @@ public class CampaignSave
                         targetHero._damageTaken += result.Value;
                     }
                     // The knockout is counted when the result killed the hero or the hero is already
-                    // at 0 health. DeathRound is the number of round markers at this moment.
+                    // at 0 health. The knockout round is the number of battles at this moment.
                     if (result.IsKilled || targetHero.currentHP <= 0)
                     {
                         targetHero._knockouts++;
-                        targetHero._knockoutRound = RoundMarkers.Count;
+                        targetHero._knockoutRound = BattleTurns.Count;
                         targetHero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
                         if (actor != null && actor.IsEnemy())
                         {
@@ -549,7 +549,7 @@ public class CampaignSave
                     {
                         foreach (eStatusEffects status in result.GrantedStatuses)
                         {
-                            StatusesApplied.Add((int)status);
+                            StatusesInflicted.Add((int)status);
                         }
                     }
                     if (result.IsKilled)
@@ -576,12 +576,12 @@ public class CampaignSave
                 }
             }
         }
-        // Needs at least one entry in RoundMarkers; with an empty list, last is -1 and the index
+        // Needs at least one entry in BattleTurns; with an empty list, last is -1 and the index
         // throws.
         if (anyAction)
         {
-            int last = RoundMarkers.Count - 1;
-            RoundMarkers[last]++;
+            int last = BattleTurns.Count - 1;
+            BattleTurns[last]++;
         }
         // Catches heroes at 0 health whose knockout was not recorded above, so each dead hero ends
         // with a knockout count of at least 1 and the death fields filled in.
@@ -590,7 +590,7 @@ public class CampaignSave
             if (hero.currentHP <= 0 && hero._knockouts <= 0)
             {
                 hero._knockouts = 1;
-                hero._knockoutRound = RoundMarkers.Count;
+                hero._knockoutRound = BattleTurns.Count;
                 hero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
                 hero._knockedOutBy = MonsterDatabase.MonsterId.None;
                 hero._statusEffect = eStatusEffects.None;
@@ -614,18 +614,18 @@ public class CampaignSave
             case RoomTreasure.ChestOutcome.SelectHero:
                 if (locked)
                 {
-                    ChestsOpenedLocked++;
+                    TreasuresSucceeded++;
                 }
                 else
                 {
-                    ChestsOpenedUnlocked++;
+                    TreasuresFailed++;
                 }
                 break;
             case RoomTreasure.ChestOutcome.DestroyAll:
-                AltarsUsed++;
+                TreasuresDestroyed++;
                 break;
             case RoomTreasure.ChestOutcome.LeaveRoom:
-                CachesUsed++;
+                TreasuresIgnored++;
                 break;
         }
         // Any hero not alive after the room is marked as knocked out in round 0 with

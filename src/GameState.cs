@@ -7,39 +7,36 @@ public class GameState {
     public System.Collections.Generic.List<DungeonRegistry.eDungeons> Dungeons;
     public System.Collections.Generic.List<NpcRegistry.NpcKind> Npcs;
     public int Gold;
-    public int Food;
-    public int Wood;
-    public int Stone;
-    public int ProvinceCount;
-    public int ProvinceAverage;
-    public int ProvinceMin;
-    public int ProvinceMax;
-    public int ProvinceMedian;
-    public ItemActiveDatabase.eItemActiveClasses Weapon;
-    public int WeaponLevel;
-    public ItemActiveDatabase.eItemActiveClasses Armor;
-    public int ArmorLevel;
-    public eStatusEffects Status;
-    public int StatusDuration;
-    public eStatusEffects SecondaryStatus;
-    public int SecondaryStatusDuration;
-    public int Morale;
-    public int Fame;
-    public int Kills;
-    public int Escapes;
-    public int Rerolls;
-    public int Trades;
-    public int Upkeep;
+    public int ItemsBought;
+    public int ItemsLooted;
+    public int UniquesLooted;
+    public int BattleCount;
+    public int TurnsTotal;
+    public int TurnsMinimum;
+    public int TurnsMaximum;
+    public int TurnsAverage;
+    public ItemActiveDatabase.eItemActiveClasses FavoriteItem;
+    public int FavoriteItemCount;
+    public ItemActiveDatabase.eItemActiveClasses FavoriteSkill;
+    public int FavoriteSkillCount;
+    public eStatusEffects StatusInflicted;
+    public int StatusInflictedCount;
+    public eStatusEffects StatusSuffered;
+    public int StatusSufferedCount;
+    public int Revives;
+    public int PotionsUsed;
+    public int Drinks;
+    public int TreasuresSucceeded;
+    public int TreasuresFailed;
+    public int TreasuresDestroyed;
+    public int TreasuresIgnored;
     /// <summary>
     /// Empty constructor for records that are filled by Load.
     /// </summary>
     public GameState() {
     }
     /// <summary>
-    /// Snapshots the campaign at the end of a run. Some fields keep names that differ from their
-    /// source: Food holds turns, Wood rounds, Stone steps, Morale ambushes, Fame retreats, Kills
-    /// total tallies, Escapes locked chests, Rerolls unlocked chests, Trades altars and Upkeep
-    /// caches.
+    /// Snapshots the campaign at the end of a run.
     /// </summary>
     public GameState(CampaignSave.Tier tier, CampaignSave campaign) {
         Difficulty = tier;
@@ -75,37 +72,35 @@ public class GameState {
             Npcs.Add(campaign.Rooms[i].NpcType);
         }
         Gold = campaign.GetGoldGained();
-        Food = campaign.Turns;
-        Wood = campaign.Rounds;
-        Stone = campaign.Steps;
-        ProvinceCount = campaign.RoundMarkers.Count;
-        // ProvinceAverage takes the Sum of the markers and ProvinceMedian the Average; the field
-        // names do not match the values stored in them.
-        ProvinceAverage = GeneralExtensions.Sum(campaign.RoundMarkers);
-        ProvinceMin = GeneralExtensions.Min(campaign.RoundMarkers);
-        ProvinceMax = GeneralExtensions.Max(campaign.RoundMarkers);
-        ProvinceMedian = GeneralExtensions.Average(campaign.RoundMarkers);
+        ItemsBought = campaign.ItemsBought;
+        ItemsLooted = campaign.ItemsLooted;
+        UniquesLooted = campaign.UniquesLooted;
+        BattleCount = campaign.BattleTurns.Count;
+        TurnsTotal = GeneralExtensions.Sum(campaign.BattleTurns);
+        TurnsMinimum = GeneralExtensions.Min(campaign.BattleTurns);
+        TurnsMaximum = GeneralExtensions.Max(campaign.BattleTurns);
+        TurnsAverage = GeneralExtensions.Average(campaign.BattleTurns);
         // mostCommon is reset before each FindMostCommon so that one lookup cannot leave its value
-        // in the next. The second ref argument receives into the paired level or duration field.
+        // in the next. The second ref argument receives into the paired count field.
         int mostCommon = 0;
-        campaign.ItemClassesUsed.FindMostFrequent(ref mostCommon, ref WeaponLevel);
-        Weapon = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
+        campaign.ItemClassesUsed.FindMostFrequent(ref mostCommon, ref FavoriteItemCount);
+        FavoriteItem = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
         mostCommon = 0;
-        campaign.ItemClassesEquipped.FindMostFrequent(ref mostCommon, ref ArmorLevel);
-        Armor = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
+        campaign.SkillClassesUsed.FindMostFrequent(ref mostCommon, ref FavoriteSkillCount);
+        FavoriteSkill = (ItemActiveDatabase.eItemActiveClasses)mostCommon;
         mostCommon = 0;
-        campaign.StatusesApplied.FindMostFrequent(ref mostCommon, ref StatusDuration);
-        Status = (eStatusEffects)mostCommon;
+        campaign.StatusesInflicted.FindMostFrequent(ref mostCommon, ref StatusInflictedCount);
+        StatusInflicted = (eStatusEffects)mostCommon;
         mostCommon = 0;
-        campaign.StatusesResisted.FindMostFrequent(ref mostCommon, ref SecondaryStatusDuration);
-        SecondaryStatus = (eStatusEffects)mostCommon;
-        Morale = campaign.Ambushes;
-        Fame = campaign.Retreats;
-        Kills = campaign.GetTotalTallies();
-        Escapes = campaign.ChestsOpenedLocked;
-        Rerolls = campaign.ChestsOpenedUnlocked;
-        Trades = campaign.AltarsUsed;
-        Upkeep = campaign.CachesUsed;
+        campaign.StatusesSuffered.FindMostFrequent(ref mostCommon, ref StatusSufferedCount);
+        StatusSuffered = (eStatusEffects)mostCommon;
+        Revives = campaign.Revives;
+        PotionsUsed = campaign.PotionsUsed;
+        Drinks = campaign.GetTotalDrinks();
+        TreasuresSucceeded = campaign.TreasuresSucceeded;
+        TreasuresFailed = campaign.TreasuresFailed;
+        TreasuresDestroyed = campaign.TreasuresDestroyed;
+        TreasuresIgnored = campaign.TreasuresIgnored;
     }
     /// <summary>
     /// Field order here must match Load exactly; the stream carries no field tags. Heroes are
@@ -145,29 +140,29 @@ public class GameState {
             writer.Write((System.Enum)Npcs[i]);
         }
         writer.Write(Gold);
-        writer.Write(Food);
-        writer.Write(Wood);
-        writer.Write(Stone);
-        writer.Write(ProvinceCount);
-        writer.Write(ProvinceAverage);
-        writer.Write(ProvinceMin);
-        writer.Write(ProvinceMax);
-        writer.Write(ProvinceMedian);
-        writer.Write((System.Enum)Weapon);
-        writer.Write(WeaponLevel);
-        writer.Write((System.Enum)Armor);
-        writer.Write(ArmorLevel);
-        writer.Write((System.Enum)Status);
-        writer.Write(StatusDuration);
-        writer.Write((System.Enum)SecondaryStatus);
-        writer.Write(SecondaryStatusDuration);
-        writer.Write(Morale);
-        writer.Write(Fame);
-        writer.Write(Kills);
-        writer.Write(Escapes);
-        writer.Write(Rerolls);
-        writer.Write(Trades);
-        writer.Write(Upkeep);
+        writer.Write(ItemsBought);
+        writer.Write(ItemsLooted);
+        writer.Write(UniquesLooted);
+        writer.Write(BattleCount);
+        writer.Write(TurnsTotal);
+        writer.Write(TurnsMinimum);
+        writer.Write(TurnsMaximum);
+        writer.Write(TurnsAverage);
+        writer.Write((System.Enum)FavoriteItem);
+        writer.Write(FavoriteItemCount);
+        writer.Write((System.Enum)FavoriteSkill);
+        writer.Write(FavoriteSkillCount);
+        writer.Write((System.Enum)StatusInflicted);
+        writer.Write(StatusInflictedCount);
+        writer.Write((System.Enum)StatusSuffered);
+        writer.Write(StatusSufferedCount);
+        writer.Write(Revives);
+        writer.Write(PotionsUsed);
+        writer.Write(Drinks);
+        writer.Write(TreasuresSucceeded);
+        writer.Write(TreasuresFailed);
+        writer.Write(TreasuresDestroyed);
+        writer.Write(TreasuresIgnored);
     }
     /// <summary>
     /// Reads a record written by WriteTo in the same field order, branching on reader.formatVersion
@@ -228,28 +223,28 @@ public class GameState {
             Npcs.Add(reader.ReadEnum<NpcRegistry.NpcKind>());
         }
         reader.ReadInt(ref Gold);
-        reader.ReadInt(ref Food);
-        reader.ReadInt(ref Wood);
-        reader.ReadInt(ref Stone);
-        reader.ReadInt(ref ProvinceCount);
-        reader.ReadInt(ref ProvinceAverage);
-        reader.ReadInt(ref ProvinceMin);
-        reader.ReadInt(ref ProvinceMax);
-        reader.ReadInt(ref ProvinceMedian);
-        reader.ReadEnum<ItemActiveDatabase.eItemActiveClasses>(ref Weapon);
-        reader.ReadInt(ref WeaponLevel);
-        reader.ReadEnum<ItemActiveDatabase.eItemActiveClasses>(ref Armor);
-        reader.ReadInt(ref ArmorLevel);
-        reader.ReadEnum<eStatusEffects>(ref Status);
-        reader.ReadInt(ref StatusDuration);
-        reader.ReadEnum<eStatusEffects>(ref SecondaryStatus);
-        reader.ReadInt(ref SecondaryStatusDuration);
-        reader.ReadInt(ref Morale);
-        reader.ReadInt(ref Fame);
-        reader.ReadInt(ref Kills);
-        reader.ReadInt(ref Escapes);
-        reader.ReadInt(ref Rerolls);
-        reader.ReadInt(ref Trades);
-        reader.ReadInt(ref Upkeep);
+        reader.ReadInt(ref ItemsBought);
+        reader.ReadInt(ref ItemsLooted);
+        reader.ReadInt(ref UniquesLooted);
+        reader.ReadInt(ref BattleCount);
+        reader.ReadInt(ref TurnsTotal);
+        reader.ReadInt(ref TurnsMinimum);
+        reader.ReadInt(ref TurnsMaximum);
+        reader.ReadInt(ref TurnsAverage);
+        reader.ReadEnum<ItemActiveDatabase.eItemActiveClasses>(ref FavoriteItem);
+        reader.ReadInt(ref FavoriteItemCount);
+        reader.ReadEnum<ItemActiveDatabase.eItemActiveClasses>(ref FavoriteSkill);
+        reader.ReadInt(ref FavoriteSkillCount);
+        reader.ReadEnum<eStatusEffects>(ref StatusInflicted);
+        reader.ReadInt(ref StatusInflictedCount);
+        reader.ReadEnum<eStatusEffects>(ref StatusSuffered);
+        reader.ReadInt(ref StatusSufferedCount);
+        reader.ReadInt(ref Revives);
+        reader.ReadInt(ref PotionsUsed);
+        reader.ReadInt(ref Drinks);
+        reader.ReadInt(ref TreasuresSucceeded);
+        reader.ReadInt(ref TreasuresFailed);
+        reader.ReadInt(ref TreasuresDestroyed);
+        reader.ReadInt(ref TreasuresIgnored);
     }
 }

@@ -8,7 +8,7 @@ public class HeroStatAchievement : Achievement
     public override bool CheckHeroStat()
     {
         // Compares the save's retreat total against the goal, inclusive.
-        if (GameSession.CurrentSave.Retreats >= requiredValue)
+        if (GameSession.CurrentSave.PotionsUsed >= requiredValue)
         {
             return true;
         }

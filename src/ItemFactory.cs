@@ -37,11 +37,11 @@ public static class ItemFactory
         GameSession.CurrentSave.Items.Add (i);
         if (i.IsUnique ())
         {
-            GameSession.CurrentSave.Steps++;
+            GameSession.CurrentSave.UniquesLooted++;
         }
         else
         {
-            GameSession.CurrentSave.Rounds++;
+            GameSession.CurrentSave.ItemsLooted++;
         }
     }
 

@@ -123,7 +123,7 @@ public class ItemPotion : Item
       // The charge is taken before healing, and only after every check has passed.
       this.baseData.Quantity--;
 
-      GameSession.CurrentSave.Retreats++;
+      GameSession.CurrentSave.PotionsUsed++;
       // The heal is a share of max health, e.g. 0.25 of 120 heals 30.
       drinkingHero.Heal(Globals.RoundToInt(this.baseData.GetPercentage() * drinkingHero.MaxHealth));
       // Scores are saved after the counter and the heal, so the saved data already holds this

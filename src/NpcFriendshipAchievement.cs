@@ -1,11 +1,11 @@
 public class NpcFriendshipAchievement : Achievement
 {
     private NpcRegistry.NpcKind inspectedNPC = NpcRegistry.NpcKind.COUNT;
-    private int numRequiredCampFires = -1;
+    private int numRequiredRank = -1;
     public NpcFriendshipAchievement(int definitionId, EncryptedBinaryReader achievementData) : base(definitionId, achievementData)
     {
         inspectedNPC = GetValue<NpcRegistry.NpcKind>(0);
-        numRequiredCampFires = GetIntValue(1);
+        numRequiredRank = GetIntValue(1);
     }
     public override bool CheckNpcs()
     {
@@ -13,7 +13,7 @@ public class NpcFriendshipAchievement : Achievement
         if (inspectedNPC == NpcRegistry.NpcKind.COUNT)
         {
             // Goals up to the starting rank pass at once without inspecting any rank.
-            if (numRequiredCampFires <= NpcRank.MinRank)
+            if (numRequiredRank <= NpcRank.MinRank)
                 return true;
             System.Collections.Generic.List<NpcRank>.Enumerator npcEnumerator = AchievementManager.GetNPCEnumerator();
             while (npcEnumerator.MoveNext())
@@ -22,7 +22,7 @@ public class NpcFriendshipAchievement : Achievement
                 NpcProfile npcProfile = NpcRegistry.GetProfile(npcRank.GetNPCID());
                 // Fails if any NPC with quests and not in the COUNT campaign ranks below the
                 // goal; an empty list passes.
-                if (npcProfile.HasQuests() && !npcProfile.IsInCampaign(CampaignSave.eCampaigns.COUNT) && npcRank.GetRank() < numRequiredCampFires)
+                if (npcProfile.HasQuests() && !npcProfile.IsInCampaign(CampaignSave.eCampaigns.COUNT) && npcRank.GetRank() < numRequiredRank)
                 {
                     return false;
                 }
@@ -35,7 +35,7 @@ public class NpcFriendshipAchievement : Achievement
             while (rankEnumerator.MoveNext())
             {
                 // Passes if any entry for this NPC reaches the goal; no entry means false.
-                if (rankEnumerator.Current.GetNPCID() == inspectedNPC && rankEnumerator.Current.GetRank() >= numRequiredCampFires)
+                if (rankEnumerator.Current.GetNPCID() == inspectedNPC && rankEnumerator.Current.GetRank() >= numRequiredRank)
                 {
                     return true;
                 }

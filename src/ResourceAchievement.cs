@@ -8,7 +8,7 @@ public class ResourceAchievement : Achievement
     public override bool CheckResource()
     {
         // Compares the save's ambush total against the first requirement, inclusive.
-        if (GameSession.CurrentSave.Ambushes >= requiredValue)
+        if (GameSession.CurrentSave.Revives >= requiredValue)
         {
             return true;
         }

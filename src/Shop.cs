@@ -469,7 +469,7 @@ public class Shop : MonoBehaviour
 		// count items bought from the shop
 		if (l_ActiveItem.GetData().possessionState == Item.eItemPossessionStates.OwnedByShop)
 		{
-			GameSession.CurrentSave.Turns++;
+			GameSession.CurrentSave.ItemsBought++;
 			l_ActiveItem.GetData().possessionState = Item.eItemPossessionStates.JustBoughtFromShop;
 		}
 

@@ -25,32 +25,32 @@ public class StatisticsDisplay : MonoBehaviour
 		v_TextMesh_Right.text = string.Empty;
 
 		v_TextMesh_Left.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_GoldLooted, v_Stats.Gold);
-		v_TextMesh_Right.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_ItemsBought, v_Stats.Food);
+		v_TextMesh_Right.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_ItemsBought, v_Stats.ItemsBought);
 
 		// Each pair of appends adds one row to both columns.
-		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_ItemsLooted, v_Stats.Wood);
-		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_UniquesLooted, v_Stats.Stone);
+		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_ItemsLooted, v_Stats.ItemsLooted);
+		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_UniquesLooted, v_Stats.UniquesLooted);
 
 		// The left column gets two rows here and the right only one, so the blank line below
 		// balances them.
-		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_BattleCount, v_Stats.ProvinceCount);
-		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsTotal, v_Stats.ProvinceAverage);
+		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_BattleCount, v_Stats.BattleCount);
+		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsTotal, v_Stats.TurnsTotal);
 		v_TextMesh_Right.text += "\n"; // NEEDED to keep the same spacing between the two columns!
-		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsAverage, v_Stats.ProvinceMedian);
-		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsMinimum, v_Stats.ProvinceMin);
-		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsMaximum, v_Stats.ProvinceMax);
+		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsAverage, v_Stats.TurnsAverage);
+		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsMinimum, v_Stats.TurnsMinimum);
+		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TurnsMaximum, v_Stats.TurnsMaximum);
 
 		// A level of 0 or more means a favourite exists; a negative value prints "-".
 		var s_Stat = Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_FavoriteItem, true);
-		if (v_Stats.WeaponLevel >= 0)
+		if (v_Stats.FavoriteItemCount >= 0)
 		{
-			var v_Item = v_Stats.Weapon;
+			var v_Item = v_Stats.FavoriteItem;
 			// Prayers and spells show their display name; other items show their active name.
 			if (ItemActiveDatabase.GetActiveType(v_Item) == eItemActiveTypes.Prayer || ItemActiveDatabase.GetActiveType(v_Item) == eItemActiveTypes.Spell)
 				s_Stat += ItemActiveDatabase.GetDisplayName(v_Item);
 			else s_Stat += ItemActiveDatabase.GetActiveName(v_Item);
 
-			s_Stat += " (" + Globals.GetLocaleNumber(v_Stats.WeaponLevel) + " " +
+			s_Stat += " (" + Globals.GetLocaleNumber(v_Stats.FavoriteItemCount) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		}
 		else
@@ -61,8 +61,8 @@ public class StatisticsDisplay : MonoBehaviour
 		v_TextMesh_Left.text += "\n" + s_Stat;
 
 		s_Stat = Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_FavoriteSkill, true);
-		if (v_Stats.ArmorLevel >= 0)
-			s_Stat += ItemActiveDatabase.GetActiveName(v_Stats.Armor) + " (" + Globals.GetLocaleNumber(v_Stats.ArmorLevel) + " " +
+		if (v_Stats.FavoriteSkillCount >= 0)
+			s_Stat += ItemActiveDatabase.GetActiveName(v_Stats.FavoriteSkill) + " (" + Globals.GetLocaleNumber(v_Stats.FavoriteSkillCount) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		else s_Stat += "-";
 
@@ -71,10 +71,10 @@ public class StatisticsDisplay : MonoBehaviour
 		s_Stat = Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_StatusInflicted, true);
 		// The status lines go to their own meshes, but Left still gets an empty line for each,
 		// keeping its rows level with them.
-		if (v_Stats.StatusDuration >= 0)
-			s_Stat += AccentTable.GetUpperIToThornAccent(v_Stats.Status) + " " +
-			          StatusEffectRegistry.GetStatusEffectName(v_Stats.Status) + " (" +
-			          Globals.GetLocaleNumber(v_Stats.StatusDuration) + " " +
+		if (v_Stats.StatusInflictedCount >= 0)
+			s_Stat += AccentTable.GetUpperIToThornAccent(v_Stats.StatusInflicted) + " " +
+			          StatusEffectRegistry.GetStatusEffectName(v_Stats.StatusInflicted) + " (" +
+			          Globals.GetLocaleNumber(v_Stats.StatusInflictedCount) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		else s_Stat += "-";
 
@@ -82,32 +82,32 @@ public class StatisticsDisplay : MonoBehaviour
 
 		v_TextMesh_Left.text += "\n";
 		s_Stat = Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_StatusSuffered, true);
-		if (v_Stats.SecondaryStatusDuration >= 0)
-			s_Stat += AccentTable.GetUpperIToThornAccent(v_Stats.SecondaryStatus) + " " +
-			          StatusEffectRegistry.GetStatusEffectName(v_Stats.SecondaryStatus) + " (" +
-			          Globals.GetLocaleNumber(v_Stats.SecondaryStatusDuration) + " " +
+		if (v_Stats.StatusSufferedCount >= 0)
+			s_Stat += AccentTable.GetUpperIToThornAccent(v_Stats.StatusSuffered) + " " +
+			          StatusEffectRegistry.GetStatusEffectName(v_Stats.StatusSuffered) + " (" +
+			          Globals.GetLocaleNumber(v_Stats.StatusSufferedCount) + " " +
 			          Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TimesCount, false) + ") ";
 		else s_Stat += "-";
 
 		v_TextMesh_StatusSuffered_Text.text = s_Stat;
 
 		v_TextMesh_Left.text += "\n";
-		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_Revives, v_Stats.Morale);
+		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_Revives, v_Stats.Revives);
 
 		// Four newlines, with the one on the next append, match the Left rows added since the last
 		// Right row.
 		v_TextMesh_Right.text += "\n\n\n\n";
-		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_PotionsUsed, v_Stats.Fame);
-		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_Drinks, v_Stats.Kills);
+		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_PotionsUsed, v_Stats.PotionsUsed);
+		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_Drinks, v_Stats.Drinks);
 		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TreasuresSucceeded,
-			v_Stats.Escapes);
+			v_Stats.TreasuresSucceeded);
 		// Two newlines: one keeps pace with the Drinks row on the Left, one holds this line's row.
 		v_TextMesh_Right.text += "\n" + "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TreasuresFailed,
-			v_Stats.Rerolls);
+			v_Stats.TreasuresFailed);
 		v_TextMesh_Left.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TreasuresDestroyed,
-			v_Stats.Trades);
+			v_Stats.TreasuresDestroyed);
 		v_TextMesh_Right.text += "\n" + Graveyard.GetLocalizedText(TextKey.Graveyard_Stat_TreasuresIgnored,
-			v_Stats.Upkeep);
+			v_Stats.TreasuresIgnored);
 
 		v_TextMesh_Left.color = v_Color;
 		v_TextMesh_Left._shadowMode = v_Shadow ? SHADOW_MODE.SHADOW_MODE_XY : SHADOW_MODE.SHADOW_MODE_NONE;

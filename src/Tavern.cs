@@ -101,7 +101,7 @@ public class Tavern : ScreenBase {
     private int bandChatterCount = 2;
     /// <summary>
     /// One multiplier per drink button, indexes 0 to 3, matching the four buttons in
-    /// ShowDecisionMenu and the Tallies index used in BuyDrink.
+    /// ShowDecisionMenu and the Drinks index used in BuyDrink.
     /// </summary>
     private readonly int[] drinkPriceMultipliers = new int[] {
         1,
@@ -813,7 +813,7 @@ public class Tavern : ScreenBase {
         v_Textmesh_Gold.SetText(Globals.GetLocaleNumber(GameSession.CurrentSave.GetGold()));
         v_Textmesh_DrinkCount.SetText(
             LocalizeKey(TextKey.Graveyard_Stat_Drinks) + ":\n" +
-            Globals.GetLocaleNumber(GameSession.CurrentSave.GetTotalTallies()));
+            Globals.GetLocaleNumber(GameSession.CurrentSave.GetTotalDrinks()));
         for (int i = 0; i < 4; i++) {
             // Each button label is built from consecutive keys starting at GUI_TV_D_0, followed by
             // the price. Buttons the player cannot afford are red and disabled.
@@ -848,7 +848,7 @@ public class Tavern : ScreenBase {
         if (GameSession.CurrentSave.GetGold() >=
             price) {
             GameSession.CurrentSave.SpendGold(price);
-            GameSession.CurrentSave.Tallies[index]++;
+            GameSession.CurrentSave.Drinks[index]++;
             SaveManager.SaveScores();
             AchievementManager.ProcessEventE();
             // Effects are indexed by party slot, so v_Effects needs as many entries as Heroes.

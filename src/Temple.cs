@@ -688,7 +688,7 @@ public class Temple : ScreenBase
 			if(GameSession.CurrentSave.GetGold() >= health)
 			{
 				GameSession.CurrentSave.SpendGold(health);
-				GameSession.CurrentSave.Ambushes++;
+				GameSession.CurrentSave.Revives++;
 				
 				hero.ResetHealth2();
 

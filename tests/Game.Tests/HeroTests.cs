@@ -169,7 +169,7 @@ public class HeroTests
 
 		tavern.EventButtonDecisionDrink2();
 		tavern.EventButtonDecisionDrink1();
-		Assert.Equal(new[] { 0, 1, 0, 0 }, GameSession.CurrentSave.Tallies.ToArray());
+		Assert.Equal(new[] { 0, 1, 0, 0 }, GameSession.CurrentSave.Drinks.ToArray());
 		Assert.Equal(small - 1, GameSession.CurrentSave.GetGold());
 
 		Assert.Equal("SceneTown", TestScene.NextLevel(tavern.EventButtonDecisionLeave));

@@ -17,11 +17,11 @@ public class ItemTests
 		Assert.Contains(loot, i => i.GetItemType() == eItemTypes.Active);
 		Assert.Contains(loot, i => i.GetItemType() == eItemTypes.Passive);
 		Assert.All(loot, i => Assert.Contains(i.GetData(), save.Items));
-		Assert.Equal(20, save.Rounds);
+		Assert.Equal(20, save.ItemsLooted);
 
 		Item unique = ItemFactory.CreateItemByName("Unique_Bone");
 		Assert.True(unique.GetData().IsUnique());
-		Assert.Equal(1, save.Steps);
+		Assert.Equal(1, save.UniquesLooted);
 		Assert.Equal(before + 21, save.Items.Count);
 	}
 
@@ -213,12 +213,12 @@ public class ItemTests
 		Assert.InRange(health - hero.GetHealth(), Globals.RoundToInt(damage * 0.95f), Globals.RoundToInt(damage * 1.05f));
 		Assert.True(hero.IsAlive());
 		Assert.Equal(1, TestScene.Field(room, "m_FailedAttempts"));
-		Assert.Equal(1, GameSession.CurrentSave.ChestsOpenedUnlocked);
+		Assert.Equal(1, GameSession.CurrentSave.TreasuresFailed);
 
 		room.EventSelectHero2();
 		TestScene.SetField(room, "m_DestroyModeHasHammer", true);
 		Assert.True(TestScene.RunUntil(() => State(room) == "LootingGoods"));
-		Assert.Equal(1, GameSession.CurrentSave.ChestsOpenedLocked);
+		Assert.Equal(1, GameSession.CurrentSave.TreasuresSucceeded);
 		Assert.InRange(GameSession.CurrentSave.Items.Count - items, 1, 6);
 	}
 
@@ -233,7 +233,7 @@ public class ItemTests
 		float damage = 25f * GameBalance.SecondaryOutput;
 		for (int i = 0; i < 3; i++)
 			Assert.InRange(health[i] - room.Heroes[i].GetHealth(), System.Math.Min(health[i], Globals.RoundToInt(damage * 0.95f)), System.Math.Min(health[i], Globals.RoundToInt(damage * 1.05f)));
-		Assert.Equal(1, GameSession.CurrentSave.AltarsUsed);
+		Assert.Equal(1, GameSession.CurrentSave.TreasuresDestroyed);
 
 		room = TreasureRoom();
 		string level = null;
@@ -241,7 +241,7 @@ public class ItemTests
 		room.EventButtonLeave();
 		Assert.True(TestScene.RunUntil(() => level != null));
 		Assert.Equal("SceneInventory", level);
-		Assert.Equal(1, GameSession.CurrentSave.CachesUsed);
+		Assert.Equal(1, GameSession.CurrentSave.TreasuresIgnored);
 		Assert.Equal(Difficulty.Room1 + 1, GameSession.CurrentSave.CurrentDifficulty);
 	}
 }
