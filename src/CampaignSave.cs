@@ -522,11 +522,11 @@ public class CampaignSave
                         targetHero._damageTaken += result.Value;
                     }
                     // The knockout is counted when the result killed the hero or the hero is already
-                    // at 0 health. The knockout round is the number of battles at this moment.
+                    // at 0 health. The knockout battle is the number of battles so far.
                     if (result.IsKilled || targetHero.currentHP <= 0)
                     {
                         targetHero._knockouts++;
-                        targetHero._knockoutRound = BattleTurns.Count;
+                        targetHero._knockoutBattle = BattleTurns.Count;
                         targetHero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
                         if (actor != null && actor.IsEnemy())
                         {
@@ -590,7 +590,7 @@ public class CampaignSave
             if (hero.currentHP <= 0 && hero._knockouts <= 0)
             {
                 hero._knockouts = 1;
-                hero._knockoutRound = BattleTurns.Count;
+                hero._knockoutBattle = BattleTurns.Count;
                 hero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
                 hero._knockedOutBy = MonsterDatabase.MonsterId.None;
                 hero._statusEffect = eStatusEffects.None;
@@ -628,7 +628,7 @@ public class CampaignSave
                 TreasuresIgnored++;
                 break;
         }
-        // Any hero not alive after the room is marked as knocked out in round 0 with
+        // Any hero not alive after the room is marked as knocked out in battle 0 with
         // DefaultStatus, and Knockouts is set to 1 rather than increased.
         foreach (CharacterHero character in heroes)
         {
@@ -636,7 +636,7 @@ public class CampaignSave
             {
                 Hero hero = character.GetHeroData();
                 hero._knockouts = 1;
-                hero._knockoutRound = 0;
+                hero._knockoutBattle = 0;
                 hero._knockoutDungeon = GameSession.GetCurrentDungeonInfo().Dungeon;
                 hero._knockedOutBy = MonsterDatabase.MonsterId.None;
                 hero._statusEffect = DefaultStatus;

@@ -14,7 +14,7 @@ public struct DeadHeroData
 
 	public int Level;
 
-	public int Turns;
+	public int KnockoutBattle;
 
 	public int Kills;
 

@@ -52,7 +52,7 @@ public class GameState {
             data.Name = hero.GetNickname();
             data.Experience = hero.currentExp;
             data.Deaths = hero._knockouts;
-            data.Turns = hero._knockoutRound;
+            data.KnockoutBattle = hero._knockoutBattle;
             data.Dungeon = hero._knockoutDungeon;
             data.Cause = hero._knockedOutBy;
             data.Status = hero._statusEffect;
@@ -119,7 +119,7 @@ public class GameState {
             writer.Write2(data.Name);
             writer.Write(data.Experience);
             writer.Write(data.Deaths);
-            writer.Write(data.Turns);
+            writer.Write(data.KnockoutBattle);
             writer.Write((System.Enum)data.Dungeon);
             writer.Write((System.Enum)data.Cause);
             writer.Write((System.Enum)data.Status);
@@ -201,7 +201,7 @@ public class GameState {
             }
             data.Experience = reader.ReadInt();
             reader.ReadInt(ref data.Deaths);
-            reader.ReadInt(ref data.Turns);
+            reader.ReadInt(ref data.KnockoutBattle);
             reader.ReadEnum<DungeonRegistry.eDungeons>(ref data.Dungeon);
             reader.ReadEnum<MonsterDatabase.MonsterId>(ref data.Cause);
             reader.ReadEnum<eStatusEffects>(ref data.Status);

@@ -43,7 +43,7 @@ public class Hero
     public List<eItemActiveClasses> _activesForShapeshifter;
 
     public int _knockouts;
-	public int _knockoutRound;
+	public int _knockoutBattle;
 	public int _damageDealt;
 	public int _damageTaken;
 	public int _healingDone;
@@ -237,7 +237,7 @@ public class Hero
         }
 
 		endOfYearData.Write(_knockouts);
-		endOfYearData.Write(_knockoutRound);
+		endOfYearData.Write(_knockoutBattle);
 		endOfYearData.Write(_damageDealt);
 		endOfYearData.Write(_damageTaken);
 		endOfYearData.Write(_healingDone);
@@ -303,7 +303,7 @@ public class Hero
         }
 
         _knockouts = endOfYearData.ReadObscuredInt();
-        _knockoutRound = endOfYearData.ReadObscuredInt();
+        _knockoutBattle = endOfYearData.ReadObscuredInt();
         _damageDealt = endOfYearData.ReadObscuredInt();
         _damageTaken = endOfYearData.ReadObscuredInt();
         _healingDone = endOfYearData.ReadObscuredInt();

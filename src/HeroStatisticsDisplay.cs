@@ -56,9 +56,9 @@ public class HeroStatisticsDisplay : MonoBehaviour
         // count still leaves a line that reads " -".
         v_TextMesh_Statistics.text += "\n<";
 
-        if (pDeadHeroData.Turns > 0)
+        if (pDeadHeroData.KnockoutBattle > 0)
         {
-            v_TextMesh_Statistics.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_KilledInBattle, false) + " " + pDeadHeroData.Turns;
+            v_TextMesh_Statistics.text += Graveyard.GetLocalizedText(TextKey.Graveyard_Hero_KilledInBattle, false) + " " + pDeadHeroData.KnockoutBattle;
         }
         else
         {
