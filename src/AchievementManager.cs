@@ -7,7 +7,7 @@ public static class AchievementManager
 	private static System.Collections.Generic.List<Achievement> achievements;
 	private static System.Collections.Generic.List<HeroRecord> overlandEvents;
 	public static System.Collections.Generic.List<EventCatalog.eEvents> ActiveEvents;
-	public static int ProgressCounter;
+	public static int BarkeeperLineIndex;
 	public static int BonusCounter;
 	private static int currentCampaignIndex = -1;
 	public static void Clear ()
@@ -19,7 +19,7 @@ public static class AchievementManager
 		AchievementManager.overlandEvents = new System.Collections.Generic.List<HeroRecord>();
 		AchievementManager.ActiveEvents = new System.Collections.Generic.List<EventCatalog.eEvents>();
 		AchievementManager.currentCampaignIndex = -1;
-		AchievementManager.ProgressCounter = 0;
+		AchievementManager.BarkeeperLineIndex = 0;
 		AchievementManager.BonusCounter = 0;
 	}
 	/// <summary>
@@ -169,7 +169,7 @@ public static class AchievementManager
 			writer.Write(current6);
 		}
 		writer.Write(AchievementManager.currentCampaignIndex);
-		writer.Write(AchievementManager.ProgressCounter);
+		writer.Write(AchievementManager.BarkeeperLineIndex);
 		writer.Write(AchievementManager.BonusCounter);
 	}
 	/// <summary>
@@ -217,13 +217,13 @@ public static class AchievementManager
 		reader.ReadInt(ref AchievementManager.currentCampaignIndex);
 		if (reader.formatVersion >= 31)
 		{
-			AchievementManager.ProgressCounter = reader.ReadInt();
+			AchievementManager.BarkeeperLineIndex = reader.ReadInt();
 			AchievementManager.BonusCounter = reader.ReadInt();
 			// The early return skips the zeroing below, which applies only to saves older than
 			// version 31.
 			return;
 		}
-		AchievementManager.ProgressCounter = 0;
+		AchievementManager.BarkeeperLineIndex = 0;
 		AchievementManager.BonusCounter = 0;
 	}
 	private static bool IsNpcAvailable (NpcRegistry.NpcKind id)
@@ -643,25 +643,25 @@ public static class AchievementManager
 		// saves anything. Newly unlocked achievements wait in the queue until a later CheckPopups.
 		AchievementManager.EvaluateAchievements(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesEnemyList), enemies);
 	}
-	public static void ProcessEventA ()
+	public static void ProcessAllEvents ()
 	{
 		// This has the same preconditions as ProcessEnemies: the popup queue must already exist
 		// and the achievement list must be non-empty.
 		AchievementManager.EvaluateAchievements(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesAllEvents), null);
 	}
-	public static void ProcessEventB ()
+	public static void ProcessNpcs ()
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesNpcs), null);
 	}
-	public static void ProcessEventC ()
+	public static void ProcessHeroStat ()
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesHeroStat), null);
 	}
-	public static void ProcessEventD ()
+	public static void ProcessResource ()
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesResource), null);
 	}
-	public static void ProcessEventE ()
+	public static void ProcessCampaignProgress ()
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesCampaignProgress), null);
 	}
@@ -683,19 +683,19 @@ public static class AchievementManager
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesHeroLevels), heroes);
 	}
-	public static void ProcessEventF ()
+	public static void ProcessHeroCount ()
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesHeroCount), null);
 	}
-	public static void ProcessEventG ()
+	public static void ProcessHeroRoster ()
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesHeroRoster), null);
 	}
-	public static void ProcessValueA (int value)
+	public static void ProcessValueEquals (int value)
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesValueEquals), value);
 	}
-	public static void ProcessValueB (int value)
+	public static void ProcessValueAtMost (int value)
 	{
 		AchievementManager.CheckAndNotify(new AchievementManager.AchievementPredicate(Extensions.GeneralExtensions.GetFirst<Achievement>(AchievementManager.achievements).MatchesValueAtMost), value);
 	}

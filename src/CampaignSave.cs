@@ -602,9 +602,9 @@ public class CampaignSave
         AchievementManager.ProcessEnemies(defeatedEnemies);
         if (failedByTarget)
         {
-            AchievementManager.ProcessEventA();
+            AchievementManager.ProcessAllEvents();
         }
-        AchievementManager.ProcessValueA(value);
+        AchievementManager.ProcessValueEquals(value);
         AchievementManager.CheckPopups();
     }
     public void RecordRoomOutcome(RoomTreasure.ChestOutcome outcome, bool locked, List<CharacterHero> heroes)

@@ -129,7 +129,7 @@ public class ItemPotion : Item
       // Scores are saved after the counter and the heal, so the saved data already holds this
       // drink.
       SaveManager.SaveScores();
-      AchievementManager.ProcessEventC();
+      AchievementManager.ProcessHeroStat();
       // The indicator shows the charges left, so it is refreshed after the decrement.
       this.UpdateText();
 

@@ -86,12 +86,12 @@ public class QuestGiver
         {
             // The counter is clamped before use, so the -1 wrap marker below restarts at entry 0.
             // With 3 responses the order is 0, 1, 2, then -1, which clamps back to 0.
-            AchievementManager.ProgressCounter = Globals.ClampInt(AchievementManager.ProgressCounter, 0, m_Data.Responses.Count - 1);
-            List<string> m_Bios = m_Data.Responses[AchievementManager.ProgressCounter];
-            AchievementManager.ProgressCounter++;
-            if (AchievementManager.ProgressCounter >= m_Data.Responses.Count)
+            AchievementManager.BarkeeperLineIndex = Globals.ClampInt(AchievementManager.BarkeeperLineIndex, 0, m_Data.Responses.Count - 1);
+            List<string> m_Bios = m_Data.Responses[AchievementManager.BarkeeperLineIndex];
+            AchievementManager.BarkeeperLineIndex++;
+            if (AchievementManager.BarkeeperLineIndex >= m_Data.Responses.Count)
             {
-                AchievementManager.ProgressCounter = -1;
+                AchievementManager.BarkeeperLineIndex = -1;
             }
             return m_Bios;
         }

@@ -996,7 +996,7 @@ public class RoomTreasure : ScreenBase
                 {
                     CharacterHero hero = GeneralExtensions.GetFirst<CharacterHero>(m_Heroes_AssignedToObstacle);
                     float luckChance = CalculateHeroLuckEvaluation(hero);
-                    AchievementManager.ProcessValueB(Globals.RoundToInt(Globals.FloatToPercent(luckChance)));
+                    AchievementManager.ProcessValueAtMost(Globals.RoundToInt(Globals.FloatToPercent(luckChance)));
                     ShowLoot();
                     m_eState = RoomState.ShowingResult;
                 }

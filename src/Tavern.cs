@@ -789,11 +789,11 @@ public class Tavern : ScreenBase {
 
     private void OnTalkFinished() {
         if (currentState == TavernState.Deciding) {
-            // A negative counter triggers ProcessEventG once, then the counter is set to zero so
+            // A negative counter triggers ProcessHeroRoster once, then the counter is set to zero so
             // it cannot fire again.
-            if (AchievementManager.ProgressCounter < 0) {
-                AchievementManager.ProcessEventG();
-                AchievementManager.ProgressCounter = 0;
+            if (AchievementManager.BarkeeperLineIndex < 0) {
+                AchievementManager.ProcessHeroRoster();
+                AchievementManager.BarkeeperLineIndex = 0;
             }
 
             SaveManager.SaveProgress();
@@ -850,7 +850,7 @@ public class Tavern : ScreenBase {
             GameSession.CurrentSave.SpendGold(price);
             GameSession.CurrentSave.Drinks[index]++;
             SaveManager.SaveScores();
-            AchievementManager.ProcessEventE();
+            AchievementManager.ProcessCampaignProgress();
             // Effects are indexed by party slot, so v_Effects needs as many entries as Heroes.
             for (int i = 0; i < Heroes.Length; i++) {
                 CharacterHero hero = Heroes[i];

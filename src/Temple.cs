@@ -693,7 +693,7 @@ public class Temple : ScreenBase
 				hero.ResetHealth2();
 
 				SaveManager.SaveStats();
-				AchievementManager.ProcessEventD();
+				AchievementManager.ProcessResource();
 
 				// The interfaces are hidden for the whole effect. The Fade step brings the
 				// decision menu back.

@@ -442,7 +442,7 @@ public class Town : ScreenBase
 		case TownState.Looting:
 			if (v_Lootscreen.IsFinished())
 			{
-				AchievementManager.ProcessEventB();
+				AchievementManager.ProcessNpcs();
 				SetStateIdle();
 			}
 			break;
@@ -843,7 +843,7 @@ public class Town : ScreenBase
 			{
 				if (Pv_NPC_Talking.GetNpcData().IsInCampaign(CampaignSave.eCampaigns.COUNT))
 				{
-					AchievementManager.ProcessEventB();
+					AchievementManager.ProcessNpcs();
 				}
 				else
 				{
@@ -876,7 +876,7 @@ public class Town : ScreenBase
 			if (Pb_ShowCasinoOverLayTutorial)
 			{
 				Pb_ShowCasinoOverLayTutorial = false;
-				AchievementManager.ProcessEventF();
+				AchievementManager.ProcessHeroCount();
 			}
 		}
 		Pv_NPC_Talking = null;

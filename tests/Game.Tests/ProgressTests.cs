@@ -48,9 +48,9 @@ public class ProgressTests
 		Assert.False(AchievementManager.IsHeroUnlocked(HeroDatabase.eHeroesClasses.Psionic));
 
 		// a chest opened against a chance above the achievement's limit unlocks nothing
-		AchievementManager.ProcessValueB(50);
+		AchievementManager.ProcessValueAtMost(50);
 		Assert.False(AchievementManager.IsHeroUnlocked(HeroDatabase.eHeroesClasses.Psionic));
-		AchievementManager.ProcessValueB(5);
+		AchievementManager.ProcessValueAtMost(5);
 		Assert.True(AchievementManager.IsHeroUnlocked(HeroDatabase.eHeroesClasses.Psionic));
 
 		Assert.True(popup.v_Container_Achievement.gameObject.activeSelf);
