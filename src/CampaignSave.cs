@@ -12,9 +12,9 @@ public class CampaignSave
     private DungeonLayout companion;
     public Difficulty CurrentDifficulty;
     public List<TreasureTable.eTreasureTypes> Treasures;
-    public List<QuestGiver> Enemies;
-    public List<QuestGiver> Reinforcements;
-    public QuestGiver Boss;
+    public List<QuestGiver> QuestGivers;
+    public List<QuestGiver> Townsfolk;
+    public QuestGiver ActiveQuestGiver;
     public List<Item2> BonusItems;
     public List<Item2> StoredItems;
     public List<EventCatalog.eEvents> Events;
@@ -47,9 +47,9 @@ public class CampaignSave
         companion = null;
         CurrentDifficulty = Difficulty.COUNT;
         Treasures = new List<TreasureTable.eTreasureTypes>();
-        Reinforcements = null;
-        Enemies = new List<QuestGiver>();
-        Boss = null;
+        Townsfolk = null;
+        QuestGivers = new List<QuestGiver>();
+        ActiveQuestGiver = null;
         BonusItems = null;
         StoredItems = null;
         Events = new List<EventCatalog.eEvents>();
@@ -151,27 +151,27 @@ public class CampaignSave
             writer.Write(Treasures[i]);
         }
 
-        writer.Write(Enemies.Count);
-        for (int i = 0; i < Enemies.Count; i++)
+        writer.Write(QuestGivers.Count);
+        for (int i = 0; i < QuestGivers.Count; i++)
         {
-            Enemies[i].Serialize(writer);
+            QuestGivers[i].Serialize(writer);
         }
 
-        // Only each reinforcement's NpcType goes to the file, not its full state; ReadState
+        // Only each townsman's NpcType goes to the file, not its full state; ReadState
         // rebuilds the entries through GameSession.FindNpcById.
-        if (writer.WriteIsNotNull(Reinforcements))
+        if (writer.WriteIsNotNull(Townsfolk))
         {
-            writer.Write(Reinforcements.Count);
-            for (int i = 0; i < Reinforcements.Count; i++)
+            writer.Write(Townsfolk.Count);
+            for (int i = 0; i < Townsfolk.Count; i++)
             {
-                writer.Write(Reinforcements[i].NpcType);
+                writer.Write(Townsfolk[i].NpcType);
             }
         }
 
-        // Like reinforcements, the boss is saved by NpcType only and looked up again on load.
-        if (writer.WriteIsNotNull(Boss))
+        // Like the townsfolk, the active quest giver is saved by NpcType only and looked up again on load.
+        if (writer.WriteIsNotNull(ActiveQuestGiver))
         {
-            writer.Write(Boss.NpcType);
+            writer.Write(ActiveQuestGiver.NpcType);
         }
 
         writer.Write(Rooms.Count);
@@ -213,7 +213,7 @@ public class CampaignSave
     }
     /// <summary>
     /// Call this after ReadCampaignSummary so Heroes holds the heroes whose state follows. Items,
-    /// Treasures, Enemies and Rooms are appended to and not cleared, so a second call on the same
+    /// Treasures, QuestGivers and Rooms are appended to and not cleared, so a second call on the same
     /// object duplicates their entries.
     /// </summary>
     public void ReadState(EncryptedBinaryReader reader)
@@ -253,23 +253,23 @@ public class CampaignSave
 
         for (int count = reader.ReadInt(), i = 0; i < count; i++)
         {
-            Enemies.Add(new QuestGiver(reader));
+            QuestGivers.Add(new QuestGiver(reader));
         }
 
-        // A false flag leaves Reinforcements unchanged, null on a new object, which keeps the
+        // A false flag leaves Townsfolk unchanged, null on a new object, which keeps the
         // difference between "no list" and "empty list" that the writer recorded.
         if (reader.ReadBool())
         {
-            Reinforcements = new List<QuestGiver>();
+            Townsfolk = new List<QuestGiver>();
             for (int count = reader.ReadInt(), i = 0; i < count; i++)
             {
-                Reinforcements.Add(GameSession.FindNpcById(reader.ReadEnum<NpcRegistry.NpcKind>()));
+                Townsfolk.Add(GameSession.FindNpcById(reader.ReadEnum<NpcRegistry.NpcKind>()));
             }
         }
 
         if (reader.ReadBool())
         {
-            Boss = GameSession.FindNpcById(reader.ReadEnum<NpcRegistry.NpcKind>());
+            ActiveQuestGiver = GameSession.FindNpcById(reader.ReadEnum<NpcRegistry.NpcKind>());
         }
 
         for (int count = reader.ReadInt(), i = 0; i < count; i++)

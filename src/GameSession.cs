@@ -140,14 +140,14 @@ public static class GameSession {
 	}
 
 	public static void StartDungeon(QuestGiver a_questGiver) {
-		CurrentSave.Boss = a_questGiver;
-		// The chosen quest giver is stored as Boss before the dungeon layout is built, because the
+		CurrentSave.ActiveQuestGiver = a_questGiver;
+		// The chosen quest giver is stored as the active one before the dungeon layout is built, because the
 		// QuestRecord below reads its NPC data and index.
-		CurrentSave.Boss.MarkCancelled();
+		CurrentSave.ActiveQuestGiver.MarkCancelled();
 		CurrentSave.SetCompanion(new DungeonLayout(a_questGiver.GetQuestDungeon()));
 		CurrentSave.Rooms.Add(new QuestRecord(
-					CurrentSave.Boss.GetNpcData(),
-					CurrentSave.Boss.GetNpcIndex(),
+					CurrentSave.ActiveQuestGiver.GetNpcData(),
+					CurrentSave.ActiveQuestGiver.GetNpcIndex(),
 					GetCurrentDungeon().Dungeon));
 		// COUNT marks the dungeon as entered but no room started, so GetCurrentStage reports
 		// Encounter until a room difficulty is set.
@@ -155,7 +155,7 @@ public static class GameSession {
 	}
 
 	public static void ExitToOverland() {
-		CurrentSave.Reinforcements = null;
+		CurrentSave.Townsfolk = null;
 		CurrentSave.BonusItems = null;
 		CurrentSave.StoredItems = null;
 
@@ -193,7 +193,7 @@ public static class GameSession {
 			// After the boss room the quest giver goes back to pending and difficulty resets to
 			// COUNT, which ends the Dungeon stage. Otherwise it moves on to the next room value.
 			if (CurrentSave.CurrentDifficulty == Difficulty.Boss) {
-				CurrentSave.Boss.MarkPending();
+				CurrentSave.ActiveQuestGiver.MarkPending();
 				CurrentSave.CurrentDifficulty = Difficulty.COUNT;
 			}
 			else {
@@ -223,11 +223,11 @@ public static class GameSession {
 	}
 
 	public static void CompleteDungeon() {
-		// The finished boss's NPC type is recorded before Boss is cleared, because it is read
-		// through Boss.
-		CurrentSave.Npcs.Add(CurrentSave.Boss.NpcType);
-		CurrentSave.Boss.CompleteQuest();
-		CurrentSave.Boss = null;
+		// The finished quest giver's NPC type is recorded before ActiveQuestGiver is cleared,
+		// because it is read through ActiveQuestGiver.
+		CurrentSave.Npcs.Add(CurrentSave.ActiveQuestGiver.NpcType);
+		CurrentSave.ActiveQuestGiver.CompleteQuest();
+		CurrentSave.ActiveQuestGiver = null;
 		CurrentSave.SetCompanion(null);
 
 		SaveManager.SaveProgress();
@@ -236,13 +236,13 @@ public static class GameSession {
 
 	public static bool CanStartFinalBattle() {
 		// The final battle needs a non-empty party and at least RequiredRosterSize (8) quest
-		// records. An active Boss blocks it unless its quest is in progress or unavailable.
+		// records. An active quest giver blocks it unless its quest is in progress or unavailable.
 		if (HasValidParty() && CurrentSave.Rooms.Count >= RequiredRosterSize) {
-			if (CurrentSave.Boss == null) {
+			if (CurrentSave.ActiveQuestGiver == null) {
 				return true;
 			}
-			return CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.InProgress
-				|| CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.Unavailable;
+			return CurrentSave.ActiveQuestGiver.GetNpcState() == NPC.QuestStatus.InProgress
+				|| CurrentSave.ActiveQuestGiver.GetNpcState() == NPC.QuestStatus.Unavailable;
 		}
 
 		return false;
@@ -259,11 +259,11 @@ public static class GameSession {
 		}
 
 		var tCount = CurrentSave.Rooms.Count;
-		// The room count includes the current boss's record, which is left out unless that quest
+		// The room count includes the active quest giver's record, which is left out unless that quest
 		// is in progress or unavailable. This matches the test in CanStartFinalBattle.
-		if (CurrentSave.Boss != null) {
-			if (CurrentSave.Boss.GetNpcState() != NPC.QuestStatus.InProgress
-				&& CurrentSave.Boss.GetNpcState() != NPC.QuestStatus.Unavailable) {
+		if (CurrentSave.ActiveQuestGiver != null) {
+			if (CurrentSave.ActiveQuestGiver.GetNpcState() != NPC.QuestStatus.InProgress
+				&& CurrentSave.ActiveQuestGiver.GetNpcState() != NPC.QuestStatus.Unavailable) {
 				--tCount;
 			}
 		}
@@ -479,12 +479,12 @@ public static class GameSession {
 	}
 
 	/// <summary>
-	/// Order matters: pending reinforcements report Battle even inside a dungeon, and any
+	/// Order matters: a pending townsfolk list reports Battle even inside a dungeon, and any
 	/// CurrentDifficulty other than COUNT reports Dungeon before the companion layout is checked.
 	/// COUNT stands for "not in a dungeon room".
 	/// </summary>
 	public static GameStage GetCurrentStage() {
-		if (CurrentSave.Reinforcements != null) {
+		if (CurrentSave.Townsfolk != null) {
 			return GameStage.Battle;
 		}
 		if (CurrentSave.CurrentDifficulty != Difficulty.COUNT) {
@@ -518,33 +518,33 @@ public static class GameSession {
 
 	static void CreateNpcs() {
 		for (int i = 0; i < (int)NpcRegistry.NpcKind.COUNT; ++i) {
-			CurrentSave.Enemies.Add(new QuestGiver((NpcRegistry.NpcKind)i));
+			CurrentSave.QuestGivers.Add(new QuestGiver((NpcRegistry.NpcKind)i));
 		}
 	}
 
 	public static QuestGiver FindCurrentNpc() {
-		for (int i = 0; i < CurrentSave.Enemies.Count; ++i) {
+		for (int i = 0; i < CurrentSave.QuestGivers.Count; ++i) {
 			// Returns the first quest giver available in the current campaign, or null if none is.
-			if (CurrentSave.Enemies[i].GetNpcData().IsInCampaign(CurrentSave.CurrentCampaign)) {
-				return CurrentSave.Enemies[i];
+			if (CurrentSave.QuestGivers[i].GetNpcData().IsInCampaign(CurrentSave.CurrentCampaign)) {
+				return CurrentSave.QuestGivers[i];
 			}
 		}
 		return null;
 	}
 
 	public static QuestGiver FindNpcByName(string a_name) {
-		for (int i = 0; i < CurrentSave.Enemies.Count; ++i) {
-			if (CurrentSave.Enemies[i].GetNpcData().Place == a_name) {
-				return CurrentSave.Enemies[i];
+		for (int i = 0; i < CurrentSave.QuestGivers.Count; ++i) {
+			if (CurrentSave.QuestGivers[i].GetNpcData().Place == a_name) {
+				return CurrentSave.QuestGivers[i];
 			}
 		}
 		return null;
 	}
 
 	public static QuestGiver FindNpcById(NpcRegistry.NpcKind a_kind) {
-		for (int i = 0; i < CurrentSave.Enemies.Count; ++i) {
-			if (CurrentSave.Enemies[i].NpcType == a_kind) {
-				return CurrentSave.Enemies[i];
+		for (int i = 0; i < CurrentSave.QuestGivers.Count; ++i) {
+			if (CurrentSave.QuestGivers[i].NpcType == a_kind) {
+				return CurrentSave.QuestGivers[i];
 			}
 		}
 		return null;

@@ -1204,7 +1204,7 @@ public class Inventory : ScreenBase
 				animationComponent.Play();
 			}
 		}
-		else if( GameSession.CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.InProgress )
+		else if( GameSession.CurrentSave.ActiveQuestGiver.GetNpcState() == NPC.QuestStatus.InProgress )
 		{
 			for( int v = 0; v < v_RoomOverviewMarkers.Length; ++v )
 			{

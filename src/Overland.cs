@@ -76,7 +76,7 @@ public class Overland : ScreenBase
 		HookHeroEvents();
 		n_FloorX = v_ContainerDecoFloor.GetLocalPosition().x;
 
-		if (GameSession.CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.TurnIn)
+		if (GameSession.CurrentSave.ActiveQuestGiver.GetNpcState() == NPC.QuestStatus.TurnIn)
 		{
 			e_Direction = OverlandDirection.Left;
 		}

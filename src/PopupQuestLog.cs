@@ -22,8 +22,8 @@ public class PopupQuestLog : Popup
 	
 	protected override void OnUpdate()
 	{
-		// The marker blinks on the latest room only while a boss is set; otherwise it is hidden.
-		if (GameSession.CurrentSave.Boss != null)
+		// The marker blinks on the latest room only while a quest giver is active; otherwise it is hidden.
+		if (GameSession.CurrentSave.ActiveQuestGiver != null)
 			Extensions.GeneralExtensions.SetVisible( v_MarkerCurrent, blinker.IsForward() );
 		else
 			Extensions.GeneralExtensions.Deactivate(v_MarkerCurrent);
@@ -93,7 +93,7 @@ public class PopupQuestLog : Popup
 				// Quest titles are truncated to a width of 145 to fit the row.
 				Globals.SetTruncatedText( row.GetTextMesh(2), Globals.Quote + data.GetQuestData().Name + Globals.Quote, 145);
 
-				if (GameSession.CurrentSave.Boss != null && i == GameSession.CurrentSave.Rooms.Count - 1)
+				if (GameSession.CurrentSave.ActiveQuestGiver != null && i == GameSession.CurrentSave.Rooms.Count - 1)
 					Extensions.GeneralExtensions.SetLocalY( v_MarkerCurrent, Extensions.GeneralExtensions.GetLocalPosition(row).y );
 			}
 			else

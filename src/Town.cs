@@ -264,18 +264,18 @@ public class Town : ScreenBase
 	}
 
 	/// <summary>
-	/// Builds the townsfolk list from the saved Reinforcements, and creates that list first if the
+	/// Builds the townsfolk list from the saved Townsfolk, and creates that list first if the
 	/// save has none. Layout of that list: index 0 is the blacksmith NPC, indices 1 to 5 are the
-	/// walking townsfolk, and an optional last entry is the boss. GetPlayerQuestNPC depends on that
-	/// last slot.
+	/// walking townsfolk, and an optional last entry is the active quest giver. GetPlayerQuestNPC
+	/// depends on that last slot.
 	/// </summary>
 	private void InitNPCs()
 	{
 		Pl_NPCs_Talking = new List<NPC>();
 
-		if (GameSession.CurrentSave.Reinforcements == null)
+		if (GameSession.CurrentSave.Townsfolk == null)
 		{
-			GameSession.CurrentSave.Reinforcements = new List<QuestGiver>();
+			GameSession.CurrentSave.Townsfolk = new List<QuestGiver>();
 			if (!GameSession.CanStartFinalBattle())
 			{
 				// With exactly 7 rooms, only the current NPC gets a quest, with a random dungeon.
@@ -283,15 +283,15 @@ public class Town : ScreenBase
 				{
 					QuestGiver first = GameSession.FindCurrentNpc();
 					first.AssignRandomDungeon();
-					GameSession.CurrentSave.Reinforcements.Add(first);
+					GameSession.CurrentSave.Townsfolk.Add(first);
 				} else
 				{
 					List<QuestGiver> liste = new List<QuestGiver>();
 					int i;
-					for (i = 0; i < GameSession.CurrentSave.Enemies.Count; i++)
+					for (i = 0; i < GameSession.CurrentSave.QuestGivers.Count; i++)
 					{
-						if(GameSession.CurrentSave.Enemies[i].CanStartQuest())
-							liste.Add(GameSession.CurrentSave.Enemies[i]);
+						if(GameSession.CurrentSave.QuestGivers[i].CanStartQuest())
+							liste.Add(GameSession.CurrentSave.QuestGivers[i]);
 					}
 
 					// With no NPC able to start a quest, no quest is assigned and only filler
@@ -320,20 +320,20 @@ public class Town : ScreenBase
 							}
 						}
 
-						GameSession.CurrentSave.Reinforcements.Add(first);
+						GameSession.CurrentSave.Townsfolk.Add(first);
 						if (second != null)
 						{
-							GameSession.CurrentSave.Reinforcements.Add(second);
+							GameSession.CurrentSave.Townsfolk.Add(second);
 						}
 					}
 				}
 			}
-			// Filler townsfolk are those without dialogue, not already chosen and not the boss.
+			// Filler townsfolk are those without dialogue, not already chosen and not the active quest giver.
 			List<QuestGiver> temp = new List<QuestGiver>();
-			for (int i = 0; i < GameSession.CurrentSave.Enemies.Count; i++)
+			for (int i = 0; i < GameSession.CurrentSave.QuestGivers.Count; i++)
 			{
-				QuestGiver a_npc = GameSession.CurrentSave.Enemies[i];
-				if (a_npc.HasNoDialogueText() && !GameSession.CurrentSave.Reinforcements.Contains(a_npc) && a_npc != GameSession.CurrentSave.Boss)
+				QuestGiver a_npc = GameSession.CurrentSave.QuestGivers[i];
+				if (a_npc.HasNoDialogueText() && !GameSession.CurrentSave.Townsfolk.Contains(a_npc) && a_npc != GameSession.CurrentSave.ActiveQuestGiver)
 				{
 					temp.Add(a_npc);
 				}
@@ -342,19 +342,19 @@ public class Town : ScreenBase
 
 			// This tops the list up to 5 entries. Because temp is indexed from the current count,
 			// temp must hold at least 5 entries.
-			for (int i = GameSession.CurrentSave.Reinforcements.Count; i < Pf_NPCQUESTNPCMAX; i++)
+			for (int i = GameSession.CurrentSave.Townsfolk.Count; i < Pf_NPCQUESTNPCMAX; i++)
 			{
-				GameSession.CurrentSave.Reinforcements.Add(temp[i]);
+				GameSession.CurrentSave.Townsfolk.Add(temp[i]);
 			}
-			GameSession.CurrentSave.Reinforcements.Shuffle<QuestGiver>();
+			GameSession.CurrentSave.Townsfolk.Shuffle<QuestGiver>();
 
-			if (GameSession.CurrentSave.Boss != null && GameSession.CurrentSave.Boss.GetNpcState() == NPC.QuestStatus.InProgress)
+			if (GameSession.CurrentSave.ActiveQuestGiver != null && GameSession.CurrentSave.ActiveQuestGiver.GetNpcState() == NPC.QuestStatus.InProgress)
 			{
-				GameSession.CurrentSave.Reinforcements.Add(GameSession.CurrentSave.Boss);
+				GameSession.CurrentSave.Townsfolk.Add(GameSession.CurrentSave.ActiveQuestGiver);
 			}
 			// The blacksmith goes in at index 0 after the shuffle, so it never moves from that
 			// slot.
-			GameSession.CurrentSave.Reinforcements.Insert(0, GameSession.FindNpcByName(NpcRegistry.BlacksmithPlace));
+			GameSession.CurrentSave.Townsfolk.Insert(0, GameSession.FindNpcByName(NpcRegistry.BlacksmithPlace));
 		}
 
 		NPC q = PrefabManager.SpawnAndAttach(v_PrefabManager.v_Prefab_NPC).GetComponent<NPC>();
@@ -362,7 +362,7 @@ public class Town : ScreenBase
 		// Index 0 is spawned at the blacksmith building x (494) and hidden, so it only serves as a
 		// list entry.
 		q.SetLocalPosition(PendingRequest != null ? PendingRequest.ReadInt() : Pf_BUILDINGX, 0f, -30f);
-		q.Initialize(GameSession.CurrentSave.Reinforcements.GetFirst<QuestGiver>(), false, 0f, 0f);
+		q.Initialize(GameSession.CurrentSave.Townsfolk.GetFirst<QuestGiver>(), false, 0f, 0f);
 		q.FaceDirection(eDirections.Left);
 		q.HideVisuals();
 		this.Pl_NPCs_Talking.Add(q);
@@ -390,19 +390,19 @@ public class Town : ScreenBase
 
 			// The z offset of -4 per NPC sets a fixed draw order for overlapping townsfolk.
 			npc.SetLocalPosition(input, 0f, -4f * (i3 - 1));
-			npc.Initialize(GameSession.CurrentSave.Reinforcements[i3], true, 
+			npc.Initialize(GameSession.CurrentSave.Townsfolk[i3], true, 
 				Globals.ClampFloat(num - a_step * a_SpreadInMiddlePx, Pf_LASTNPCX, Pf_BLACKSMITHX), 
 				Globals.ClampFloat(num + a_step * a_SpreadInMiddlePx, Pf_LASTNPCX, Pf_BLACKSMITHX));
 			this.Pl_NPCs_Talking.Add(npc);
 		}
-		// Only a sixth list entry, the boss with a quest in progress, reaches this spawn. It
-		// stands still at x 64 and is always the last NPC in the list.
-		if (GameSession.CurrentSave.Reinforcements.Count > this.Pl_NPCs_Talking.Count)
+		// Only a sixth list entry, the active quest giver with a quest in progress, reaches this
+		// spawn. It stands still at x 64 and is always the last NPC in the list.
+		if (GameSession.CurrentSave.Townsfolk.Count > this.Pl_NPCs_Talking.Count)
 		{
 			NPC a2 = PrefabManager.SpawnAndAttach(v_PrefabManager.v_Prefab_NPC).GetComponent<NPC>();
 			a2.SetParent(v_ContainerNPCs);
 			a2.SetLocalPosition(Pf_SECONDNPCX, 0f, -1f);
-			a2.Initialize(GameSession.CurrentSave.Reinforcements.Last<QuestGiver>(), false, Pf_SECONDNPCX, Pf_SECONDNPCX);
+			a2.Initialize(GameSession.CurrentSave.Townsfolk.Last<QuestGiver>(), false, Pf_SECONDNPCX, Pf_SECONDNPCX);
 			this.Pl_NPCs_Talking.Add(a2);
 		}
 	}
@@ -901,7 +901,7 @@ public class Town : ScreenBase
 		GameSession.StartDungeon(Pv_NPC_Talking.GetQuestGiver());
 		// Once one quest is accepted, every other offered quest is withdrawn, and all markers are
 		// refreshed.
-		foreach (QuestGiver current in GameSession.CurrentSave.Reinforcements)
+		foreach (QuestGiver current in GameSession.CurrentSave.Townsfolk)
 		{
 			if (current.GetNpcState() == NPC.QuestStatus.Available)
 			{
@@ -942,7 +942,7 @@ public class Town : ScreenBase
 		{
 			v_Textmesh_LeaveTownText.SetText(ScreenBase.LocalizeKey(TextKey.Town_PopupLeave_GameFinished));
 			v_Textmesh_LeaveTownDestination.SetText(string.Empty);
-		} else if (GameSession.CurrentSave.Boss == null)
+		} else if (GameSession.CurrentSave.ActiveQuestGiver == null)
 		{
 			v_Textmesh_LeaveTownText.SetText(ScreenBase.LocalizeKey(TextKey.Town_PopupLeave_NoQuest));
 			v_Textmesh_LeaveTownDestination.SetText(string.Empty);

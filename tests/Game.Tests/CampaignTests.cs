@@ -12,7 +12,7 @@ public class CampaignTests
 		CampaignSave save = GameSession.CurrentSave;
 		Assert.Equal(2, save.Items.FindAll(i => i.itemType == eItemTypes.Potion).Count);
 		Assert.Equal(3, save.Items.FindAll(i => i.passiveItem != null && i.passiveItem.GetPassiveType() == eItemPassiveTypes.Trinket).Count);
-		Assert.Equal((int)NpcRegistry.NpcKind.COUNT, save.Enemies.Count);
+		Assert.Equal((int)NpcRegistry.NpcKind.COUNT, save.QuestGivers.Count);
 		Assert.False(GameSession.HasValidParty());
 	}
 
@@ -50,26 +50,26 @@ public class CampaignTests
 		TestScene.NewParty();
 		Town town = Town();
 		CampaignSave save = GameSession.CurrentSave;
-		Assert.Equal(NpcRegistry.BlacksmithPlace, save.Reinforcements[0].GetNpcData().Place);
+		Assert.Equal(NpcRegistry.BlacksmithPlace, save.Townsfolk[0].GetNpcData().Place);
 		List<NPC> npcs = (List<NPC>)TestScene.Field(town, "Pl_NPCs_Talking");
 		NPC giver = npcs.Find(n => n.GetQuestStatus() == NPC.QuestStatus.Available);
 		Assert.NotNull(giver);
 
 		TalkTo(town, giver);
 		town.EventButtonQuestAccept();
-		Assert.Same(giver.GetQuestGiver(), save.Boss);
-		Assert.Equal(NPC.QuestStatus.TurnIn, save.Boss.GetNpcState());
+		Assert.Same(giver.GetQuestGiver(), save.ActiveQuestGiver);
+		Assert.Equal(NPC.QuestStatus.TurnIn, save.ActiveQuestGiver.GetNpcState());
 		Assert.Single(save.Rooms);
-		Assert.DoesNotContain(save.Reinforcements, q => q.GetNpcState() == NPC.QuestStatus.Available);
+		Assert.DoesNotContain(save.Townsfolk, q => q.GetNpcState() == NPC.QuestStatus.Available);
 
 		// back from the dungeon with the boss beaten: the quest giver waits at the street's start
-		save.Boss.MarkPending();
-		save.Reinforcements = null;
-		int items = save.Items.Count + save.Boss.GetQuestData().Rewards.Count;
+		save.ActiveQuestGiver.MarkPending();
+		save.Townsfolk = null;
+		int items = save.Items.Count + save.ActiveQuestGiver.GetQuestData().Rewards.Count;
 		town = Town();
 		Assert.True(town.v_Talkbox.HasLines());
 		ReadTalkToTheEnd(town.v_Talkbox);
-		Assert.Null(save.Boss);
+		Assert.Null(save.ActiveQuestGiver);
 		Assert.Contains(giver.GetQuestGiver().NpcType, save.Npcs);
 		Assert.Equal(NPC.QuestStatus.Unavailable, giver.GetQuestGiver().GetNpcState());
 		Assert.Equal(items, save.Items.Count);
@@ -77,7 +77,7 @@ public class CampaignTests
 
 		// the townsman rose a rank; the next visit gives him his next quest's lines
 		Assert.Equal(2, giver.GetQuestGiver().GetNpcIndex());
-		save.Reinforcements = null;
+		save.Townsfolk = null;
 		Town();
 		Assert.NotEmpty(giver.GetQuestGiver().GetDialogueLines());
 	}
@@ -100,7 +100,7 @@ public class CampaignTests
 	{
 		TestScene.InDungeon();
 		CampaignSave save = GameSession.CurrentSave;
-		QuestGiver boss = save.Boss;
+		QuestGiver boss = save.ActiveQuestGiver;
 		for (int i = 1; i < 8; i++)
 			save.Rooms.Add(save.Rooms[0]);
 		Assert.False(GameSession.CanStartFinalBattle());
@@ -145,7 +145,7 @@ public class CampaignTests
 		GameSession.CurrentSave.CurrentDifficulty = Difficulty.Boss;
 		Inventory inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
 		Assert.Equal("SceneInventory", TestScene.NextLevel(GameSession.AdvanceDungeonStep));
-		Assert.Equal(NPC.QuestStatus.InProgress, GameSession.CurrentSave.Boss.GetNpcState());
+		Assert.Equal(NPC.QuestStatus.InProgress, GameSession.CurrentSave.ActiveQuestGiver.GetNpcState());
 		Assert.Equal(Difficulty.COUNT, GameSession.CurrentSave.CurrentDifficulty);
 
 		inventory = TestScene.Screen<Inventory>(eScenes.eSceneInventory);
@@ -172,7 +172,7 @@ public class CampaignTests
 		Assert.Equal(save.CurrentCampaign, loaded.CurrentCampaign);
 		Assert.Equal(save.GetGold(), loaded.GetGold());
 		Assert.Equal(save.CurrentDifficulty, loaded.CurrentDifficulty);
-		Assert.Equal(save.Boss.NpcType, loaded.Boss.NpcType);
+		Assert.Equal(save.ActiveQuestGiver.NpcType, loaded.ActiveQuestGiver.NpcType);
 		Assert.Equal(save.Heroes.ConvertAll(h => h.GetNickname()), loaded.Heroes.ConvertAll(h => h.GetNickname()));
 		Assert.Equal(roll, RandomUtil.RandomIntInRange(0, 1000000));
 

@@ -122,7 +122,7 @@ public class OverlandTests
 
 		// with the boss beaten the road leads back to town
 		GameSession.CurrentSave.CurrentDifficulty = Difficulty.COUNT;
-		GameSession.CurrentSave.Boss.MarkPending();
+		GameSession.CurrentSave.ActiveQuestGiver.MarkPending();
 		GameSession.CurrentSave.Area = Overland.EventProgress.FourthEvent;
 		level = null;
 		road = Road();
