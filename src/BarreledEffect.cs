@@ -1,7 +1,7 @@
 public class BarreledEffect : StatusEffect
 {
 	/// <summary>
-	/// Returned as the damage modifier, so the target's damage is halved.
+	/// Returned as the damage-taken modifier, so the damage the target takes is halved.
 	/// </summary>
 	private static readonly float MULTIPLIER = -0.5f;
 
@@ -20,7 +20,7 @@ public class BarreledEffect : StatusEffect
 	}
 
 
-	public override float GetDamageModifier()
+	public override float GetDamageTakenModifier()
 	{
 		return MULTIPLIER;
 	}

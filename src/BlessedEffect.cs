@@ -1,7 +1,8 @@
 public class BlessedEffect : StatusEffect
 {
 	/// <summary>
-	/// Returned as the defence modifier, raising it by a quarter. This is the opposite of Sick.
+	/// Returned as the damage-dealt modifier, raising the damage dealt by a quarter. This is the
+	/// opposite of Sick.
 	/// </summary>
 	private static readonly float MULTIPLIER = 0.25f;
 
@@ -21,7 +22,7 @@ public class BlessedEffect : StatusEffect
 	}
 
 
-	public override float GetDefenseModifier()
+	public override float GetDamageDealtModifier()
 	{
 		return MULTIPLIER;
 	}

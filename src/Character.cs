@@ -200,21 +200,21 @@ public abstract class Character : MonoBehaviour
 		return 0;
 	}
 
-	/// <summary>Sum of the effects' damage modifiers: scales the damage this character takes.</summary>
-	public float GetAttackModifier()
+	/// <summary>Sum of the effects' damage-taken modifiers: scales the damage this character takes.</summary>
+	public float GetDamageTakenModifier()
 	{
 		float sum = 0f;
 		for (int i = 0; i < StatusEffects.Count; i++)
-			sum += StatusEffects[i].GetDamageModifier();
+			sum += StatusEffects[i].GetDamageTakenModifier();
 		return sum;
 	}
 
-	/// <summary>Sum of the effects' defence modifiers: scales the damage this character deals.</summary>
-	public float GetDefenseModifier()
+	/// <summary>Sum of the effects' damage-dealt modifiers: scales the damage this character deals.</summary>
+	public float GetDamageDealtModifier()
 	{
 		float sum = 0f;
 		for (int i = 0; i < StatusEffects.Count; i++)
-			sum += StatusEffects[i].GetDefenseModifier();
+			sum += StatusEffects[i].GetDamageDealtModifier();
 		return sum;
 	}
 

@@ -172,7 +172,7 @@ public abstract class CombatActionBase
 			outcomeTarget.Value = Globals.RoundToInt(elementalMultiplier * outcomeTarget.Value);
 
 			//Apply the target's damage modifier now...
-			outcomeTarget.Value = Globals.RoundToInt((1f + targetCharacter.GetAttackModifier()) * outcomeTarget.Value);
+			outcomeTarget.Value = Globals.RoundToInt((1f + targetCharacter.GetDamageTakenModifier()) * outcomeTarget.Value);
 
 			// Second floor, as a negative target modifier can round the value down to 0 or below.
 			if(outcomeTarget.Value < 1)
@@ -395,7 +395,7 @@ public abstract class CombatActionBase
 		}
 
 		//debuffs like atrophy most notable in the recalc phase but not in the defense..
-		ret_BaseAction = Globals.RoundToInt((1f + sourceCharacter.GetDefenseModifier()) * ret_BaseAction);
+		ret_BaseAction = Globals.RoundToInt((1f + sourceCharacter.GetDamageDealtModifier()) * ret_BaseAction);
 
 		return ret_BaseAction;
 	}

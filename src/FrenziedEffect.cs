@@ -1,8 +1,8 @@
 public class FrenziedEffect : StatusEffect
 {
-	private static readonly float MISS_MULTIPLIER = 0.5f;
-	private static float MISS_CAP = -0.5f;
-	private static float PIERCE_CAP = -0.5f;
+	private static readonly float DAMAGE_DEALT_BONUS = 0.5f;
+	private static float MOVEMENT_PENALTY = -0.5f;
+	private static float ACCURACY_PENALTY = -0.5f;
 
 
 	protected override void OnStart()
@@ -21,22 +21,22 @@ public class FrenziedEffect : StatusEffect
 
 
 	/// <summary>
-	/// Despite the constant names, defence gets +0.5 while movement and accuracy each get -0.5.
+	/// Damage dealt gets +0.5 while movement and accuracy each get -0.5.
 	/// </summary>
-	public override float GetDefenseModifier()
+	public override float GetDamageDealtModifier()
 	{
-		return MISS_MULTIPLIER;
+		return DAMAGE_DEALT_BONUS;
 	}
 
 
 	public override float GetMovementModifier()
 	{
-		return MISS_CAP;
+		return MOVEMENT_PENALTY;
 	}
 
 
 	public override float GetAccuracyModifier()
 	{
-		return PIERCE_CAP;
+		return ACCURACY_PENALTY;
 	}
 }

@@ -1,7 +1,7 @@
 public class SickEffect : StatusEffect
 {
 	/// <summary>
-	/// Returned as the defence modifier, lowering it by a quarter.
+	/// Returned as the damage-dealt modifier, lowering the damage dealt by a quarter.
 	/// </summary>
 	private static readonly float MULTIPLIER = -0.25f;
 
@@ -21,7 +21,7 @@ public class SickEffect : StatusEffect
 	}
 
 
-	public override float GetDefenseModifier()
+	public override float GetDamageDealtModifier()
 	{
 		return MULTIPLIER;
 	}

@@ -171,13 +171,13 @@ public abstract class StatusEffect
 	}
 
 
-	public virtual float GetDefenseModifier()
+	public virtual float GetDamageDealtModifier()
 	{
 		return 0f;
 	}
 
 
-	public virtual float GetDamageModifier()
+	public virtual float GetDamageTakenModifier()
 	{
 		return 0f;
 	}
