@@ -259,8 +259,8 @@ public static class GameSession {
 		}
 
 		var tCount = CurrentSave.Rooms.Count;
-		// The room count includes the active quest giver's record, which is left out unless that quest
-		// is in progress or unavailable. This matches the test in CanStartFinalBattle.
+		// The room count includes the active quest giver's record, which is left out unless that
+		// quest is in progress or unavailable. This matches the test in CanStartFinalBattle.
 		if (CurrentSave.ActiveQuestGiver != null) {
 			if (CurrentSave.ActiveQuestGiver.GetNpcState() != NPC.QuestStatus.InProgress
 				&& CurrentSave.ActiveQuestGiver.GetNpcState() != NPC.QuestStatus.Unavailable) {
