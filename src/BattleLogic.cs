@@ -110,7 +110,8 @@ public class BattleLogic : ScreenBase {
         }
         v_StartingFaction = BattleSide.Enemies;
         v_LackOfCourage = false;
-        // Adds one battle turn count for a fresh battle only. A resumed battle never reaches this line.
+        // Adds one battle turn count for a fresh battle only. A resumed battle never reaches this
+        // line.
         GameSession.CurrentSave.BattleTurns.Add(0);
         v_InitialHeroesAlive = NumHeroesAlive();
 
