@@ -207,6 +207,11 @@ public class BattleLogic : ScreenBase {
                 }
             }
         }
+        // A battle saved at its loot shows the loot again.
+        if (lSavedState == BattleGUI.BattleState.Loot) {
+            ShowLoot();
+            return;
+        }
         // Keeps the real saved state and shows Resume in its place. ContinueGenerationCallback
         // later either replays the pending action or restores this state.
         v_UpdatedState = GetState();        
@@ -292,8 +297,8 @@ public class BattleLogic : ScreenBase {
             return;
         }
         if (HasPlayerWon()) {
-            LoadAttackingCallback();
             ShowLoot();
+            LoadAttackingCallback();
             return;
         }
 

@@ -261,6 +261,27 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ABattleWonAndLeftDuringItsLootContinuesAtTheLoot()
+	{
+		BattleLogic battle = BattleAtHand();
+		battle.EnemySlots[1].SetHealth(0);
+		battle.EnemySlots[2].SetHealth(0);
+		battle.EnemySlots[0].SetHealth(1);
+		battle.v_BattleGUI.EventSelectHand_1_1();
+		battle.v_BattleGUI.EventTargetEnemy1();
+		Assert.True(TestScene.RunUntil(() => battle.GetState() == BattleGUI.BattleState.Loot));
+
+		BattleLogic continued = null;
+		UnityEngine.Engine.LevelLoader = level => continued = Battle();
+		battle.ChangeScene(eScenes.eSceneBattle, true);
+		Assert.True(TestScene.RunUntil(() => continued != null, 5000));
+		UnityEngine.Engine.LevelLoader = level => NextLevel = level;
+		Assert.True(TestScene.RunUntil(() => continued.GetState() == BattleGUI.BattleState.Loot));
+		Assert.True(TestScene.RunUntil(() => NextLevel != null, 5000));
+		Assert.Equal("SceneInventory", NextLevel);
+	}
+
+	[Fact]
 	public void LosingEndsTheRunInTheGraveyard()
 	{
 		BattleLogic battle = BattleAtHand();
