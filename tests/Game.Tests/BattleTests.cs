@@ -241,11 +241,9 @@ public class BattleTests
 		Assert.True(TestScene.RunUntil(() => !hero.HasStatusEffect(eStatusEffects.Poisoned)));
 	}
 
-	[Fact]
-	public void WinningGivesLootAndAdvancesTheDungeonStep()
+	/// <summary>The front hero strikes the last living enemy down; returns once the loot shows.</summary>
+	static void WinToTheLoot(BattleLogic battle)
 	{
-		BattleLogic battle = BattleAtHand();
-		int gold = GameSession.CurrentSave.GetGold();
 		battle.EnemySlots[1].SetHealth(0);
 		battle.EnemySlots[2].SetHealth(0);
 		battle.EnemySlots[0].SetHealth(1);
@@ -253,6 +251,14 @@ public class BattleTests
 		battle.v_BattleGUI.EventSelectHand_1_1();
 		battle.v_BattleGUI.EventTargetEnemy1();
 		Assert.True(TestScene.RunUntil(() => battle.GetState() == BattleGUI.BattleState.Loot));
+	}
+
+	[Fact]
+	public void WinningGivesLootAndAdvancesTheDungeonStep()
+	{
+		BattleLogic battle = BattleAtHand();
+		int gold = GameSession.CurrentSave.GetGold();
+		WinToTheLoot(battle);
 		Assert.True(GameSession.CurrentSave.GetGold() > gold);
 
 		Assert.True(TestScene.RunUntil(() => NextLevel != null, 5000));
@@ -264,12 +270,7 @@ public class BattleTests
 	public void ABattleWonAndLeftDuringItsLootContinuesAtTheLoot()
 	{
 		BattleLogic battle = BattleAtHand();
-		battle.EnemySlots[1].SetHealth(0);
-		battle.EnemySlots[2].SetHealth(0);
-		battle.EnemySlots[0].SetHealth(1);
-		battle.v_BattleGUI.EventSelectHand_1_1();
-		battle.v_BattleGUI.EventTargetEnemy1();
-		Assert.True(TestScene.RunUntil(() => battle.GetState() == BattleGUI.BattleState.Loot));
+		WinToTheLoot(battle);
 
 		BattleLogic continued = null;
 		UnityEngine.Engine.LevelLoader = level => continued = Battle();
